@@ -1,0 +1,120 @@
+using UnityEngine;
+using System;
+
+public class ClanEditBanner : MonoBehaviour 
+{
+	const string _frame = "frame_";
+	const string _icon = "icon_";
+	const string _bg = "bg_";
+	
+	public UISprite icon;
+	public UISprite frame;
+	public UISprite bg;
+	public GameObject containerEdit;
+
+	int currentFrame;
+	int currentIcon;
+	int currentBg;
+			
+	void OnEnable(){	
+	}
+
+	/// <summary>
+	/// Expects "bg-frame-icon" with three integers; fewer parts or non-numbers throw here.
+	/// </summary>
+	public void init(string temporalBanner) 
+	{
+		string[] frames = temporalBanner.Split('-');
+		currentBg = int.Parse(frames[0]);
+		currentFrame = int.Parse(frames[1]);
+		currentIcon = int.Parse(frames[2]);
+
+		show();
+	}	
+
+	void show() 
+	{
+		if(icon)
+			icon.spriteName = _icon + currentIcon.ToString();
+		if(frame) 
+			frame.spriteName = _frame + currentFrame.ToString();
+		if(bg)
+			bg.spriteName = _bg + currentBg.ToString();
+	}
+	
+	
+	
+	/// <summary>
+	/// Icons wrap through 1 to 15; frames 1 to 6 and backgrounds 1 to 17 wrap the same way below.
+	/// </summary>
+	public void r_icon()
+	{
+		currentIcon++;
+        if (currentIcon > 15) currentIcon = 1;
+		show();
+	}
+	
+	public void l_icon()
+	{
+		currentIcon--;
+		if(currentIcon <= 0)
+            currentIcon = 15;
+		show();
+	}
+	
+	
+	
+	public void r_frame()
+	{
+		currentFrame++;
+		if(currentFrame > 6)
+			currentFrame = 1;
+		show();
+	}
+	
+	public void l_frame()
+	{
+		currentFrame--;
+		if(currentFrame <= 0)
+			currentFrame = 6;
+		show();
+
+	}
+	
+	
+	
+	public void r_bg()
+	{
+		currentBg++;
+		if(currentBg > 17)
+			currentBg = 1;
+		show();
+	}
+	
+	public void l_bg()
+	{
+		currentBg--;
+		if(currentBg <= 0)
+			currentBg = 17;
+		show();
+	}
+	
+	
+	
+	
+	/// <summary>
+	/// Sends the same "bg-frame-icon" format that ClanBanner.init reads, and ClanEditInfo applies
+	/// it through the selection event.
+	/// </summary>
+	public void saveBanner()
+	{
+		string banner = currentBg.ToString() + "-" + currentFrame.ToString() + "-" + currentIcon.ToString();	
+		Messenger<string>.Broadcast(MessengerEventsEnum.CLAN_BANNER_SELECTED, banner);
+
+	}
+	
+	public void cancel(){
+		gameObject.SetActive(false);
+		containerEdit.SetActive(true);
+	}
+}

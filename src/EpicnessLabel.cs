@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour; it serves only as a marker component.
+/// </summary>
+public class EpicnessLabel : MonoBehaviour
+{
+}
