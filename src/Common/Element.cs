@@ -1,0 +1,5 @@
+namespace Common {
+    public enum Element {
+        White,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common {
+    public enum Rarity {
+        Normal,
+        Rare,
+        Epic,
+    }
+}

@@ -1,0 +1,143 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Common;
+
+namespace Lanes
+{
+	/// <summary>
+	/// The metagame content, read from one TSV text (see Common.TSV) whose tables are named after
+	/// the fields below. In a table, the first column is the key of the row and the header names
+	/// the fields of the row class that the cells fill. A cell holds a number, a date, a word, an
+	/// enum name (flags joined by ","), a list ("a,b,c"), the id of a bundle for a bundle field,
+	/// or records: "field=value,field=value" each, joined by ";".
+	/// </summary>
+	public class MetaContentParser
+	{
+		[System.Diagnostics.DebuggerDisplay("{id}")]
+		public class BossFight
+		{
+			public string id;
+			public string boss;
+			public int round;
+			public int level;
+			public int bossBaseHp;
+			public string bossReward;	// key in bundles
+			public string scene;
+			public string cinematic;
+		}
+
+		public Dictionary<string, string> globals = new Dictionary<string, string>();
+		public Dictionary<string, ServiceMessages.Bundle> bundles = new Dictionary<string, ServiceMessages.Bundle>();
+		public Dictionary<string, SKU> skus = new Dictionary<string, SKU>();
+		public Dictionary<string, RankStar> rankStars = new Dictionary<string, RankStar>();
+		public Dictionary<string, BossFight> bossFights = new Dictionary<string, BossFight>();
+		public Dictionary<string, ShopOffers> shopOffers = new Dictionary<string, ShopOffers>();
+		public Dictionary<string, UnitData> unitsData = new Dictionary<string, UnitData>();
+		public Dictionary<string, Box> boxes = new Dictionary<string, Box>();
+		public Dictionary<string, ShopItem> shop = new Dictionary<string, ShopItem>();
+		public Dictionary<string, XPEntry> xp = new Dictionary<string, XPEntry>();
+		public Dictionary<string, CountryFlag> countryFlags = new Dictionary<string, CountryFlag>();
+		public List<UnlockOrderRow> unlockOrder = new List<UnlockOrderRow>();
+
+		public Globals Globals { get; private set; }
+
+		public MetaContentParser(string tsv)
+		{
+			Globals = new Globals(this);
+			var headers = new Dictionary<string, List<string>>();
+			var tables = TSV.Parse(tsv, headers);
+			// Bundles go first: the other tables name them.
+			var fields = GetType().GetFields().OrderBy(f => f.Name != "bundles");
+			foreach (FieldInfo field in fields)
+			{
+				object rows;
+				if (tables.TryGetValue(field.Name, out rows))
+				{
+					Load(field.GetValue(this), (List<object>)rows, headers[field.Name]);
+				}
+			}
+		}
+
+		void Load(object table, List<object> rows, List<string> header)
+		{
+			Type rowType = table.GetType().GetGenericArguments().Last();
+			foreach (List<object> cells in rows)
+			{
+				string key = cells[0].ToString();
+				object row = rowType == typeof(string) ? cells[1] : Activator.CreateInstance(rowType);
+				for (int i = 0; i < header.Count && rowType != typeof(string); i++)
+				{
+					FieldInfo field = rowType.GetField(header[i]);
+					if (field != null)
+					{
+						field.SetValue(row, Parse(cells[i].ToString(), field.FieldType));
+					}
+				}
+				if (table is IDictionary)
+				{
+					((IDictionary)table).Add(key, row);
+				}
+				else
+				{
+					((IList)table).Add(row);
+				}
+			}
+		}
+
+		object Parse(string cell, Type type)
+		{
+			if (type == typeof(string))
+			{
+				return cell;
+			}
+			if (type == typeof(ServiceMessages.Bundle))
+			{
+				return cell.Length == 0 ? null : bundles[cell];
+			}
+			if (type.IsArray || typeof(IList).IsAssignableFrom(type))
+			{
+				Type itemType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+				var items = cell.Split(itemType.IsClass && itemType != typeof(string) ? ';' : ',')
+					.Where(item => item.Length > 0).Select(item => Parse(item.Trim(), itemType)).ToList();
+				IList list = type.IsArray ? (IList)Array.CreateInstance(itemType, items.Count) : (IList)Activator.CreateInstance(type);
+				for (int i = 0; i < items.Count; i++)
+				{
+					if (type.IsArray) list[i] = items[i]; else list.Add(items[i]);
+				}
+				return list;
+			}
+			if (type.IsClass)
+			{
+				object record = Activator.CreateInstance(type);
+				foreach (string pair in cell.Split(','))
+				{
+					string[] parts = pair.Split('=');
+					FieldInfo field = type.GetField(parts[0].Trim());
+					field.SetValue(record, Parse(parts[1].Trim(), field.FieldType));
+				}
+				return record;
+			}
+			if (cell.Length == 0)
+			{
+				return Activator.CreateInstance(type);
+			}
+			if (type.IsEnum)
+			{
+				return Enum.Parse(type, cell, true);
+			}
+			if (type == typeof(bool))
+			{
+				return cell == "1" || cell.Equals("true", StringComparison.OrdinalIgnoreCase);
+			}
+			if (type == typeof(DateTime))
+			{
+				return DateTime.Parse(cell, CultureInfo.InvariantCulture);
+			}
+			return Convert.ChangeType(cell, type, CultureInfo.InvariantCulture);
+		}
+	}
+}

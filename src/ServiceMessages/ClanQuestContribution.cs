@@ -1,0 +1,16 @@
+namespace ServiceMessages
+{
+	/// <summary>
+	/// The boss damage one member has done.
+	/// </summary>
+	public class ClanQuestContribution : MessageData
+	{
+		public string userId = string.Empty;
+		public int contribution;
+
+		public ClanQuestContribution Copy()
+		{
+			return CopyAs<ClanQuestContribution>();
+		}
+	}
+}

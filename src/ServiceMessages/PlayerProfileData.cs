@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+
+namespace ServiceMessages
+{
+	/// <summary>
+	/// The player's whole profile, as the server keeps it.
+	/// </summary>
+	public class PlayerProfileData : MessageData
+	{
+		public PublicProfile pub = new PublicProfile();
+		public int gems;
+		public List<Unit> units = new List<Unit>();
+		public int stars;
+		public int initial_season_rank;
+		public int last_season_rank;
+		public bool new_season;
+		public List<RankingRewards> ranking_rewards = new List<RankingRewards>();
+		public AccumulatedScore accumulatedScore = new AccumulatedScore();
+		public DateTime last_sucessful_login;
+		public DateTime last_feed;
+		public DateTime clanJoinDate;
+		public DateTime clanQuestLastCheck;
+		public DateTime clanQuestLastTaken;
+		public ClanQuestProgress clanQuest;
+		public ShopBundle starter_pack;
+		public ShopBundle current_bundle;
+		public Bundle shop_delivery;
+		public ShopOffersList shopOffers = new ShopOffersList();
+	}
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using Common;
+using Messages;
+using ServiceMessages;
+using Xunit;
+
+public class MessageLayerTests
+{
+	static PassivePower Sample()
+	{
+		return new PassivePower {
+			id = "p1", trigger = "onAttack", attacker_tags = { "melee", "tank" }, enemy_tags = { "ranged" },
+			effect = "stun", parameters = { "time", "2" }, tidName = "TID_P1"
+		};
+	}
+
+	[Fact]
+	public void PassivePowerTravelsThroughMessagesDatabaseAndDictionary()
+	{
+		var power = Sample();
+		Message message = Message.Create("Powers");
+		power.Serialize(message);
+		new PassivePower { id = "p2" }.Serialize(message);
+		uint offset = 0;
+		var first = new PassivePower();
+		first.ParseFromMessage(message, ref offset);
+		var second = new PassivePower();
+		second.ParseFromMessage(message, ref offset);
+		Assert.Equal(power, first);
+		Assert.Equal("p2", second.id);
+		Assert.Equal(message.Count, offset);
+
+		var stored = new PassivePower();
+		stored.FromDatabaseObject(power.ToDatabaseObject());
+		Assert.Equal(power, stored);
+
+		var dict = new Dictionary<string, string>();
+		power.SerializeIntoStrDictionary(dict, "a.");
+		Assert.Equal(power, PassivePower.DeserializeFromStrDictionary(dict, "a."));
+		Assert.Null(PassivePower.DeserializeFromStrDictionary(dict, "b."));
+		dict["a.enemy_tags@n"] = "x";
+		Assert.Throws<FormatException>(() => PassivePower.DeserializeFromStrDictionary(dict, "a."));
+
+		var copy = power.Copy();
+		copy.attacker_tags.Add("extra");
+		Assert.Equal(2, power.attacker_tags.Count);
+		Assert.NotEqual(power, copy);
+	}
+
+	[Fact]
+	public void DataRecordsRoundTripWithNestedRecordsListsAndNulls()
+	{
+		var profile = new PlayerProfileData { gems = 7, clanJoinDate = new DateTime(2026, 3, 4) };
+		profile.pub.clan = new PlayerClan { id = "c1" };
+		profile.units.Add(new Unit { name = "knight", level = 2 });
+		profile.shopOffers.offer.Add(new ShopOffers { offer_id = "offer_a", bought = true });
+		Message message = Message.Create("ProfileLoaded");
+		profile.Serialize(message);
+		var parsed = new PlayerProfileData();
+		parsed.ParseFromMessage(message);
+		Assert.Equal(7, parsed.gems);
+		Assert.Equal("c1", parsed.pub.clan.id);
+		Assert.Equal("knight", parsed.units[0].name);
+		Assert.True(parsed.shopOffers.offer[0].bought);
+		Assert.Equal(profile.clanJoinDate, parsed.clanJoinDate);
+		Assert.Null(parsed.clanQuest);
+
+		var bundle = new Bundle { gems = 5 };
+		bundle.AddAssign(null);
+		bundle.AddAssign(new Bundle { gems = 3, clanCoins = { new ClanCoins { type = "coinRare", value = 2 } } });
+		Assert.Equal(8, bundle.gems);
+		Assert.Equal("coinRare", bundle.clanCoins[0].type);
+	}
+
+	[Fact]
+	public void StringDatesConvertBothWays()
+	{
+		DateTime date = StringDate.DateTime("2026-01-02 03:04:05.1234567");
+		Assert.Equal("2026-01-02 03:04:05.1234567", StringDate.String(date));
+		Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5, 123), StringDate.DateTime("2026-01-02 03:04:05.1230"));
+		Assert.Throws<FormatException>(() => StringDate.DateTime("2026-01-02 03:04:05"));
+		Assert.Equal("1970-01-02 00:00:00.5000000", StringDate.StringFromDBTimestamp(86400.5));
+		Assert.Equal(86400.5, StringDate.DBTimestampFromString("1970-01-02 00:00:00.5000000"));
+	}
+
+	[Fact]
+	public void CategoryFlagsAnswerTheUnitTests()
+	{
+		Category tank = Category.RegularHero | Category.Tank;
+		Assert.True(tank.IsRegularHero() && tank.IsTank() && tank.IsArmyUnit());
+		Assert.False(tank.IsDps() || tank.IsSupport() || tank.IsTitan() || tank.IsTotemUnit());
+		Assert.True(Category.Invoker.IsArmyUnit());
+		Assert.False((Category.Invoker | Category.Totem).IsArmyUnit());
+	}
+}
