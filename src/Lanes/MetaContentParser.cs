@@ -48,21 +48,29 @@ namespace Lanes
 		public MetaContentParser(string tsv)
 		{
 			Globals = new Globals(this);
+			Fill(this, tsv, bundles);
+		}
+
+		/// <summary>
+		/// Fills each table field of target (a dictionary by key, or a list) from the table of the
+		/// same name; bundle fields are looked up in the given bundles, which are filled first.
+		/// </summary>
+		internal static void Fill(object target, string tsv, Dictionary<string, ServiceMessages.Bundle> bundles)
+		{
 			var headers = new Dictionary<string, List<string>>();
 			var tables = TSV.Parse(tsv, headers);
-			// Bundles go first: the other tables name them.
-			var fields = GetType().GetFields().OrderBy(f => f.Name != "bundles");
+			var fields = target.GetType().GetFields().OrderBy(f => f.GetValue(target) != bundles);
 			foreach (FieldInfo field in fields)
 			{
 				object rows;
 				if (tables.TryGetValue(field.Name, out rows))
 				{
-					Load(field.GetValue(this), (List<object>)rows, headers[field.Name]);
+					Load(field.GetValue(target), (List<object>)rows, headers[field.Name], bundles);
 				}
 			}
 		}
 
-		void Load(object table, List<object> rows, List<string> header)
+		static void Load(object table, List<object> rows, List<string> header, Dictionary<string, ServiceMessages.Bundle> bundles)
 		{
 			Type rowType = table.GetType().GetGenericArguments().Last();
 			foreach (List<object> cells in rows)
@@ -74,7 +82,7 @@ namespace Lanes
 					FieldInfo field = rowType.GetField(header[i]);
 					if (field != null)
 					{
-						field.SetValue(row, Parse(cells[i].ToString(), field.FieldType));
+						field.SetValue(row, Parse(cells[i].ToString(), field.FieldType, bundles));
 					}
 				}
 				if (table is IDictionary)
@@ -88,7 +96,7 @@ namespace Lanes
 			}
 		}
 
-		object Parse(string cell, Type type)
+		static object Parse(string cell, Type type, Dictionary<string, ServiceMessages.Bundle> bundles)
 		{
 			if (type == typeof(string))
 			{
@@ -102,7 +110,7 @@ namespace Lanes
 			{
 				Type itemType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 				var items = cell.Split(itemType.IsClass && itemType != typeof(string) ? ';' : ',')
-					.Where(item => item.Length > 0).Select(item => Parse(item.Trim(), itemType)).ToList();
+					.Where(item => item.Length > 0).Select(item => Parse(item.Trim(), itemType, bundles)).ToList();
 				IList list = type.IsArray ? (IList)Array.CreateInstance(itemType, items.Count) : (IList)Activator.CreateInstance(type);
 				for (int i = 0; i < items.Count; i++)
 				{
@@ -117,7 +125,7 @@ namespace Lanes
 				{
 					string[] parts = pair.Split('=');
 					FieldInfo field = type.GetField(parts[0].Trim());
-					field.SetValue(record, Parse(parts[1].Trim(), field.FieldType));
+					field.SetValue(record, Parse(parts[1].Trim(), field.FieldType, bundles));
 				}
 				return record;
 			}
