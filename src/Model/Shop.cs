@@ -71,7 +71,7 @@ namespace Model
 				}
 				else
 				{
-					Token token = new Token();
+					ServiceMessages.Token token = new ServiceMessages.Token();
 					token.id = hero;
 					token.quantity = bundle.tokens;
 					Profile.Add(token, profile, String.Format("Buy_ProductID_Bundles_{0}", bundle.bundle_id));
@@ -116,7 +116,7 @@ namespace Model
                         }
                         else
                         {
-                            Token token = new Token();
+                            ServiceMessages.Token token = new ServiceMessages.Token();
                             token.id = hero;
                             token.quantity = starter_pack.tokens;
                             delivery.tokens.Add(token);

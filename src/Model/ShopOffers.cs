@@ -75,7 +75,7 @@ public class ShopOffers
 			// a hero the player already owns; a hero still at level 0 is unlocked instead.
 			if (b.tokens.Count > 0 && unit.level > 0)
 			{
-				Token token = new Token();
+				ServiceMessages.Token token = new ServiceMessages.Token();
 				token.id = GetHero(profile, offer_id);
 				token.quantity = b.tokens.Find(u => u.id == "hero").quantity;
 				bundle.tokens.Add(token);

@@ -8,5 +8,6 @@ namespace ServiceMessages
 		public string id = string.Empty;
 		public string name = string.Empty;
 		public string banner = string.Empty;
+		public Model.Clans.Credentials credentials;
 	}
 }

@@ -27,5 +27,10 @@ namespace ServiceMessages
 		public ShopBundle current_bundle;
 		public Bundle shop_delivery;
 		public ShopOffersList shopOffers = new ShopOffersList();
+		public List<Token> tokens = new List<Token>();
+		public List<ClanCoins> clanCoins = new List<ClanCoins>();
+		public List<Gacha> gachas = new List<Gacha>();
+		public int materials;
+		public List<string> avatars = new List<string>();
 	}
 }

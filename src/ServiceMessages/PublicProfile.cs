@@ -17,5 +17,6 @@ namespace ServiceMessages
 		public double elo;
 		public List<string> last_wins = new List<string>();
 		public PlayerClan clan;
+		public int xp;
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace InGame.Utils
 {
@@ -46,6 +47,49 @@ namespace InGame.Utils
 				}
 			}
 			return best;
+		}
+
+		/// <summary>
+		/// The 0-based position of the first element that matches, or -1 when none does.
+		/// </summary>
+		public static int IndexOf<T>(this IEnumerable<T> source, Func<T, bool> match)
+		{
+			int index = 0;
+			foreach (T item in source)
+			{
+				if (match(item))
+				{
+					return index;
+				}
+				index++;
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// The element at index, the index held within the sequence: below 0 gives the first
+		/// element, past the end the last. An empty sequence throws.
+		/// </summary>
+		public static T ElementAtChecked<T>(this IEnumerable<T> source, int index)
+		{
+			List<T> items = source.ToList();
+			return items[Math.Max(0, Math.Min(index, items.Count - 1))];
+		}
+
+		/// <summary>
+		/// The text without any of the given characters.
+		/// </summary>
+		public static string RemoveChars(this string text, params char[] chars)
+		{
+			return new string(text.Where(c => Array.IndexOf(chars, c) < 0).ToArray());
+		}
+
+		/// <summary>
+		/// A copy of the elements, which later changes to the source do not reach.
+		/// </summary>
+		public static IEnumerable<T> Clone<T>(this IEnumerable<T> source)
+		{
+			return new List<T>(source);
 		}
 	}
 }
