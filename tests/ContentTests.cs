@@ -40,7 +40,7 @@ public class ContentTests
 		Assert.Equal(51, content.rankStars.Count);
 		Assert.Equal("rank_reward", content.rankStars["0"].instant_reward.id);
 		Assert.Equal(new[] { 30, 10, 3 }, content.bundles["boss_reward_1"].clanCoins.Select(c => c.value));
-		Assert.Equal("hero", content.bundles["starter_pack"].tokens[0].id);
+		Assert.Equal("hero", content.bundles["offer_hero_tokens"].tokens[0].id);
 		Assert.Same(content.bundles["offer_hero_unlock"], content.shopOffers["offer_price_1"].bundle);
 		Assert.Equal(Category.RegularHero | Category.Tank, content.unitsData["knight"].category);
 		Assert.Equal(Rarity.Epic, content.unitsData["golem"].rarity);
