@@ -1,3 +1,4 @@
+using System;
 using Lanes;
 using ServiceMessages;
 
@@ -17,7 +18,7 @@ namespace Model
 		// A player's score (trophies) is their Elo rating as a whole number; the callers' flag (true only on the versus screen) changes nothing visible, so it is not read.
 		public static int getPlayerScore(this PublicProfile profile, MetaContentParser content, bool versus = false)
 		{
-			return (int)System.Math.Round(profile.elo);
+			return (int)Math.Round(profile.elo);
 		}
 
 		/// <summary>

@@ -28,7 +28,10 @@ namespace ServiceMessages
 		public Bundle shop_delivery;
 		public ShopOffersList shopOffers = new ShopOffersList();
 		public List<Token> tokens = new List<Token>();
-		public List<ClanCoins> clanCoins = new List<ClanCoins>();
+		// One entry per kind of clan coin, in this order.
+		public List<ClanCoins> clanCoins = new List<ClanCoins> {
+			new ClanCoins { type = "coinCommon" }, new ClanCoins { type = "coinRare" }, new ClanCoins { type = "coinEpic" }
+		};
 		public List<Gacha> gachas = new List<Gacha>();
 		public int materials;
 		public List<string> avatars = new List<string>();
