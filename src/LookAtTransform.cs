@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// An effect part that faces a hit anchor (AttackData.lookAtHitAnchor).
+/// </summary>
+public class LookAtTransform : MonoBehaviour {
+}
