@@ -3,6 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -55,7 +57,7 @@ namespace UnityEngine
 		static void Fields(object src, object dst, Dictionary<object, object> map)
 		{
 			for (var t = src.GetType(); t != null && t != typeof(Object); t = t.BaseType)
-				foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					object v;
 					if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Value(f.GetValue(src), map, out v))
@@ -90,7 +92,8 @@ namespace UnityEngine
 				return true;
 			}
 			if (!type.IsDefined(typeof(SerializableAttribute), false) || v is Delegate || (type.Namespace ?? "").StartsWith("System")) return false;
-			result = Activator.CreateInstance(type, true);
+			bool constructible = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+			result = constructible ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
 			Fields(v, result, map);
 			return true;
 		}

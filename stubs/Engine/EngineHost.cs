@@ -186,7 +186,11 @@ namespace UnityEngine
 		{
 			foreach (var c in ActiveTree(go).SelectMany(g => g.components).ToList())
 			{
-				if (nowActive) { Wake(c); continue; }
+				if (nowActive)
+				{
+					if (c && c.gameObject.activeInHierarchy) Wake(c);
+					continue;
+				}
 				var b = c as MonoBehaviour;
 				if (b == null) continue;
 				if (b.awoken && b.enabled) Call(b, "OnDisable");
