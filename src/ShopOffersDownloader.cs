@@ -280,7 +280,7 @@ public class ShopOffersDownloader : MonoBehaviour {
 	private void UpdateOffersInProfile() {
 		ShopOffersList list = new ShopOffersList();
 		foreach(ShopOffer offer in validOffers) {
-			ShopOffers o = new ShopOffers();
+			ServiceMessages.ShopOffers o = new ServiceMessages.ShopOffers();
 			o.offer_id = offer.offer_id;
 			o.product_id = offer.product_id;
 			o.hero = offer.hero;

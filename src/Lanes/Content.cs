@@ -9,6 +9,11 @@ namespace Lanes
 	{
 		public static MetaContentParser Parser;
 
+		/// <summary>
+		/// True once the content files are downloaded and loaded.
+		/// </summary>
+		public static bool Downloaded;
+
 		public static Globals Globals { get { return Parser.Globals; } }
 
 		public static Dictionary<string, ServiceMessages.Bundle> Bundles { get { return Parser.bundles; } }
@@ -24,5 +29,7 @@ namespace Lanes
 		public static Dictionary<string, ShopItem> Shop { get { return Parser.shop; } }
 
 		public static Dictionary<string, CountryFlag> CountryFlags { get { return Parser.countryFlags; } }
+
+		public static Dictionary<string, MetaContentParser.AssetBundleInfo> AssetBundles { get { return Parser.assetBundles; } }
 	}
 }

@@ -30,6 +30,14 @@ namespace Lanes
 			public string cinematic;
 		}
 
+		/// <summary>
+		/// The version of a downloadable asset bundle, by its lower-cased name.
+		/// </summary>
+		public class AssetBundleInfo
+		{
+			public int version;
+		}
+
 		public Dictionary<string, string> globals = new Dictionary<string, string>();
 		public Dictionary<string, ServiceMessages.Bundle> bundles = new Dictionary<string, ServiceMessages.Bundle>();
 		public Dictionary<string, SKU> skus = new Dictionary<string, SKU>();
@@ -42,6 +50,7 @@ namespace Lanes
 		public Dictionary<string, XPEntry> xp = new Dictionary<string, XPEntry>();
 		public Dictionary<string, CountryFlag> countryFlags = new Dictionary<string, CountryFlag>();
 		public List<UnlockOrderRow> unlockOrder = new List<UnlockOrderRow>();
+		public Dictionary<string, AssetBundleInfo> assetBundles = new Dictionary<string, AssetBundleInfo>();
 
 		public Globals Globals { get; private set; }
 

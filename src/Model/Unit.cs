@@ -34,5 +34,13 @@ namespace Model
 				unit.level = 1;
 			}
 		}
+
+		/// <summary>
+		/// The highest level a hero reaches: the content's UNIT_MAX_LEVEL_&lt;RARITY&gt; for its rarity.
+		/// </summary>
+		public static int MaxLevel(string name, MetaContentParser content)
+		{
+			return content.Globals.GetInt("UNIT_MAX_LEVEL_" + content.unitsData[name].rarity.ToString().ToUpper());
+		}
 	}
 }

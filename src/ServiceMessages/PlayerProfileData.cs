@@ -35,5 +35,6 @@ namespace ServiceMessages
 		public List<Gacha> gachas = new List<Gacha>();
 		public int materials;
 		public List<string> avatars = new List<string>();
+		public string device_id = string.Empty;
 	}
 }

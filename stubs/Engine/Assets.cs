@@ -23,9 +23,28 @@ namespace UnityEngine
 		public Vector2 GetTextureOffset(string propertyName) { Vector2 v; offsets.TryGetValue(propertyName, out v); return v; }
 	}
 
-	/// <summary>A downloaded bundle; its assets are the scripts' materials, blank like the rest of the art.</summary>
+	/// <summary>A downloaded bundle. Its file is plain text, one asset a line: the material's name, a tab, the
+	/// name of its texture (the art itself is missing).</summary>
 	public class AssetBundle : Object
 	{
-		public Object LoadAsset(string name) { return new Material { name = name, mainTexture = new Texture2D { name = name } }; }
+		readonly Dictionary<string, string> textures = new Dictionary<string, string>();
+
+		internal AssetBundle(string manifest)
+		{
+			foreach (var line in manifest.Split('\n'))
+			{
+				var cells = line.Trim().Split('\t');
+				if (cells.Length == 2) textures[cells[0]] = cells[1];
+			}
+		}
+
+		/// <summary>A new material with its texture, or null when the bundle has no asset of that name.</summary>
+		public Object LoadAsset(string name)
+		{
+			string texture;
+			return textures.TryGetValue(name, out texture) ? new Material { name = name, mainTexture = new Texture2D { name = texture } } : null;
+		}
+
+		public void Unload(bool unloadAllLoadedObjects) { textures.Clear(); }
 	}
 }

@@ -53,6 +53,12 @@ namespace UnityEngine
 		public static void OpenURL(string url) { EngineHost.OpenedURLs.Add(url); }
 	}
 
+	public static class SystemInfo
+	{
+		/// <summary>The device's id; the host sets it (one per device it plays).</summary>
+		public static string deviceUniqueIdentifier { get; set; } = "device-1";
+	}
+
 	public static class PlayerPrefs
 	{
 		static readonly Dictionary<string, object> values = new Dictionary<string, object>();

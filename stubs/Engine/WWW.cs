@@ -45,5 +45,7 @@ namespace UnityEngine
 
 		/// <summary>A blank texture named after the URL (images are not decoded).</summary>
 		public Texture2D texture { get { return new Texture2D { name = url }; } }
+
+		public AssetBundle assetBundle { get { return new AssetBundle(text); } }
 	}
 }
