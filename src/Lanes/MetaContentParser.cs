@@ -13,7 +13,7 @@ namespace Lanes
 	/// the fields below. In a table, the first column is the key of the row and the header names
 	/// the fields of the row class that the cells fill. A cell holds a number, a date, a word, an
 	/// enum name (flags joined by ","), a list ("a,b,c"), the id of a bundle for a bundle field,
-	/// or records: "field=value,field=value" each, joined by ";".
+	/// or records: "field=value,field=value" each, joined by ";" (an empty cell is no record).
 	/// </summary>
 	public class MetaContentParser
 	{
@@ -120,6 +120,10 @@ namespace Lanes
 			}
 			if (type.IsClass)
 			{
+				if (cell.Length == 0)
+				{
+					return null;
+				}
 				object record = Activator.CreateInstance(type);
 				foreach (string pair in cell.Split(','))
 				{
