@@ -10,7 +10,7 @@ public class ContentTests
 	[Fact]
 	public void GlobalsReadTypedValuesAndDefaults()
 	{
-		Globals globals = ContentFiles.Load().Globals;
+		Lanes.Globals globals = ContentFiles.Load().Globals;
 		Assert.Equal(100, globals.GetInt("COST_CREATE_CLAN"));
 		Assert.Equal(0.01f, globals.GetFloat("TIME_COST_CLAN_BOSS_RETRY_MULTIPLIER"));
 		Assert.Equal("50,25,0", globals.GetString("BOSSFIGHT_REWARD_MILESTONES", "x"));

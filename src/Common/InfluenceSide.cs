@@ -1,0 +1,8 @@
+namespace Common {
+    /// <summary>
+    /// The side an influence affects.
+    /// </summary>
+    public enum InfluenceSide {
+        Enemy,
+    }
+}

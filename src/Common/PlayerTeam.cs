@@ -1,0 +1,11 @@
+namespace Common {
+    /// <summary>
+    /// A side of the match. None is an unclaimed bonus; Unknown collides with every team.
+    /// </summary>
+    public enum PlayerTeam {
+        None,
+        Red,
+        Blue,
+        Unknown,
+    }
+}

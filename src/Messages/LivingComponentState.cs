@@ -1,0 +1,10 @@
+namespace Messages
+{
+	public class LivingComponentState
+	{
+		public float health;
+		public float stunCooldown;
+		public float evasionTime;
+		public float unstoppableTime;
+	}
+}

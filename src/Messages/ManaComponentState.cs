@@ -1,0 +1,9 @@
+namespace Messages
+{
+	public class ManaComponentState
+	{
+		public float mana;
+		public float superCharge;
+		public float manaReloadMultiplier;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Messages
+{
+	public class ScoreComponentState
+	{
+		public int score;
+	}
+}

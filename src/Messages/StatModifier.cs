@@ -1,0 +1,12 @@
+namespace Messages
+{
+	/// <summary>
+	/// A change of one stat: sum is added, factor is a percentage.
+	/// </summary>
+	public class StatModifier
+	{
+		public string field;
+		public float sum;
+		public float factor;
+	}
+}
