@@ -69,8 +69,7 @@ namespace Common
         }
 
         /// <summary>
-        /// Subclass state is restored through SetStateImpl, but GetStateImpl is never called here,
-        /// so subclass fields are not written.
+        /// Subclass state is written through GetStateImpl and restored through SetStateImpl.
         /// </summary>
         public override void GetState(Messages.GameObjectState s)
         {
@@ -79,6 +78,7 @@ namespace Common
                     claimed = claimed,
                     claimerId = claimerId
                 };
+            GetStateImpl(s);
         }
 
         internal virtual void OnAttacked(AttackContext context, out float damageDone, out float magicDamageDone)

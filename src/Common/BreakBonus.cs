@@ -17,12 +17,12 @@ namespace Common {
 		public float RedHP { get { return redHP; } }
 		public float BlueHP { get { return blueHP; } }
 
-		protected override void SetStateImpl(GameObjectState s) {
+		protected override void GetStateImpl(GameObjectState s) {
 			s.bonusState.value1 = redHP;
 			s.bonusState.value2 = blueHP;
 		}
 
-		protected override void GetStateImpl(GameObjectState s) {
+		protected override void SetStateImpl(GameObjectState s) {
 			redHP = s.bonusState.value1;
 			blueHP = s.bonusState.value2;
 		}

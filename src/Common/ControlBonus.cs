@@ -19,14 +19,14 @@ namespace Common {
         public float CurrentControl { get { return currentControl; } }
         public GameObject Custodian { get { return custodian; } }
 
-        protected override void SetStateImpl(GameObjectState s) {
+        protected override void GetStateImpl(GameObjectState s) {
             s.bonusState.value1 = currentControl;
-            // -1 marks no custodian in the synced state; GetStateImpl treats any negative value as
+            // -1 marks no custodian in the synced state; SetStateImpl treats any negative value as
             // null.
             s.bonusState.value2 = custodian == null ? -1 : custodian.gameObjectId;
         }
 
-        protected override void GetStateImpl(GameObjectState s) {
+        protected override void SetStateImpl(GameObjectState s) {
             currentControl = s.bonusState.value1;
             custodian = s.bonusState.value2 >= 0 ? simulation.GetObjectById((int)s.bonusState.value2) : null;
         }
