@@ -278,4 +278,26 @@ public class SimulationTests
 		ResultScreenReward.AddReward(battle.Sim, battle.Blue);
 		Assert.Equal(0, battle.Blue.GetProfile().accumulatedScore.score);
 	}
+
+	[Fact]
+	public void AReservationPushesASpotOutOfAnotherTeamsCircle()
+	{
+		var tickets = new InGame.View.TicketSystem();
+		Assert.Same(tickets, InGame.View.TicketSystem.Instance);
+		tickets.AddReservation(new InGame.View.Reservation { position = new UnityEngine.Vector2(0, 0), radius = 1, team = PlayerTeam.Blue });
+		var none = UnityEngine.Vector2.zero;
+		bool found;
+		var spot = tickets.FindSpot(new UnityEngine.Vector2(0.5f, 0), 0.5f, PlayerTeam.Red, none, none, 10, none, false, out found);
+		Assert.True(found);
+		Assert.Equal(1.5f, spot.x, 3);
+		spot = tickets.FindSpot(new UnityEngine.Vector2(0.5f, 0), 0.5f, PlayerTeam.Blue, none, none, 10, none, false, out found);
+		Assert.Equal(0.5f, spot.x, 3);
+
+		// Between two overlapping circles the spot goes to a point that touches both.
+		tickets.AddReservation(new InGame.View.Reservation { position = new UnityEngine.Vector2(2, 0), radius = 1, team = PlayerTeam.Unknown });
+		spot = tickets.FindSpot(new UnityEngine.Vector2(1, 0.1f), 0.5f, PlayerTeam.Red, none, none, 10, none, false, out found);
+		Assert.True(found);
+		Assert.Equal(1f, spot.x, 3);
+		Assert.Equal(Math.Sqrt(1.25), spot.y, 3);
+	}
 }

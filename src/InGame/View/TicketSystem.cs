@@ -81,7 +81,7 @@ namespace InGame.View
                     default:
                         // With three or more overlaps only the nearest two are resolved; later
                         // passes deal with the rest.
-                        var firstTwo = collisions.OrderBy(col => (target - col.position).sqrMagnitude).Take(2);
+                        var firstTwo = collisions.OrderBy(c => (target - c.position).sqrMagnitude).Take(2);
                         target = TwoCirclesTangent(firstTwo.First(), firstTwo.Last(), target, radius);
                         break;
                 }
