@@ -26,8 +26,8 @@ public static class Downloader
 	}
 
 	/// <summary>
-	/// Fetches the file unless the version with this checksum is already loaded. A failed
-	/// download is logged and leaves the loaded version in place.
+	/// Fetches the file unless the version with this checksum is already loaded; until the new
+	/// version is loaded the content counts as not downloaded. A failed download is logged.
 	/// </summary>
 	public static IEnumerator Download(string url, string file, string checksum)
 	{
@@ -36,6 +36,8 @@ public static class Downloader
 		{
 			yield break;
 		}
+		loaded.Remove(file);
+		Content.Downloaded = false;
 		WWW www = new WWW(url);
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error))

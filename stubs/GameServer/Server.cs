@@ -20,7 +20,7 @@ namespace GameServer
 	public partial class Server : IDisposable
 	{
 		static readonly string ContentFolder = Path.Combine(AppContext.BaseDirectory, "Content");
-		static readonly string[] ContentFiles = { Globals.MetaContentFile, Globals.ContentFile, Globals.LocalizationFile };
+		static readonly string[] ContentFiles = { Lanes.Globals.MetaContentFile, Lanes.Globals.ContentFile, Lanes.Globals.LocalizationFile };
 
 		public readonly MetaContentParser Content = new MetaContentParser(File.ReadAllText(Path.Combine(ContentFolder, "metagamecontent.tsv")));
 		public readonly Dictionary<string, PlayerProfileData> Players = new Dictionary<string, PlayerProfileData>();
@@ -213,11 +213,11 @@ namespace GameServer
 			client.Profile.shopOffers = offers;
 		}
 
-		static string Checksum(string file)
+		string Checksum(string file)
 		{
 			using (var md5 = MD5.Create())
 			{
-				return BitConverter.ToString(md5.ComputeHash(ServedFile(file, ""))).Replace("-", "");
+				return BitConverter.ToString(md5.ComputeHash(ServedFile(file, ContentURL))).Replace("-", "");
 			}
 		}
 

@@ -1,0 +1,38 @@
+using System;
+using Lanes;
+using ServiceMessages;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A game server stand-in and the game started on it as the start program starts it: the splash,
+/// then the GameFlow scene, run until the player is logged in with the content and the profile.
+/// </summary>
+sealed class Game : IDisposable
+{
+	public readonly GameServer.Server Server = new GameServer.Server();
+
+	public Game(string device = "device-1")
+	{
+		EngineHost.Reset();
+		Server.Start();
+		SystemInfo.deviceUniqueIdentifier = device;
+		Scenes.RegisterGameFlow(Server.Port, Server.ContentURL);
+		Scenes.Splash(0f);
+		Assert.True(EngineHost.RunUntil(() => ClientSession.IsConnected && Content.Downloaded
+			&& PlayerProfile.Instance != null && PlayerProfile.Instance.data != null, 20f));
+	}
+
+	public PlayerProfileData Profile { get { return PlayerProfile.Instance.data; } }
+
+	/// <summary>
+	/// The server's copy of the player's profile.
+	/// </summary>
+	public PlayerProfileData ServerProfile { get { lock (Server) return Server.Players[Profile.pub.id]; } }
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		Server.Dispose();
+	}
+}
