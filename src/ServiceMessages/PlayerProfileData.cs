@@ -36,5 +36,6 @@ namespace ServiceMessages
 		public int materials;
 		public List<string> avatars = new List<string>();
 		public string device_id = string.Empty;
+		public GiftStatus gift_status = new GiftStatus();
 	}
 }
