@@ -44,6 +44,7 @@ namespace GameServer
 			handlers["ProfileRequest"] = (client, m) => SendProfile(client);
 			handlers["MarkAsRead"] = (client, m) => client.Profile.last_feed = DateTime.Parse(m.GetString(0), CultureInfo.InvariantCulture);
 			handlers["UpdateOffers"] = UpdateOffers;
+			RegisterFriends();
 		}
 
 		/// <summary>
@@ -117,6 +118,7 @@ namespace GameServer
 				if (client.Profile != null && online.TryGetValue(client.Profile.pub.id, out current) && current == client)
 				{
 					online.Remove(client.Profile.pub.id);
+					FriendOnline(client.Profile.pub.id, false);
 				}
 			}
 		}
@@ -158,6 +160,7 @@ namespace GameServer
 			}
 			client.Profile = Players[id];
 			online[id] = client;
+			FriendOnline(id, true);
 			client.Send(Model.Session.LOGIN_RESPONSE, id, DateTime.UtcNow);
 			foreach (string file in ContentFiles)
 			{
