@@ -58,6 +58,9 @@ public class UISlider : UIProgressBar { }
 
 public class UIScrollView : MonoBehaviour
 {
+	/// <summary>The scroll bars; a bar's value is how far the view is dragged on its axis, 0 to 1.</summary>
+	public UIProgressBar horizontalScrollBar, verticalScrollBar;
+
 	/// <summary>Moves the content back to its start.</summary>
 	public void ResetPosition() { transform.localPosition = Vector3.zero; }
 }
