@@ -1,3 +1,4 @@
+using Lanes;
 using ServiceMessages;
 using UnityEngine;
 
@@ -29,8 +30,6 @@ public class FriendSlot : MonoBehaviour
 
 	public FriendProfile friendProfile;
 	public PublicProfile profile;
-	GiftStatus giftStatus;
-
 	public PanelMode CurrentMode { get; private set; }
 
 	public void InitWithFriend(FriendProfile friend)
@@ -81,7 +80,6 @@ public class FriendSlot : MonoBehaviour
 	/// </summary>
 	public void SetGiftStatus(GiftStatus status)
 	{
-		giftStatus = status;
 		bool asked = CurrentMode == PanelMode.Friend && !string.IsNullOrEmpty(status.gift_request);
 		giftRequest.SetActive(asked);
 		if (asked)
@@ -93,10 +91,13 @@ public class FriendSlot : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// After a gift was sent, the friend's request is asked for again (GiftsUserStatusAnswer).
+	/// </summary>
 	public void OnGiftSendResponse()
 	{
 		ShowProcessing(false);
-		SetGiftStatus(giftStatus);
+		ClientSession.instance.Send("GiftsUserStatus", friendProfile.id);
 	}
 
 	public void OnAcceptClick()

@@ -233,4 +233,92 @@ public class FriendsTests
 			Assert.Empty(c.WaitFor<FriendsList>("FriendsListAnswer").friends);
 		}
 	}
+
+	static void GiveTokens(Game game, string playerId, string hero, int quantity)
+	{
+		lock (game.Server)
+		{
+			Model.Profile.Add(new ServiceMessages.Token { id = hero, quantity = quantity }, game.Server.Players[playerId], "test");
+		}
+	}
+
+	static int Tokens(PlayerProfileData profile, string hero)
+	{
+		var token = profile.tokens.Find(t => t.id == hero);
+		return token == null ? 0 : token.quantity;
+	}
+
+	[Fact]
+	public void FriendsAskForTokensSendThemAndTheReceiverCollectsThem()
+	{
+		using (var game = new Game("device-a"))
+		using (var b = new RemotePlayer(game.Server, "device-b"))
+		{
+			string a = game.Profile.pub.id;
+			FriendsController.Instance.SendFriendRequest(b.UserCode);
+			b.WaitFor("FriendsListAnswer");
+			b.Request("FriendsAcceptRequestAnswer", "FriendsAcceptRequest", a);
+			GiveTokens(game, a, "archer", 5);
+			GiveTokens(game, b.Id, "knight", 5);
+			ClientSession.instance.Send("ProfileRequest");
+			Until(() => Tokens(game.Profile, "archer") == 5);
+
+			// b asks for archer tokens; a second request before the cooldown is refused.
+			Assert.True(b.Request("GiftsRequestAnswer", "GiftsRequest", "archer").GetBoolean(0));
+			Assert.False(b.Request("GiftsRequestAnswer", "GiftsRequest", "knight").GetBoolean(0));
+
+			var panel = FriendsScreen(5);
+			panel.gameObject.SetActive(true);
+			Until(() => Row(panel, b.Id) != null && Row(panel, b.Id).giftRequest.activeSelf);
+			FriendSlot row = Row(panel, b.Id);
+			Assert.Equal("archer_token2d", row.iconGift.spriteName);
+			Assert.Equal("0/10", row.labelGift.text);
+			Assert.True(row.buttonSendGift.isEnabled);
+
+			// a asks for tokens of one of its heroes: epic heroes can't be asked for.
+			Assert.True(panel.buttonGiftRequest.gameObject.activeSelf);
+			panel.OnGiftRequestClick();
+			Assert.True(panel.panelGiftsRequest.activeSelf);
+			var cards = panel.panelGiftsRequest.GetComponentsInChildren<GiftTokenCard>(true);
+			Assert.Equal(new[] { "knight", "archer", "healer", "mage" }, cards.Select(card => card.name));
+			Assert.Equal("4", cards[2].labelQuantity.text);
+			cards[0].gameObject.SendMessage("OnClick");
+			panel.OnGiftRequestClick();
+			Assert.False(panel.panelGiftsRequest.activeSelf);
+			Assert.False(panel.buttonGiftRequest.gameObject.activeSelf);
+			Assert.True(panel.labelGiftTimer.gameObject.activeSelf);
+			Assert.Equal("knight_token2d", panel.iconGiftRequest.spriteName);
+			Assert.Equal("0/10", panel.labelGiftRequest.text);
+			Assert.Equal(a, b.WaitFor("GiftsUserRequest").GetString(0));
+			Until(() => TrackingClient.Events.Any(e => e.Contains("gift_request") && e.Contains("token=knight")));
+
+			// a sends b archer tokens: they leave a's profile and wait for b to claim them.
+			Row(panel, b.Id).OnSendGiftClick();
+			Until(() => panel.labelGiftSent.activeSelf && Row(panel, b.Id).labelGift.text == "2/10");
+			Assert.Equal(3, Tokens(game.Profile, "archer"));
+			Assert.Equal(3, Tokens(game.ServerProfile, "archer"));
+			b.WaitFor("GiftsReceived");
+			var received = b.Request("GiftsListAnswer", "GiftsList");
+			var list = new GiftReceivedList();
+			list.ParseFromMessage(received);
+			Assert.Equal(a, list.gifts.Single().profile.id);
+			Assert.Equal(2, list.gifts.Single().quantity);
+
+			// b sends a knight tokens; a sees its request grow, collects them on its next visit and owns them.
+			var sent = b.Request("GiftsSendAnswer", "GiftsSend", a);
+			Assert.True(sent.GetBoolean(0));
+			Assert.Equal(2, sent.GetInt(2));
+			Until(() => panel.labelGiftRequest.text == "2/10");
+			panel.gameObject.SetActive(false);
+			panel.gameObject.SetActive(true);
+			Until(() => panel.panelGiftsCollect.activeSelf);
+			var gift = panel.panelGiftsCollect.GetComponentsInChildren<GiftReceived>(true).Single();
+			Assert.Equal(b.Id, gift.name);
+			Assert.Equal(b.Profile.pub.username, gift.labelName.text);
+			Assert.Equal("x2", gift.labelQuantity.text);
+			Until(() => Tokens(game.Profile, "knight") == 2);
+			Assert.Equal(2, Tokens(game.ServerProfile, "knight"));
+			lock (game.Server) Assert.Equal(3, Tokens(game.Server.Players[b.Id], "knight"));
+		}
+	}
 }
