@@ -92,7 +92,7 @@ namespace GameServer
 				{
 					client.Send(message);
 				}
-				catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
+				catch (Exception e) when (e is IOException || e is ObjectDisposedException)
 				{
 				}
 			}
