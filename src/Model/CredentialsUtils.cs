@@ -14,6 +14,14 @@ namespace Model
 		}
 
 		/// <summary>
+		/// Those who manage the clan edit its name, banner, description, flag and visibility.
+		/// </summary>
+		public static bool CanEditClan(Clans.Credentials credentials)
+		{
+			return CanManage(credentials);
+		}
+
+		/// <summary>
 		/// Any member invites to a public clan; to a private or hidden one, elders and above.
 		/// </summary>
 		public static bool CanSendInvites(Clans.Credentials credentials, Clans.Access clanType)

@@ -72,7 +72,10 @@ namespace Model
 			}
 		}
 
-		static void Add(ClanCoins coins, PlayerProfileData profile, string reason)
+		/// <summary>
+		/// Adds the coins to the player's coins of that kind.
+		/// </summary>
+		public static void Add(ClanCoins coins, PlayerProfileData profile, string reason)
 		{
 			ClanCoins owned = profile.clanCoins.Find(c => c.type == coins.type);
 			if (owned == null)

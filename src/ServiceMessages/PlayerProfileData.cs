@@ -37,5 +37,6 @@ namespace ServiceMessages
 		public List<string> avatars = new List<string>();
 		public string device_id = string.Empty;
 		public GiftStatus gift_status = new GiftStatus();
+		public DateTime last_chat_check;
 	}
 }

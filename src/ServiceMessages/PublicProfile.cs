@@ -18,5 +18,6 @@ namespace ServiceMessages
 		public List<string> last_wins = new List<string>();
 		public PlayerClan clan;
 		public int xp;
+		public bool is_online;
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 namespace InGame.Utils
 {
@@ -90,6 +91,30 @@ namespace InGame.Utils
 		public static IEnumerable<T> Clone<T>(this IEnumerable<T> source)
 		{
 			return new List<T>(source);
+		}
+
+		/// <summary>
+		/// The transform's children, in order.
+		/// </summary>
+		public static IEnumerable<Transform> Children(this Transform transform)
+		{
+			return transform.Cast<Transform>();
+		}
+
+		/// <summary>
+		/// A sequence of the one item.
+		/// </summary>
+		public static IEnumerable<T> AsSingleElement<T>(this T item)
+		{
+			return new[] { item };
+		}
+
+		/// <summary>
+		/// A countdown text, as the screens show one (DateTimeTools.countDownDHMS).
+		/// </summary>
+		public static string Format(this TimeSpan time)
+		{
+			return DateTimeTools.countDownDHMS(time);
 		}
 	}
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace InGame.Utils
 {
 	public static class Utils
@@ -5,6 +7,15 @@ namespace InGame.Utils
 		public static int Clamp(int value, int min, int max)
 		{
 			return value < min ? min : value > max ? max : value;
+		}
+
+		/// <summary>
+		/// What is left of durationHours counted from start: start + durationHours - now (negative
+		/// once it has passed).
+		/// </summary>
+		public static TimeSpan GetRemainingTime(float durationHours, DateTime start, DateTime now)
+		{
+			return start + TimeSpan.FromHours(durationHours) - now;
 		}
 	}
 }

@@ -1,0 +1,13 @@
+namespace ServiceMessages
+{
+	/// <summary>
+	/// A line of clan chat: its time (Common.StringDate text), who said it and what.
+	/// </summary>
+	public class ClanChatMessage : MessageData
+	{
+		public string timestamp = string.Empty;
+		public PublicProfile sender;
+		public Model.Clans.ChatMessageType type;
+		public string text = string.Empty;
+	}
+}
