@@ -45,6 +45,7 @@ namespace GameServer
 			handlers["MarkAsRead"] = (client, m) => client.Profile.last_feed = DateTime.Parse(m.GetString(0), CultureInfo.InvariantCulture);
 			handlers["UpdateOffers"] = UpdateOffers;
 			RegisterFriends();
+			RegisterClans();
 		}
 
 		/// <summary>
@@ -119,6 +120,7 @@ namespace GameServer
 				{
 					online.Remove(client.Profile.pub.id);
 					FriendOnline(client.Profile.pub.id, false);
+					ClanMateOnline(client.Profile.pub.id, false);
 				}
 			}
 		}
@@ -161,6 +163,7 @@ namespace GameServer
 			client.Profile = Players[id];
 			online[id] = client;
 			FriendOnline(id, true);
+			ClanMateOnline(id, true);
 			client.Send(Model.Session.LOGIN_RESPONSE, id, DateTime.UtcNow);
 			foreach (string file in ContentFiles)
 			{
