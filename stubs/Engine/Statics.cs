@@ -41,7 +41,17 @@ namespace UnityEngine
 	{
 		/// <summary>The pointer, in pixels from the bottom left of the screen.</summary>
 		public static Vector3 mousePosition { get; set; }
+
+		static readonly Dictionary<KeyCode, int> pressed = new Dictionary<KeyCode, int>();
+
+		/// <summary>True during the frame after the host's PressKey.</summary>
+		public static bool GetKeyDown(KeyCode key) { int frame; return pressed.TryGetValue(key, out frame) && frame == Time.frameCount; }
+
+		/// <summary>The key goes down in the next frame.</summary>
+		public static void PressKey(KeyCode key) { pressed[key] = Time.frameCount + 1; }
 	}
+
+	public enum KeyCode { Escape = 27 }
 
 	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
