@@ -34,6 +34,9 @@ public static class Scenes
 			Manager<ShopOffersDownloader>("ShopOffersDownloader").gameObject.SetActive(true);
 			Manager<FriendsManager>("FriendsManager").gameObject.SetActive(true);
 			Manager<FriendsController>("FriendsController").gameObject.SetActive(true);
+			Manager<ClanManager>("ClanManager").gameObject.SetActive(true);
+			Manager<ClanChatManager>("ClanChatManager").gameObject.SetActive(true);
+			Manager<InboxManager>("InboxManager").gameObject.SetActive(true);
 		});
 	}
 

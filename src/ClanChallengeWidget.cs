@@ -19,7 +19,7 @@ public class ClanChallengeWidget : MonoBehaviour
 	public UILabel timerLbl;
     [Comment("(Currently unsupported, so it's hidden)")]
     public UILabel numberClansAchievedLbl;
-    public GameObject panelQuestInfo;
+    public UnityEngine.GameObject panelQuestInfo;
 
     [Header("Description page")]
     public UILabel descriptionNameLbl;
@@ -32,7 +32,7 @@ public class ClanChallengeWidget : MonoBehaviour
     public UIButton fightButton;
     public UIButton payToRetryButton;
     public string tidUserTakingQuest = "'{0} is currently fighting the boss'_TID";
-    public GameObject[] enableIffCanPressButtons;
+    public UnityEngine.GameObject[] enableIffCanPressButtons;
     public bool disablePayButtonWhenQuestLocked = true;
     public bool goToBattleAfterPaying = true;
     public UILabel costToRetryLbl;

@@ -9,9 +9,12 @@ public class ShopItemInfo : MonoBehaviour
 	public UISprite icon;
 	public string tooltip;
 
-	public void init(string text, string icon, string tooltip)
+	/// <summary>
+	/// With a format, the label shows it with its "X" standing for the text ("-X-" shows "-30-").
+	/// </summary>
+	public void init(string text, string icon, string tooltip, string format = null)
 	{
-		label.text = text;
+		label.text = format == null ? text : format.Replace("X", text);
 		this.icon.spriteName = icon;
 		this.tooltip = tooltip;
 	}

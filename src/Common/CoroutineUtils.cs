@@ -1,0 +1,4 @@
+// The namespace PanelClanChat imports; nothing of it is used.
+namespace Common.CoroutineUtils
+{
+}

@@ -1,0 +1,4 @@
+// The namespace PanelClanManager imports; nothing of it is used.
+namespace Facebook.Utils
+{
+}

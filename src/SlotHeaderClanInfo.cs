@@ -1,0 +1,35 @@
+using Lanes;
+using ServiceMessages;
+using UnityEngine;
+
+/// <summary>
+/// A clan's header: banner, name, flag, members against capacity and points (the members'
+/// scores). The edit button shows on the player's own clan when the player may edit it, and opens
+/// the editor (CLAN_EDIT_INFO).
+/// </summary>
+public class SlotHeaderClanInfo : MonoBehaviour
+{
+	public ClanBanner banner;
+	public UILabel clanName;
+	public CountryFlag flag;
+	public UILabel members;
+	public UILabel trophies;
+	public GameObject buttonEdit;
+
+	public void init(Clan clan)
+	{
+		PublicProfile me = PlayerProfile.Instance.data.pub;
+		banner.init(clan.info.banner);
+		clanName.text = clan.info.name;
+		flag.init(clan.info.countryflag, true, CountryFlag.textPos.Side);
+		members.text = clan.members.Count + "/" + clan.info.maxCapacity;
+		trophies.text = Model.Clans.getClanScore(clan, Content.Parser).ToString();
+		buttonEdit.SetActive(Model.Clans.isMyClan(clan.info.id, me)
+			&& Model.CredentialsUtils.CanEditClan(Model.Clans.CredentialsOf(clan, me.id)));
+	}
+
+	public void editClan()
+	{
+		Messenger.Broadcast(MessengerEventsEnum.CLAN_EDIT_INFO);
+	}
+}
