@@ -25,7 +25,7 @@ namespace UnityEngine
 				if (m_Enabled == value) return;
 				m_Enabled = value;
 				var b = this as MonoBehaviour;
-				if (b != null && b.awoken && gameObject.activeInHierarchy) EngineHost.Call(b, value ? "OnEnable" : "OnDisable");
+				if (b != null && b.awoken && gameObject.activeInHierarchy) EngineHost.Enabled(b, value);
 			}
 		}
 

@@ -178,7 +178,15 @@ namespace UnityEngine
 				b.awoken = true;
 				Call(b, "Awake");
 			}
-			if (Live(b)) Call(b, "OnEnable");
+			if (Live(b)) Enabled(b, true);
+		}
+
+		/// <summary>OnEnable or OnDisable, unless it was the last of the two called.</summary>
+		internal static void Enabled(MonoBehaviour b, bool on)
+		{
+			if (b.onEnabled == on) return;
+			b.onEnabled = on;
+			Call(b, on ? "OnEnable" : "OnDisable");
 		}
 
 		/// <summary>Messages for the objects under go that became active (Awake, OnEnable) or inactive (OnDisable).</summary>
@@ -193,7 +201,7 @@ namespace UnityEngine
 				}
 				var b = c as MonoBehaviour;
 				if (b == null) continue;
-				if (b.awoken && b.enabled) Call(b, "OnDisable");
+				if (b.awoken && b.enabled) Enabled(b, false);
 				StopCoroutines(b);
 			}
 		}
@@ -220,7 +228,7 @@ namespace UnityEngine
 			if (b)
 			{
 				behaviours.Add(b);
-				if (b.awoken && Live(b)) Call(b, "OnDisable");
+				if (b.awoken && Live(b)) Enabled(b, false);
 			}
 			foreach (var x in behaviours)
 			{

@@ -5,7 +5,8 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool awoken, started;
+		// onEnabled: OnEnable was called last (not OnDisable), so neither is called twice in a row.
+		internal bool awoken, started, onEnabled;
 
 		/// <summary>Runs the routine up to its first yield now; EngineHost resumes it in the frames that follow.</summary>
 		public Coroutine StartCoroutine(IEnumerator routine)
