@@ -222,10 +222,7 @@ namespace GameServer
 		/// </summary>
 		void Enter(Clan clan, PlayerProfileData player)
 		{
-			if (player.pub.clan != null)
-			{
-				Leave(player, Model.Clans.INBOX_MEMBER_LEFT);
-			}
+			Leave(player, Model.Clans.INBOX_MEMBER_LEFT, false);
 			AddMember(clan, player);
 			Inbox(Members(clan), Model.Clans.INBOX_MEMBER_JOINED, player.pub);
 			PushClan(clan, player.pub.id);
@@ -282,9 +279,9 @@ namespace GameServer
 		/// <summary>
 		/// The player leaves the clan (an inbox entry of that kind for the others). A leaving admin
 		/// hands the clan to the first co-admin, else elder, else member; the last member's leaving
-		/// ends the clan.
+		/// ends the clan. The player gets the new profile, unless told not to (entering another clan).
 		/// </summary>
-		void Leave(PlayerProfileData player, string kind)
+		void Leave(PlayerProfileData player, string kind, bool tell = true)
 		{
 			Clan clan = ClanOf(player);
 			if (clan == null) return;
@@ -311,7 +308,7 @@ namespace GameServer
 				Inbox(Members(clan), kind, player.pub);
 				PushClan(clan);
 			}
-			PushProfile(player);
+			if (tell) PushProfile(player);
 		}
 
 		/// <summary>
