@@ -14,6 +14,7 @@ public class DynamicPanelsController : MonoBehaviour
 	public GameObject panelLoading;
 	public ClanEditInfo panelClanEdit;
 	public GameObject panelClanSearch;
+	public ClanShowInfo panelClanInfo;
 	public GameObject panelFriendClan;
 	public GameObject panelPlayerProfile;
 	public GameObject panelConfirmation;
@@ -59,6 +60,12 @@ public class DynamicPanelsController : MonoBehaviour
 	public void showClanSearch()
 	{
 		panelClanSearch.SetActive(true);
+	}
+
+	public void showClanInfo(Clan clan)
+	{
+		panelClanInfo.gameObject.SetActive(true);
+		panelClanInfo.init(clan);
 	}
 
 	public void showClanProfile(Clan clan)

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// A clan's header: banner, name, flag, members against capacity and points (the members'
 /// scores). The edit button shows on the player's own clan when the player may edit it, and opens
-/// the editor (CLAN_EDIT_INFO).
+/// the editor (CLAN_EDIT_INFO); the info button opens the clan's description.
 /// </summary>
 public class SlotHeaderClanInfo : MonoBehaviour
 {
@@ -16,8 +16,11 @@ public class SlotHeaderClanInfo : MonoBehaviour
 	public UILabel trophies;
 	public GameObject buttonEdit;
 
+	Clan clan;
+
 	public void init(Clan clan)
 	{
+		this.clan = clan;
 		PublicProfile me = PlayerProfile.Instance.data.pub;
 		banner.init(clan.info.banner);
 		clanName.text = clan.info.name;
@@ -26,6 +29,11 @@ public class SlotHeaderClanInfo : MonoBehaviour
 		trophies.text = Model.Clans.getClanScore(clan, Content.Parser).ToString();
 		buttonEdit.SetActive(Model.Clans.isMyClan(clan.info.id, me)
 			&& Model.CredentialsUtils.CanEditClan(Model.Clans.CredentialsOf(clan, me.id)));
+	}
+
+	public void showInfo()
+	{
+		DynamicPanelsController.Instance.showClanInfo(clan);
 	}
 
 	public void editClan()
