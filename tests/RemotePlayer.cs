@@ -60,7 +60,12 @@ sealed class RemotePlayer : IDisposable
 
 	public void Send(string type, params object[] args)
 	{
-		Message.Create(type, args).Write(writer);
+		Send(Message.Create(type, args));
+	}
+
+	public void Send(Message message)
+	{
+		message.Write(writer);
 		writer.Flush();
 	}
 
