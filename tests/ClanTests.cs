@@ -19,10 +19,20 @@ public class ClanTests
 
 	static void Click(Component target)
 	{
-		target.gameObject.SendMessage("OnClick");
+		Click(target.gameObject);
+	}
+
+	static void Click(GameObject target)
+	{
+		target.SendMessage("OnClick");
 	}
 
 	static T[] Slots<T>(Component grid) where T : Component
+	{
+		return Slots<T>(grid.gameObject);
+	}
+
+	static T[] Slots<T>(GameObject grid) where T : Component
 	{
 		return grid.GetComponentsInChildren<T>(true);
 	}
@@ -175,6 +185,104 @@ public class ClanTests
 			Assert.Equal(new[] { b.Id, game.Profile.pub.id }, b.WaitFor<Clan>(Model.Clans.LOAD_CLAN_ANSWER).members.Select(m => m.id));
 			Assert.Single(c.WaitFor<Clan>(Model.Clans.LOAD_CLAN_ANSWER).members);
 			Assert.Contains(TrackingClient.Events, t => t.Contains("clan_join_request"));
+		}
+	}
+
+	/// <summary>
+	/// The game's player creates a clan through the editor and another player joins it.
+	/// </summary>
+	static ClanScreens ClanWithMember(Game game, RemotePlayer member)
+	{
+		var ui = new ClanScreens(true);
+		Until(() => ui.Hub.panelNoClan.activeSelf);
+		ui.Panels.showClanCreate("Lions");
+		Click(ui.Edit.button_create);
+		Until(() => ui.Hub.panelClan.activeSelf);
+		Assert.Equal((int)Model.Clans.MessageResult.Success, member.Request(Model.Clans.JOIN_ANSWER, Model.Clans.JOIN, ClanManager.Instance.clan.info.id).GetInt(0));
+		Assert.Equal(Model.Clans.Credentials.MEMBER, member.WaitFor<PlayerProfileData>("ProfileLoaded").pub.clan.credentials);
+		Until(() => Slots<SlotClanMember>(ui.Members.grid).Length == 2);
+		return ui;
+	}
+
+	[Fact]
+	public void AnEditAPromotionAndADemotionReachTheOtherMemberAndAnotherClanShowsById()
+	{
+		using (var game = new Game("device-a"))
+		using (var b = new RemotePlayer(game.Server, "device-b"))
+		using (var d = new RemotePlayer(game.Server, "device-d"))
+		{
+			string sharks = CreateClan(d, "Sharks", "es", Model.Clans.Access.PUBLIC);
+			ClanScreens ui = ClanWithMember(game, b);
+			ui.Header.showInfo();
+			Assert.True(ui.Info.gameObject.activeSelf);
+			Assert.Equal("Lions", ui.Info.clanInfo.clanName.text);
+
+			// The leader edits name, banner, flag and visibility.
+			Click(ui.Header.buttonEdit);
+			Assert.True(ui.Edit.gameObject.activeSelf && ui.Edit.button_update.gameObject.activeSelf);
+			Assert.Equal("Tell the world about your clan", ui.Edit.clan_description.GetComponent<UILabel>().text);
+			ui.EditName.value = "Lions Pride";
+			ui.Edit.onClickChangeClanBanner();
+			var banners = ui.Edit.containerBanners.GetComponent<ClanEditBanner>();
+			Assert.False(ui.Edit.containerEdit.activeSelf);
+			string[] banner = ClanManager.Instance.clan.info.banner.Split('-');
+			banners.r_icon();
+			banners.l_bg();
+			banners.saveBanner();
+			string newBanner = (int.Parse(banner[0]) - 1) + "-" + banner[1] + "-" + (int.Parse(banner[2]) + 1);
+			Assert.True(ui.Edit.containerEdit.activeSelf);
+			Assert.Equal("icon_" + (int.Parse(banner[2]) + 1), ui.Edit.clan_banner.icon.spriteName);
+			ui.Edit.onClickChangeFlag();
+			var flags = Slots<UIButton>(ui.Edit.containerFlags.GetComponent<SelectCountryFlag>().grid);
+			Assert.Equal(new[] { "NO_FLAG", "us", "es", "fr" }, flags.Select(f => f.name));
+			Assert.False(flags[1].isEnabled);
+			Click(flags[2]);
+			Assert.Equal("es", ui.Edit.clan_flag.flag.spriteName);
+			ui.Edit.changeTypeOfClanForward();
+			Assert.Equal(new[] { false, true, false }, ui.Edit.typeOfClan.Select(t => t.activeSelf));
+			Click(ui.Edit.button_update);
+			var update = b.WaitFor<ClanInfoUpdate>(Model.Clans.UPDATE_INFO);
+			Assert.Equal(Model.Clans.UpdateInfo.Name | Model.Clans.UpdateInfo.Banner | Model.Clans.UpdateInfo.Flag | Model.Clans.UpdateInfo.Visibility, update.flags);
+			Assert.Equal("Lions Pride", update.info.name);
+			Assert.Equal(newBanner, update.info.banner);
+			Assert.Equal("es", update.info.countryflag);
+			Assert.Equal(Model.Clans.Access.PRIVATE, update.info.access);
+			lock (game.Server) Assert.Equal(newBanner, game.Server.Players[b.Id].pub.clan.banner);
+			Until(() => ui.Header.clanName.text == "Lions Pride" && ui.Header.flag.flag.spriteName == "es");
+			Assert.Equal("Lions Pride", ui.Info.clanInfo.clanName.text);
+			Assert.Contains(TrackingClient.Events, t => t.Contains("clan_update"));
+
+			// The leader promotes and demotes the member from the member's slot; the member can't.
+			SlotClanMember slot = Slots<SlotClanMember>(ui.Members.grid).Single(s => s.Profile.id == b.Id);
+			Assert.Equal("Member", slot.clan_role.text);
+			Click(slot);
+			var shown = ui.Panels.panelPlayerProfile.GetComponent<PlayerClanDisplayer>();
+			Assert.Equal("Lions Pride", shown.clanName.text);
+			Assert.Equal("Member", shown.clanRole.text);
+			ui.Panels.promotePlayer();
+			Until(() => slot.clan_role.text == "Elder");
+			Message pushed = b.WaitFor(Model.Clans.PROMOTE_PLAYER);
+			Assert.Equal(b.Id, pushed.GetString(0));
+			Assert.Equal(Model.Clans.Credentials.ELDER, b.WaitFor<PlayerProfileData>("ProfileLoaded").pub.clan.credentials);
+			Assert.False(b.Request(Model.Clans.DEMOTE_PLAYER, Model.Clans.DEMOTE_PLAYER, game.Profile.pub.id).GetBoolean(1));
+			ui.Panels.demotePlayer();
+			Until(() => slot.clan_role.text == "Member");
+			Assert.Equal(Model.Clans.Credentials.MEMBER, b.WaitFor<PlayerProfileData>("ProfileLoaded").pub.clan.credentials);
+
+			// Another player's clan, from the clan's banner on the player's profile.
+			PublicProfile other;
+			lock (game.Server) other = game.Server.Players[d.Id].pub;
+			ui.Panels.showPlayerProfile(other);
+			Assert.Equal("Sharks", shown.clanName.text);
+			Assert.Equal("Leader", shown.clanRole.text);
+			Click(shown.clanBannerButton);
+			Assert.True(ui.FriendClan.gameObject.activeSelf && ui.Panels.panelLoading.activeSelf);
+			Until(() => Slots<SlotHeaderClanInfo>(ui.FriendClan.clanHeader).Length == 1);
+			SlotHeaderClanInfo header = Slots<SlotHeaderClanInfo>(ui.FriendClan.clanHeader).Single();
+			Assert.Equal("Sharks", header.clanName.text);
+			Assert.False(header.buttonEdit.activeSelf);
+			Assert.Equal(d.Profile.pub.username, Slots<SlotClanMember>(ui.FriendClan.gridMembers).Single().playerName.text);
+			Assert.False(ui.Panels.panelLoading.activeSelf);
 		}
 	}
 }
