@@ -285,4 +285,95 @@ public class ClanTests
 			Assert.False(ui.Panels.panelLoading.activeSelf);
 		}
 	}
+
+	[Fact]
+	public void AFriendIsInvitedToThePrivateClanAndMembersChat()
+	{
+		using (var game = new Game("device-a"))
+		using (var b = new RemotePlayer(game.Server, "device-b"))
+		{
+			FriendsController.Instance.SendFriendRequest(b.UserCode);
+			b.WaitFor("FriendsListAnswer");
+			b.Request("FriendsAcceptRequestAnswer", "FriendsAcceptRequest", game.Profile.pub.id);
+			Until(() => FriendsManager.Instance.Friends.Count == 1);
+
+			// A private clan, alone: the screen without chat.
+			var ui = new ClanScreens(true);
+			Until(() => ui.Hub.panelNoClan.activeSelf);
+			ui.Panels.showClanCreate("Owls");
+			ui.Edit.changeTypeOfClanForward();
+			Click(ui.Edit.button_create);
+			Until(() => ui.Hub.panelClan.activeSelf);
+			string owls = ClanManager.Instance.clan.info.id;
+			var alone = Ui.Make<PanelMyClanManager>("MyClan");
+			alone.containerChat = ClanScreens.Child("Chat", alone.gameObject);
+			alone.containerNoChat = ClanScreens.Child("NoChat", alone.gameObject);
+			alone.containerClanMembers = ClanScreens.MemberList("Members", alone.gameObject).gameObject;
+			alone.gameObject.SetActive(true);
+			Until(() => Slots<SlotClanMember>(alone.containerClanMembers).Length == 1);
+			Assert.True(alone.containerNoChat.activeSelf && !alone.containerChat.activeSelf);
+
+			// Uninvited, the friend can't join; the member list's invite slot lists the friend, who is invited.
+			Assert.Equal((int)Model.Clans.MessageResult.BadCredentials, b.Request(Model.Clans.JOIN_ANSWER, Model.Clans.JOIN, owls).GetInt(0));
+			Until(() => Slots<SlotClanMemberInviteToClan>(ui.Members.grid).Length == 1);
+			Click(Slots<SlotClanMemberInviteToClan>(ui.Members.grid).Single());
+			Assert.True(ui.Invite.gameObject.activeSelf && !ui.Invite.text_noFriends.activeSelf);
+			Until(() => ui.Invite.grid.gameObject.activeSelf);
+			SlotFriendInviteToClan friend = Slots<SlotFriendInviteToClan>(ui.Invite.grid).Single();
+			Assert.Equal(b.Profile.pub.username, friend.GetComponent<FillProfileFields>().playerName.text);
+			Assert.True(friend.status_icon[0].activeSelf && !friend.status_icon[1].activeSelf);
+			Click(friend.buttonInvite);
+			Assert.False(friend.buttonInvite.isEnabled);
+			Assert.True(ClanManager.Instance.recentActiviy("invite" + b.Id));
+			var invite = b.WaitFor<ClanInboxMessage>(Model.Clans.NEW_INBOX_MESSAGE);
+			Assert.Equal(Model.Clans.INBOX_INVITE, invite.msg);
+			Assert.Equal(owls, invite.sender.clan.id);
+			Assert.Equal((int)Model.Clans.MessageResult.Success, b.Request(Model.Clans.JOIN_ANSWER, Model.Clans.JOIN, owls).GetInt(0));
+			Until(() => Slots<SlotClanMember>(ui.Members.grid).Length == 2);
+			alone.gameObject.SetActive(false);
+			alone.gameObject.SetActive(true);
+			Until(() => alone.containerChat.activeSelf);
+
+			// The friend speaks: a line, and news on the badge while the drawer is closed.
+			PanelClanChat chat = ui.Chat;
+			Until(() => ClanChatManager.Instance.Messages != null);
+			b.Send(Model.Clans.CHAT_SPEAK, "Hello");
+			Assert.Equal("Hello", b.WaitFor<ClanChatMessage>(Model.Clans.NEW_CHAT_MESSAGE).text);
+			Until(() => Slots<UILabel>(chat.chat.grid).Length == 1);
+			Assert.Equal(b.Profile.pub.username + ": Hello", Slots<UILabel>(chat.chat.grid).Single().text);
+			Until(() => ui.Notification.badge.activeSelf);
+
+			// Opened, the chat is read; the player answers; the log tab shows the clan's news.
+			Click(chat.buttonOpenClose);
+			Assert.True(chat.iconClose.activeSelf && chat.buttonOpenClose.GetComponent<ButtonBackAndroid>().enabled);
+			Assert.Equal(0, ClanChatManager.Instance.Unread);
+			chat.input.value = "Hi";
+			chat.chat.OnSubmit();
+			Assert.Equal("Hi", b.WaitFor<ClanChatMessage>(Model.Clans.NEW_CHAT_MESSAGE).text);
+			Until(() => Slots<UILabel>(chat.chat.grid).Length == 2);
+			chat.logButton.value = true;
+			Assert.False(chat.chat.gameObject.activeSelf);
+			Until(() => Slots<UILabel>(chat.inbox.grid).Length == 2);
+			Assert.Equal(game.Profile.pub.username + " founded the clan", Slots<UILabel>(chat.inbox.grid)[0].text);
+			Assert.Equal(b.Profile.pub.username + " joined", Slots<UILabel>(chat.inbox.grid)[1].text);
+			Until(() => !ui.Notification.badge.activeSelf);
+			Assert.Equal(0, InboxManager.Instance.Unread);
+
+			// Android's back closes the drawer; chat that came meanwhile opens it with the screen.
+			UnityEngine.Input.PressKey(KeyCode.Escape);
+			EngineHost.Frame();
+			Assert.True(chat.iconOpen.activeSelf && !chat.buttonOpenClose.GetComponent<ButtonBackAndroid>().enabled);
+			b.Send(Model.Clans.CHAT_SPEAK, "Still there?");
+			Until(() => ClanChatManager.Instance.Unread == 1);
+			chat.gameObject.SetActive(false);
+			chat.gameObject.SetActive(true);
+			Assert.True(chat.iconClose.activeSelf);
+
+			// The friend leaves the game: offline on the member's slot.
+			SlotClanMember slot = Slots<SlotClanMember>(ui.Members.grid).Single(s => s.Profile.id == b.Id);
+			Assert.True(slot.status_icon[0].activeSelf);
+			b.Dispose();
+			Until(() => !slot.status_icon[0].activeSelf && slot.status_icon[1].activeSelf);
+		}
+	}
 }
