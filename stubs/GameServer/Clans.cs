@@ -482,7 +482,8 @@ namespace GameServer
 		/// The end of a player's clan boss fight (the battle calls it with the boss's health when the
 		/// fight ended): Model.Clans.CommitQuestStatus adds the damage to the player's contribution,
 		/// reaches the milestones crossed and moves to the next boss when this one died. The lock is
-		/// freed and the members online get the change (ClanQuestAttemptReturn(ClanQuestUpdate)).
+		/// freed and the members online get the change (ClanQuestAttemptReturn(ClanQuestUpdate)), and the
+		/// clan when a new level started.
 		/// </summary>
 		public void CommitClanQuestFight(PlayerProfileData player, int bossHealth)
 		{
@@ -491,6 +492,7 @@ namespace GameServer
 				Clan clan = ClanOf(player);
 				if (clan == null || player.clanQuest == null) return;
 				player.clanQuest.bossHealth = Math.Max(0, bossHealth);
+				DateTime levelStarted = clan.clanQuest.levelStarted;
 				ClanQuestUpdate update = Model.Clans.CommitQuestStatus(clan.clanQuest, player, Content);
 				Model.Clans.RemoveLock(clan);
 				player.clanQuest = null;
@@ -499,6 +501,10 @@ namespace GameServer
 				foreach (string member in Members(clan))
 				{
 					Push(member, message);
+				}
+				if (clan.clanQuest.levelStarted != levelStarted)
+				{
+					PushClan(clan);
 				}
 			}
 		}
