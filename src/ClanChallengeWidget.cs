@@ -149,7 +149,7 @@ public class ClanChallengeWidget : MonoBehaviour
                                 + GetRemainingTimeString(bossQuest.started);
                     panelQuestInfo.SetActive(false);
                 }
-                else if (PlayerProfile.Instance.data.clanJoinDate < bossQuest.levelStarted)
+                else if (PlayerProfile.Instance.data.clanJoinDate > bossQuest.levelStarted)
                     timerLbl.text = LocUtils.Localize("TID_CLAN_BOSSFIGHT_NOT_AVAILABLE");
                 else
                     timerLbl.text = LocUtils.Localize("TID_CLAN_BOSSFIGHT_END")

@@ -376,4 +376,89 @@ public class ClanTests
 			Until(() => !slot.status_icon[0].activeSelf && slot.status_icon[1].activeSelf);
 		}
 	}
+
+	static int[] Coins(PlayerProfileData profile)
+	{
+		return profile.clanCoins.Select(c => c.value).ToArray();
+	}
+
+	[Fact]
+	public void TheBossWidgetShowsTheBossStartsAFightPaysToRetryAndItsRewardIsClaimedOnce()
+	{
+		using (var game = new Game("device-a"))
+		using (var b = new RemotePlayer(game.Server, "device-b"))
+		{
+			string dragons = CreateClan(b, "Dragons", "us", Model.Clans.Access.PUBLIC);
+			Messenger<string>.Broadcast(MessengerEventsEnum.CLAN_JOIN, dragons);
+			Until(() => ClanManager.Instance.clan != null);
+			FightLauncher.Launches.Clear();
+
+			// Joined after the boss came: shown, but not for this player.
+			ClanChallengeWidget widget = ClanScreens.BossWidget();
+			widget.gameObject.SetActive(true);
+			Assert.Equal("TID_UNIT_DRAGON", widget.nameLbl.text);
+			Assert.Equal("dragon_hud", widget.unitSprite.sprite2D.name);
+			Assert.Equal("1", widget.levelLbl.text);
+			Assert.Equal(1f, widget.hpBar.fillAmount);
+			Assert.Equal(new[] { "30", "10", "3" }, new[] { widget.rewardCommonAmountLbl.text, widget.rewardRareAmountLbl.text, widget.rewardEpicAmountLbl.text });
+			Assert.Equal("You joined after this boss came: wait for the next one", widget.timerLbl.text);
+			Click(widget.fightButton);
+			Assert.Equal((int)Model.Clans.QuestRequestResult.OK, b.Request(Model.Clans.START_CLAN_QUEST, Model.Clans.START_CLAN_QUEST).GetInt(0));
+			Until(() => widget.userTakingQuest.gameObject.activeSelf);
+			Assert.Equal("'" + b.Profile.pub.username + " is currently fighting the boss'_TID", widget.userTakingQuest.text);
+			Assert.False(widget.fightButton.isEnabled);
+			Assert.Empty(FightLauncher.Launches);
+
+			// b kills the boss: the next level, which the player may fight.
+			PlayerProfileData fighter;
+			lock (game.Server) fighter = game.Server.Players[b.Id];
+			game.Server.CommitClanQuestFight(fighter, 0);
+			Until(() => widget.levelLbl.text == "2");
+			widget.gameObject.SetActive(false);
+			widget.gameObject.SetActive(true);
+			Assert.StartsWith("Ends in ", widget.timerLbl.text);
+			Assert.False(widget.userTakingQuest.gameObject.activeSelf);
+			Assert.Equal("60", widget.rewardCommonAmountLbl.text);
+			Click(widget.fightButton);
+			Until(() => FightLauncher.Launches.Count == 1);
+			FightLauncher.Launch launch = FightLauncher.Launches[0];
+			Assert.Equal("BossFight", launch.config.sceneId);
+			Assert.Same(game.Profile, launch.config.players.Single());
+			Assert.True(launch.isPrivate && launch.room.StartsWith("private-"));
+			Assert.Equal(EGameMode.ClanBoss, GameManager.NextGameMode);
+
+			// The fight ends at 1200 of 3000: past the first milestone; the player waits, or pays.
+			game.Server.CommitClanQuestFight(game.ServerProfile, 1200);
+			Until(() => widget.hpBar.fillAmount == 0.4f && !widget.fightButton.gameObject.activeSelf);
+			Assert.True(widget.payToRetryButton.gameObject.activeSelf && widget.payToRetryButton.isEnabled);
+			int cost = int.Parse(widget.costToRetryLbl.text);
+			Assert.InRange(cost, 210, 216);
+			Click(widget.payToRetryButton);
+			Until(() => FightLauncher.Launches.Count == 2);
+			Assert.InRange(game.ServerProfile.gems, 500 - cost, 500 - cost + 1);
+			Assert.Contains(TrackingClient.Events, t => t.Contains("clan_quest_retry"));
+
+			// The hub shows the boss reward, which is claimed once.
+			var ui = new ClanScreens(true);
+			Until(() => ui.Rewards.gameObject.activeSelf && Slots<ShopItemInfo>(ui.Rewards.grid).Length == 3);
+			Assert.Equal(new[] { "-90-", "-10-", "-3-" }, Slots<ShopItemInfo>(ui.Rewards.grid).Select(c => c.label.text));
+			Until(() => Coins(game.ServerProfile).SequenceEqual(new[] { 90, 10, 3 }));
+
+			// After five seconds the coins fly to the balance.
+			for (int i = 0; i < 14; i++) EngineHost.Frame(0.5f);
+			foreach (Transform coin in ui.Rewards.grid.GetChildList())
+			{
+				TweenPosition flight = coin.Find("Collectable_Item").GetComponent<TweenPosition>();
+				Assert.Equal(ui.Rewards.gridYourBalance.transform.Find(coin.name).position, flight.to);
+			}
+
+			// Shown again, the panel claims again, and nothing more is given.
+			DateTime claimed;
+			lock (game.Server) claimed = game.ServerProfile.clanQuestLastCheck;
+			ui.Rewards.gameObject.SetActive(false);
+			ui.Rewards.gameObject.SetActive(true);
+			Until(() => { lock (game.Server) return game.ServerProfile.clanQuestLastCheck != claimed; });
+			Assert.Equal(new[] { 90, 10, 3 }, Coins(game.ServerProfile));
+		}
+	}
 }
