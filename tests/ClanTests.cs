@@ -205,7 +205,7 @@ public class ClanTests
 	}
 
 	[Fact]
-	public void AnEditAPromotionAndADemotionReachTheOtherMemberAndAnotherClanShowsById()
+	public void AnEditAndRolesReachTheOtherMemberAnotherClanShowsByIdAndTheLeaderDisbands()
 	{
 		using (var game = new Game("device-a"))
 		using (var b = new RemotePlayer(game.Server, "device-b"))
@@ -283,6 +283,14 @@ public class ClanTests
 			Assert.False(header.buttonEdit.activeSelf);
 			Assert.Equal(d.Profile.pub.username, Slots<SlotClanMember>(ui.FriendClan.gridMembers).Single().playerName.text);
 			Assert.False(ui.Panels.panelLoading.activeSelf);
+
+			// The leader disbands the clan: both players are without it, and its screens close.
+			Click(ui.Header.buttonEdit);
+			ui.Edit.TerminateClan();
+			Until(() => ui.Hub.panelNoClan.activeSelf);
+			Assert.False(ui.Info.gameObject.activeSelf || ui.FriendClan.gameObject.activeSelf);
+			Assert.Null(b.WaitFor<PlayerProfileData>("ProfileLoaded").pub.clan);
+			lock (game.Server) Assert.Equal(new[] { sharks }, game.Server.Clans.Keys);
 		}
 	}
 
