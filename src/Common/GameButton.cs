@@ -5,5 +5,6 @@ namespace Common {
     public enum GameButton {
         SpawnUnit,
         Powerup,
+        SpawnBonus,
     }
 }

@@ -60,6 +60,7 @@ namespace Common {
         public SummonerComponent SummonerComponent { get { return Get<SummonerComponent>(); } }
         public TierComponent TierComponent { get { return Get<TierComponent>(); } }
         public ScoreComponent ScoreComponent { get { return Get<ScoreComponent>(); } }
+        public ShieldComponent ShieldComponent { get { return Get<ShieldComponent>(); } }
 
         private T Get<T>() where T : Component {
             foreach (var component in components) {

@@ -10,6 +10,7 @@ namespace Common {
         Unit = 2,
         Minion = 4,
         Tower = 8,
-        All = Invoker | Unit | Minion | Tower,
+        Wall = 16,
+        All = Invoker | Unit | Minion | Tower | Wall,
     }
 }

@@ -9,8 +9,8 @@ namespace Common {
     public static class GameUtils {
         /// <summary>
         /// Applies one hit to context.enemy: the target's evasion and unstoppable lower it first; a
-        /// bonus takes it on its own; else it heals, then damages (magic damage lowered by
-        /// magic_resistance), stuns and shoves back. The other team's invokers get the mana for the
+        /// bonus takes it on its own; else it heals, then damages (a shield takes the damage first,
+        /// magic damage is lowered by magic_resistance), stuns and shoves back. The other team's invokers get the mana for the
         /// damage, and an invoker that loses a tenth of its hp raises "InvokerFractionDamaged".
         /// With notify, the automatic powers of both sides hear of the hit.
         /// </summary>
@@ -32,7 +32,9 @@ namespace Common {
             var hp = enemy.Stats.hp;
             if (p.heal > 0) living.health = Math.Min(hp, living.health + p.heal);
             var prevHP = living.health;
-            DoDamage(context, 0, enemy.Stats.magic_resistance, ref living.health, out damageDone, out magicDamageDone, OnUnitDied);
+            var shield = enemy.ShieldComponent;
+            DoDamage(context, shield != null ? shield.shield : 0, enemy.Stats.magic_resistance, ref living.health, out damageDone, out magicDamageDone, OnUnitDied);
+            if (shield != null && !p.shield_piercing) shield.shield = Math.Max(0, shield.shield - p.damage);
             if (damageDone + magicDamageDone > 0) {
                 foreach (var invoker in Invokers(context.simulation, Opponent(enemy.team))) {
                     invoker.ManaComponent.OnDamagedEnemyUnit(context, prevHP);

@@ -23,6 +23,15 @@ namespace Common {
             return def;
         }
 
+        public static bool Has(List<string> parameters, string key) {
+            return ParseString(parameters, key, null) != null;
+        }
+
+        public static int ParseInt(List<string> parameters, string key, int def) {
+            int value;
+            return int.TryParse(ParseString(parameters, key, null), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : def;
+        }
+
         public static float ParseFloat(List<string> parameters, string key, float def) {
             float value;
             return float.TryParse(ParseString(parameters, key, null), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : def;

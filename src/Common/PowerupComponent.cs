@@ -26,8 +26,53 @@ namespace Common {
             this.automatic = automatic;
         }
 
+        /// <summary>
+        /// The phase of the power: Charging while one charges. These powers fire at the end of their
+        /// charge, so they have no recovering or deploying phase.
+        /// </summary>
+        public enum State {
+            None,
+            Charging,
+            Recovering,
+            Deploying,
+        }
+
         public bool Attacking {
             get { return charging != PowerType.None; }
+        }
+
+        public State CurrentState {
+            get { return Attacking ? State.Charging : State.None; }
+        }
+
+        /// <summary>
+        /// The seconds left in CurrentState.
+        /// </summary>
+        public float GetStateTimeLeft() {
+            return Attacking ? chargeTime : 0;
+        }
+
+        /// <summary>
+        /// The depth in the power's chain, and the repeats done at it: these powers have no chain
+        /// and no repeats.
+        /// </summary>
+        public int Depth {
+            get { return 0; }
+        }
+
+        public int RepeatCount {
+            get { return 0; }
+        }
+
+        public int MaxActiveDepth {
+            get { return 0; }
+        }
+
+        /// <summary>
+        /// The seconds before the active power can be fired again.
+        /// </summary>
+        public float Cooldown {
+            get { return cooldown; }
         }
 
         public Messages.UnitPower GetActivePowerup() {

@@ -4,9 +4,9 @@ using System.Linq;
 
 namespace Common {
     /// <summary>
-    /// The match world: the live objects, the pool of removed ones, and the frame count. Each Step
-    /// is one frame of FrameTime seconds that updates every component of every object, in the
-    /// order the objects were made. Objects are built from content (CoreContent.Units) and started
+    /// The match world: the live objects, the pool of removed ones, the bonuses about to spawn and
+    /// the frame count. Each Step is one frame of FrameTime seconds that updates every component
+    /// of every object, in the order the objects were made, then spawns the bonuses that are due. Objects are built from content (CoreContent.Units) and started
     /// as soon as all their components are attached. Red's base is at 0 and Blue's at
     /// globals.laneLength.
     /// </summary>
@@ -19,6 +19,7 @@ namespace Common {
 
         private List<GameObject> objects = new List<GameObject>();
         private List<GameObject> pool = new List<GameObject>();
+        private List<Messages.SpawnBonusTask> bonusTasks = new List<Messages.SpawnBonusTask>();
         private int frame;
         private int nextId = 1;
 
@@ -71,6 +72,9 @@ namespace Common {
             if (fighter) {
                 o.AddComponent(new AttackComponent(o, this));
             }
+            if (stats.shield > 0) {
+                o.AddComponent(new ShieldComponent(stats.shield));
+            }
             if (stats.projectile_params != null) {
                 o.AddComponent(new ProjectileComponent(o, this));
             }
@@ -111,7 +115,34 @@ namespace Common {
                     if (objects.Contains(o)) component.Update(FrameTime);
                 }
             }
+            foreach (var task in bonusTasks.ToArray()) {
+                task.time -= FrameTime;
+                if (task.time <= 0) {
+                    bonusTasks.Remove(task);
+                    Create(task.unitId, PlayerTeam.None, task.lane, task.posx);
+                }
+            }
             frame++;
+        }
+
+        /// <summary>
+        /// Carries out the server's announcement of a bonus (a SpawnBonus command): the bonus of row
+        /// command.key of the battle content's bonuses appears at command.laneId and command.posx
+        /// BONUS_WARNING seconds later.
+        /// </summary>
+        public void ScheduleBonus(Messages.PlayerCommand command) {
+            var time = globals.Get("BONUS_WARNING");
+            bonusTasks.Add(new Messages.SpawnBonusTask {
+                key = command.key, unitId = CoreContent.Bonuses[command.key.ToString()].unit, lane = command.laneId, posx = command.posx,
+                originalTime = time, time = time
+            });
+        }
+
+        /// <summary>
+        /// The bonus spawn announced with that key, while it is to come; else null.
+        /// </summary>
+        public Messages.SpawnBonusTask GetSpawnBonusTask(int key) {
+            return bonusTasks.FirstOrDefault(t => t.key == key);
         }
 
         public int GetFrame() {
@@ -150,12 +181,16 @@ namespace Common {
             return objects.Where(o => o.team == team);
         }
 
+        public IEnumerable<GameObject> GetObjectsByType(GameObjectType type) {
+            return objects.Where(o => o.type == type);
+        }
+
         public IEnumerable<GameObject> GetObjectsByType(GameObjectType type, PlayerTeam team) {
             return objects.Where(o => o.type == type && o.team == team);
         }
 
         public Messages.SimulationState GetState() {
-            var state = new Messages.SimulationState { frame = frame, nextId = nextId };
+            var state = new Messages.SimulationState { frame = frame, nextId = nextId, bonusTasks = bonusTasks.Select(t => t.Copy()).ToList() };
             foreach (var o in objects) {
                 var s = new Messages.GameObjectState {
                     gameObjectId = o.gameObjectId, unitId = o.unitId, team = o.team, owner = o.owner,
@@ -178,6 +213,7 @@ namespace Common {
             pool.Clear();
             frame = state.frame;
             nextId = state.nextId;
+            bonusTasks = state.bonusTasks.Select(t => t.Copy()).ToList();
             foreach (var s in state.objects) {
                 Build(s.gameObjectId, s.unitId, s.team, s.lane, s.posx, s.owner, s.unitType);
             }

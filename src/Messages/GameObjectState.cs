@@ -23,5 +23,6 @@ namespace Messages
 		public SummonerComponentState summonerState;
 		public ScoreComponentState scoreState;
 		public ProjectileComponentState projectileState;
+		public ShieldComponentState shieldState;
 	}
 }

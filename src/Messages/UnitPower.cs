@@ -14,6 +14,10 @@ namespace Messages
 		public float cooldown;
 		public float cost;
 		public float charge;
+		/// <summary>
+		/// The time the power bar takes after the power, when the power has one.
+		/// </summary>
+		public float recover;
 		public Influence influence;
 		public Influence projectile_influence;
 		public HitParams hitParams;

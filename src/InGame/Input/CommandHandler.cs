@@ -8,7 +8,8 @@ namespace InGame.Input
 	/// Carries out a player's command on the running simulation, for the player whose invoker's
 	/// summoner has command.playerId. SpawnUnit summons the hero of slot key into lane laneId.
 	/// Powerup charges the active power of that player's hero of slot key, paid with the team's
-	/// mana; for slot Invoker, the invoker's own power, paid with its super-charge.
+	/// mana; for slot Invoker, the invoker's own power, paid with its super-charge. SpawnBonus, the
+	/// server's, schedules the bonus it announces.
 	/// </summary>
 	public static class CommandHandler
 	{
@@ -17,6 +18,11 @@ namespace InGame.Input
 		/// </summary>
 		public static bool Apply(Simulation simulation, PlayerCommand command)
 		{
+			if (command.buttonId == GameButton.SpawnBonus)
+			{
+				simulation.ScheduleBonus(command);
+				return true;
+			}
 			var invoker = simulation.GetObjects().FirstOrDefault(o => o.SummonerComponent != null && o.SummonerComponent.playerId == command.playerId);
 			if (invoker == null)
 			{

@@ -1,0 +1,7 @@
+namespace Messages
+{
+	public class ShieldComponentState
+	{
+		public float shield;
+	}
+}
