@@ -31,5 +31,7 @@ namespace Lanes
 		public static Dictionary<string, CountryFlag> CountryFlags { get { return Parser.countryFlags; } }
 
 		public static Dictionary<string, MetaContentParser.AssetBundleInfo> AssetBundles { get { return Parser.assetBundles; } }
+
+		public static Dictionary<string, Model.Quest> Quests { get { return Parser.quests; } }
 	}
 }

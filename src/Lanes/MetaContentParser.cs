@@ -38,6 +38,18 @@ namespace Lanes
 			public int version;
 		}
 
+		/// <summary>
+		/// A stage of a quest of the quests table, in order: its text and the one condition that completes it (a match event, how many of it one match needs, the modes).
+		/// </summary>
+		public class QuestStageRow
+		{
+			public string quest;
+			public string text;
+			public string trigger;
+			public string repeat_str;
+			public EGameModeUtils.Flags modes;
+		}
+
 		public Dictionary<string, string> globals = new Dictionary<string, string>();
 		public Dictionary<string, ServiceMessages.Bundle> bundles = new Dictionary<string, ServiceMessages.Bundle>();
 		public Dictionary<string, SKU> skus = new Dictionary<string, SKU>();
@@ -51,6 +63,8 @@ namespace Lanes
 		public Dictionary<string, CountryFlag> countryFlags = new Dictionary<string, CountryFlag>();
 		public List<UnlockOrderRow> unlockOrder = new List<UnlockOrderRow>();
 		public Dictionary<string, AssetBundleInfo> assetBundles = new Dictionary<string, AssetBundleInfo>();
+		public Dictionary<string, Model.Quest> quests = new Dictionary<string, Model.Quest>();
+		public List<QuestStageRow> questStages = new List<QuestStageRow>();
 
 		public Globals Globals { get; private set; }
 
@@ -58,6 +72,13 @@ namespace Lanes
 		{
 			Globals = new Globals(this);
 			Fill(this, tsv, bundles);
+			foreach (QuestStageRow row in questStages)
+			{
+				quests[row.quest].stages.Add(new Model.Quest.Stage {
+					text = row.text,
+					conditions = { new Model.Condition { trigger = row.trigger, repeat_str = row.repeat_str, modes = row.modes } }
+				});
+			}
 		}
 
 		/// <summary>

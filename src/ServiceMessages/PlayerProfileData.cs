@@ -36,5 +36,12 @@ namespace ServiceMessages
 		public int materials;
 		public List<string> avatars = new List<string>();
 		public string device_id = string.Empty;
+		// One quest per quest slot.
+		public List<PlayerQuest> quests = new List<PlayerQuest>();
+
+		public PlayerProfileData Copy()
+		{
+			return CopyAs<PlayerProfileData>();
+		}
 	}
 }

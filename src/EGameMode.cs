@@ -1,0 +1,8 @@
+/// <summary>
+/// The kind of a match.
+/// </summary>
+public enum EGameMode
+{
+	Ranked,
+	ClanBoss
+}

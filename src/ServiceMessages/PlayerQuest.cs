@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace ServiceMessages
+{
+	/// <summary>
+	/// A quest the player has: its id in the content's quests, and one entry per stage.
+	/// </summary>
+	public class PlayerQuest : MessageData
+	{
+		public string id = string.Empty;
+		public List<QuestStage> stages = new List<QuestStage>();
+	}
+}

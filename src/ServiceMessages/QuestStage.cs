@@ -1,0 +1,7 @@
+namespace ServiceMessages
+{
+	public class QuestStage : MessageData
+	{
+		public bool completed;
+	}
+}
