@@ -7,7 +7,7 @@ internal class ControlsHelper
 {
     private static GameManager gameManager;
 
-    public static bool IsBehindUnit(Camera camera, Vector3 mousePosition, GameObject unit)
+    public static bool IsBehindUnit(Camera camera, Vector3 mousePosition, UnityEngine.GameObject unit)
     {
         // Without a selected unit nothing counts as blocking the pointer.
         if (Hud_HeroDeploy.UnitSelected == UnitType.None)
@@ -29,7 +29,7 @@ internal class ControlsHelper
         }
 
         // Cached once; the GameManager is expected on the object tagged MainCamera.
-        gameManager = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<GameManager>();
+        gameManager = UnityEngine.GameObject.FindGameObjectWithTag("MainCamera").GetComponent<GameManager>();
         return gameManager;
     }
 
@@ -53,7 +53,7 @@ internal class ControlsHelper
         // unit behind it.
         if (Physics.Raycast(ray, out hit, 10000))
         {
-            GameObject gameObject = hit.collider.gameObject;
+            UnityEngine.GameObject gameObject = hit.collider.gameObject;
             if (gameObject.tag == "Unit")
             {
                 ModelConnection model = gameObject.GetComponent<ModelConnection>();

@@ -20,7 +20,7 @@ public class PickupAnticipation : MonoBehaviour
 	private float time;
 	private float startTime;
 
-	public void Init(Messages.PlayerCommand serverCommand, Globals globals)
+	public void Init(Messages.PlayerCommand serverCommand, Common.Globals globals)
 	{
 		var task = GameManager.Instance.GetSimulation().GetSpawnBonusTask(serverCommand.key);
 
@@ -41,7 +41,7 @@ public class PickupAnticipation : MonoBehaviour
 			}
 		}
 
-		this.transform.position = GameUtils.GetPosition(globals, serverCommand.posx, serverCommand.laneId);
+		this.transform.position = CoreGame.GameUtils.GetPosition(globals, serverCommand.posx, serverCommand.laneId);
 
 		if (uiPrefab)
 		{

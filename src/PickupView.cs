@@ -27,7 +27,7 @@ public class PickupView : MonoBehaviour, ViewInterface
 	private CharacterEffects claimerFx;
 	private State state;
 
-	private Globals Globals
+	private Common.Globals Globals
 	{
 		get { return gameManager.Globals; }
 	}
@@ -42,7 +42,7 @@ public class PickupView : MonoBehaviour, ViewInterface
 		
 		model = args.target;
 		
-		transform.position = GameUtils.GetPosition(Globals, model.posx, model.lane);
+		transform.position = CoreGame.GameUtils.GetPosition(Globals, model.posx, model.lane);
 		
 		state = State.Waiting;
 	}
@@ -66,7 +66,7 @@ public class PickupView : MonoBehaviour, ViewInterface
 	public void OnViewBonusActivate(ViewEventArgs args)
 	{
 		state = State.Charged;
-		claimer = GameUtils.FindUnityGameObject(args.target.gameObjectId);
+		claimer = CoreGame.GameUtils.FindUnityGameObject(args.target.gameObjectId);
 		// The claimer can be missing; Update then leaves the position as it is.
 		claimerFx = claimer == null ? null : claimer.GetComponent<CharacterEffects>();		
 	}

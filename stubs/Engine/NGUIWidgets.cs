@@ -16,6 +16,7 @@ public class UIWidget : UIRect
 {
 	public Color color = Color.white;
 	public int width = 100, height = 100;
+	public int depth;
 
 	public override float alpha { get { return color.a; } set { color.a = value; } }
 }
