@@ -76,9 +76,8 @@ public class RankFlagsCtrl : MonoBehaviour
 
     void SetAlphaValues()
     {
-        // Badges more than one index from the current one are given their faded alpha; the last
-        // index is never reached by this loop.
-        for (int i = 0; i < MAX; i ++)
+        // Badges more than one index from the current one are given their faded alpha.
+        for (int i = 0; i <= MAX; i ++)
         {
             if (i > current + 1 || i < current - 1)
             {
@@ -93,8 +92,9 @@ public class RankFlagsCtrl : MonoBehaviour
     {
         yield return new WaitForSeconds(1.0f);
 
-        // Upgrading moves the index up by one, which lowers the rank number.
-        if (current >= 0)
+        // Upgrading moves the index up by one, which lowers the rank number; the last index (rank
+        // 0) cannot go up.
+        if (current < MAX)
         {
             ChangeRank(1);
         }
@@ -102,7 +102,8 @@ public class RankFlagsCtrl : MonoBehaviour
 
     public void Downgrade()
     {
-        if (current < MAX)
+        // The first index (the lowest rank) cannot go down.
+        if (current > MIN)
         {
             ChangeRank(-1);
         }
@@ -113,15 +114,15 @@ public class RankFlagsCtrl : MonoBehaviour
         PlayTweenScale(current, false);
         // Neighbours are updated only when their index is inside the list: the new current grows,
         // the one left behind fades in, and the one two steps ahead fades out.
-        if (current + value >= MIN && current + value < MAX)
+        if (current + value >= MIN && current + value <= MAX)
         {
             PlayTweenScale(current + value, true);
         }
-        if (current - value >= MIN && current - value < MAX)
+        if (current - value >= MIN && current - value <= MAX)
         {
             PlayTweenAlpha(current - value, true);
         }
-        if (current + (value * 2) >= MIN && current + (value * 2) < MAX)
+        if (current + (value * 2) >= MIN && current + (value * 2) <= MAX)
         {
             PlayTweenAlpha(current + (value * 2), false);
         }
