@@ -1,5 +1,6 @@
 // The scenes, built as Unity would load them (scenes are not written: each builder creates the
 // scene's objects inactive, sets their inspector fields, then activates them).
+using UnitType = Common.UnitType;
 using Lanes;
 using UnityEngine;
 
@@ -33,6 +34,215 @@ public static class Scenes
 			Manager<FeedsDownloader>("FeedsDownloader").gameObject.SetActive(true);
 			Manager<ShopOffersDownloader>("ShopOffersDownloader").gameObject.SetActive(true);
 		});
+	}
+
+	/// <summary>
+	/// Registers the battle scene, "Battle": the main camera with the GameManager, the unit
+	/// selection (VisualManager) and the UI: its camera, the taps on units (TapManager), the hero
+	/// buttons, the lanes, the power-up taps, surrender, the scores, the versus data, the
+	/// match-event and cinematic animators and the result's quest lines. Its prefabs are
+	/// registered with Resources (the art is blank): each battle unit's view (at the content's
+	/// prefab path, else "Prefabs/Lanes/" and the unit id), the bars and the bonus countdown.
+	/// </summary>
+	public static void RegisterBattle()
+	{
+		EngineHost.RegisterScene("Battle", BuildBattle);
+	}
+
+	static void BuildBattle()
+	{
+		int uiLayer = LayerMask.NameToLayer("Ui menus");
+		var projectile = Asset("Projectile");
+		Script(projectile, "ProjectileController");
+		foreach (var unit in CoreContent.Units)
+		{
+			UnitData data;
+			EngineHost.RegisterResource(Content.UnitsData.TryGetValue(unit.Key, out data) ? data.prefab : "Prefabs/Lanes/" + unit.Key,
+				unit.Value.bonus == "Pickup" ? PickupPrefab(unit.Key) : unit.Value.bonus == "ControlBonus" ? ControlPrefab(unit.Key) : UnitPrefab(unit.Key, projectile));
+		}
+		var division = Asset("Division");
+		division.AddComponent<UISprite>();
+		foreach (var suffix in new[] { "", "_small" })
+		{
+			Bar<HealthBar>("Characters_UIs/HealthBar" + suffix).divisionPrefab = division;
+			Bar<ShieldBar>("Characters_UIs/ShieldBar" + suffix);
+		}
+		var powerBar = Bar<PowerBar>("Characters_UIs/PowerUpBar");
+		powerBar.overlay = Part<UISprite>("Overlay", powerBar.gameObject);
+
+		var countdown = Asset("PickupAnticipationUI").AddComponent<PickupAnticipationUI>();
+		countdown.icon = Part<UISprite>("Icon", countdown.gameObject);
+		countdown.bar = Part<UISlider>("Time", countdown.gameObject);
+		var anticipation = Asset("PickupAnticipation").AddComponent<PickupAnticipation>();
+		anticipation.uiPrefab = countdown.gameObject;
+		anticipation.anchor = Part("Anchor", anticipation.gameObject).transform;
+		anticipation.projector = anticipation.gameObject.AddComponent<Projector>();
+		anticipation.projector.material = new Material { name = "area" };
+		anticipation.projectorMaterials = new[] { new Material { name = "bomb" }, new Material { name = "boost" } };
+
+		var popup = Asset("PopupSurrender").AddComponent<Popup>();
+		popup.panel = popup.gameObject.AddComponent<UIPanel>();
+		popup.header = Part<UILabel>("Header", popup.gameObject);
+		popup.body = Part<UILabel>("Body", popup.gameObject);
+		popup.accept = Part<UIButton>("Accept", popup.gameObject);
+		popup.cancel = Part<UIButton>("Cancel", popup.gameObject);
+
+		var camera = Root("Main Camera").AddComponent<Camera>();
+		camera.tag = "MainCamera";
+		camera.cullingMask = 1;
+		camera.orthographicSize = 9f;
+		camera.transform.position = new Vector3(15f, 2.5f, -10f);
+		camera.gameObject.AddComponent<GameManager>().pickupAnticipationPrefab = anticipation.gameObject;
+		var visuals = Root("VisualManager");
+		visuals.AddComponent<VisualManager>();
+
+		var ui = Root("UI Root");
+		ui.layer = uiLayer;
+		var uiCamera = Part<Camera>("Camera", ui);
+		uiCamera.gameObject.layer = uiLayer;
+		uiCamera.cullingMask = 1 << uiLayer;
+		Part<TapManager>("Taps", ui);
+		for (var slot = UnitType.Unit1; slot <= UnitType.Unit4; slot++)
+		{
+			Part<Hud_HeroDeploy>("Hero" + (int)slot, ui).unitType = slot;
+		}
+		var lanes = Part<LaneSelectionController>("Lanes", ui);
+		lanes.lanes = new[] { Part<UIWidget>("Lane0", lanes.gameObject).gameObject, Part<UIWidget>("Lane1", lanes.gameObject).gameObject };
+		lanes.marks = Part("Marks", lanes.gameObject);
+		lanes.highlights = new[] { Part("Mark0", lanes.marks), Part("Mark1", lanes.marks) };
+		lanes.marks.SetActive(false);
+		Script(Part("PowerupTaps", ui), "TapScreenToDeployPowerup");
+		var surrender = Part<SurrenderButton>("Surrender", ui);
+		surrender.panelSurrenderPrefab = popup.gameObject;
+		surrender.panelPopUps = Part("PopUps", ui);
+		surrender.text_header = "TID_SURRENDER_TITLE";
+		surrender.text_body = "TID_SURRENDER_TEXT";
+		foreach (var side in new[] { ScoreController.Side.Player, ScoreController.Side.Opponent })
+		{
+			var score = Part<ScoreController>(side + "Score", ui);
+			score.side = side;
+			score.starCount = Part<UILabel>("Stars", score.gameObject);
+		}
+		var versus = Part<DataProvider>("Versus", ui);
+		versus.player = new DataProvider.Player();
+		versus.enemy = new DataProvider.Player();
+		var events = Part<Animator>("MatchEvents", ui);
+		events.parameters = Triggers("OnEnemyTowerDestroyed", "OnAllyTowerDestroyed", "OnEnemyInvokerDamaged", "OnAllyInvokerDamaged");
+		events.gameObject.AddComponent<TriggerOnGameEvent>().animator = events;
+		var cinematics = Part<Animator>("Cinematics", ui);
+		cinematics.parameters = Triggers("boss_intro");
+		cinematics.gameObject.AddComponent<CinematicSequence>().animator = cinematics;
+		for (int i = 0; i < 3; i++)
+		{
+			var quest = Part<ResultQuestProgress>("Quest" + i, ui);
+			quest.quest = i;
+			quest.title = Part<UILabel>("Title", quest.gameObject);
+			quest.check = Part("Check", quest.gameObject);
+			quest.check.SetActive(false);
+		}
+
+		camera.gameObject.SetActive(true);
+		visuals.SetActive(true);
+		ui.SetActive(true);
+	}
+
+	/// <summary>
+	/// A unit's view: tagged "Unit" with a collider for taps, its bars and hits over its anchor.
+	/// </summary>
+	static GameObject UnitPrefab(string id, GameObject projectile)
+	{
+		var unit = Asset(id);
+		unit.tag = "Unit";
+		unit.AddComponent<BoxCollider>();
+		var anchor = Part("Anchor", unit).transform;
+		anchor.localPosition = new Vector3(0f, 1f, 0f);
+		unit.AddComponent<ModelConnection>();
+		unit.AddComponent<CharacterEffects>().anchorTargetHit = anchor;
+		unit.AddComponent<CharacterUI>().anchorPoint = anchor;
+		unit.AddComponent<UnitView>().projectilePrefab = projectile;
+		return unit;
+	}
+
+	static GameObject PickupPrefab(string id)
+	{
+		var pickup = Asset(id);
+		pickup.AddComponent<PickupView>().timeToDestroy = 1f;
+		return pickup;
+	}
+
+	static GameObject ControlPrefab(string id)
+	{
+		var zone = Asset(id);
+		var view = zone.AddComponent<ControlBonusView>();
+		view.timeToDestroy = 1f;
+		view.projector = zone.AddComponent<Projector>();
+		view.projector.material = new Material { name = "zone" };
+		view.projectorMaterials = new[] { new Material { name = "boost" } };
+		view.areaMaterial = zone.AddComponent<AnimateProjectorMaterial>();
+		view.neutral = Color.white;
+		view.playerControlled = new Color(0.2f, 0.4f, 1f);
+		view.enemyControlled = new Color(1f, 0.2f, 0.2f);
+		return zone;
+	}
+
+	static T Bar<T>(string path) where T : GenericBar
+	{
+		var bar = Asset(path.Substring(path.LastIndexOf('/') + 1));
+		bar.AddComponent<UISprite>();
+		var component = bar.AddComponent<T>();
+		component.backdrop = Part<UISprite>("Backdrop", bar);
+		foreach (var name in new[] { "Lost", "Front" })
+		{
+			var slider = Part<UISlider>(name, bar);
+			slider.foregroundWidget = Part<UISprite>("Foreground", slider.gameObject);
+			if (name == "Lost") component.sliderLost = slider; else component.slider = slider;
+		}
+		EngineHost.RegisterResource(path, bar);
+		return component;
+	}
+
+	static AnimatorControllerParameter[] Triggers(params string[] names)
+	{
+		return System.Array.ConvertAll(names, name => new AnimatorControllerParameter { name = name, type = AnimatorControllerParameterType.Trigger });
+	}
+
+	/// <summary>
+	/// A prefab asset.
+	/// </summary>
+	static GameObject Asset(string name)
+	{
+		return EngineHost.Prefab(new GameObject(name));
+	}
+
+	/// <summary>
+	/// A scene root, inactive while it is built.
+	/// </summary>
+	static GameObject Root(string name)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	static GameObject Part(string name, GameObject parent)
+	{
+		var go = new GameObject(name);
+		go.layer = parent.layer;
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	static T Part<T>(string name, GameObject parent) where T : Component
+	{
+		return Part(name, parent).AddComponent<T>();
+	}
+
+	/// <summary>
+	/// A script the game's assembly keeps internal (a scene names scripts, not types).
+	/// </summary>
+	static Component Script(GameObject go, string script)
+	{
+		return go.AddComponent(typeof(GameManager).Assembly.GetType(script));
 	}
 
 	static T Manager<T>(string name) where T : MonoBehaviour
