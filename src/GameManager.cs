@@ -167,7 +167,7 @@ public class GameManager : MonoBehaviour
 		int frame = simulation.GetFrame();
 		foreach (var bonus in CoreContent.Bonuses.Where(b => (int)System.Math.Round(b.Value.time / Simulation.FrameTime) == frame))
 		{
-			commands.Insert(0, new PlayerCommand { buttonId = GameButton.SpawnBonus, key = int.Parse(bonus.Key), laneId = bonus.Value.lane, posx = bonus.Value.posx });
+			commands.Add(new PlayerCommand { buttonId = GameButton.SpawnBonus, key = int.Parse(bonus.Key), laneId = bonus.Value.lane, posx = bonus.Value.posx });
 		}
 		var botCommand = bot != null ? bot.Evaluate(simulation) : null;
 		if (botCommand != null)
