@@ -36,6 +36,7 @@ namespace ServiceMessages
 		public int materials;
 		public List<string> avatars = new List<string>();
 		public string device_id = string.Empty;
+		public GiftStatus gift_status = new GiftStatus();
 		// One quest per quest slot.
 		public List<PlayerQuest> quests = new List<PlayerQuest>();
 
