@@ -111,7 +111,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Empties the scene and every registration, and sets time, PlayerPrefs, Input, Screen and the platform back.</summary>
+		/// <summary>Empties the scene and every registration, and sets time, PlayerPrefs, Input, Screen, the platform and the store back.</summary>
 		public static void Reset()
 		{
 			foreach (var go in roots.ToList()) DestroyNow(go);
@@ -128,6 +128,7 @@ namespace UnityEngine
 			Application.platform = RuntimePlatform.Android;
 			Screen.width = 1280;
 			Screen.height = 720;
+			Purchasing.StoreHost.Reset();
 		}
 
 		internal static IEnumerable<GameObject> SceneObjects()

@@ -20,6 +20,13 @@ public abstract class UITweener : MonoBehaviour
 		enabled = true;
 	}
 
+	/// <summary>Back to the start, to be played again.</summary>
+	public void ResetToBeginning()
+	{
+		factor = 0f;
+		Sample(0f);
+	}
+
 	void Update()
 	{
 		if ((waited += Time.deltaTime) < delay) return;
