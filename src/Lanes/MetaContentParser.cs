@@ -51,6 +51,7 @@ namespace Lanes
 		public Dictionary<string, CountryFlag> countryFlags = new Dictionary<string, CountryFlag>();
 		public List<UnlockOrderRow> unlockOrder = new List<UnlockOrderRow>();
 		public Dictionary<string, AssetBundleInfo> assetBundles = new Dictionary<string, AssetBundleInfo>();
+		public Dictionary<string, GuaranteedBox> guaranteedBoxes = new Dictionary<string, GuaranteedBox>();
 
 		public Globals Globals { get; private set; }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Lanes;
 using ServiceMessages;
 
@@ -19,6 +20,14 @@ namespace Model
 		public static int getPlayerScore(this PublicProfile profile, MetaContentParser content, bool versus = false)
 		{
 			return (int)Math.Round(profile.elo);
+		}
+
+		/// <summary>
+		/// The player's level: the highest level of the content's xp table whose xp the player has.
+		/// </summary>
+		public static int GetLevel(PlayerProfileData profile, MetaContentParser content)
+		{
+			return content.xp.Where(level => profile.pub.xp >= level.Value.xp).Select(level => int.Parse(level.Key)).DefaultIfEmpty(1).Max();
 		}
 
 		/// <summary>

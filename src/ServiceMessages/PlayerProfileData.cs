@@ -36,5 +36,9 @@ namespace ServiceMessages
 		public int materials;
 		public List<string> avatars = new List<string>();
 		public string device_id = string.Empty;
+		public bool has_purchased;
+		public DateTime last_purchase;
+		public GemsSubscription gems_subscription = new GemsSubscription();
+		public PlayerGuaranteedBox guaranteed_box = new PlayerGuaranteedBox();
 	}
 }

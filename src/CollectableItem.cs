@@ -1,0 +1,54 @@
+using UnityEngine;
+
+/// <summary>
+/// An item (gems, coins) that flies, once its object is activated, from where it is to the place
+/// marked as its target (its TweenPosition, added when missing, gives the flight's time), then
+/// broadcasts its message, hides and goes back.
+/// </summary>
+public class CollectableItem : MonoBehaviour
+{
+	public enum Type
+	{
+		None,
+	}
+
+	GetWorldPosition.Objects target;
+	MessengerEventsEnum? message;
+	TweenPosition flight;
+
+	/// <summary>
+	/// The clan rewards also give two texts, read by nothing yet.
+	/// </summary>
+	public void init(GetWorldPosition.Objects target, Type type, string text = "", string extra = "")
+	{
+		this.target = target;
+	}
+
+	public void SetCustomMsg(MessengerEventsEnum message)
+	{
+		this.message = message;
+	}
+
+	void OnEnable()
+	{
+		flight = gameObject.AddMissingComponent<TweenPosition>();
+		flight.worldSpace = true;
+		flight.from = transform.position;
+		Transform destination = GetWorldPosition.Find(target);
+		flight.to = destination ? destination.position : transform.position;
+		flight.onFinished.Clear();
+		EventDelegate.Add(flight.onFinished, Arrived);
+		flight.ResetToBeginning();
+		flight.Play(true);
+	}
+
+	void Arrived()
+	{
+		if (message.HasValue)
+		{
+			Messenger.Broadcast(message.Value);
+		}
+		flight.ResetToBeginning();
+		gameObject.SetActive(false);
+	}
+}

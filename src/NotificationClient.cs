@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Stand-in for the device's local notifications (a device call, not rebuilt): it logs each
+/// notification it is asked to schedule and keeps it in Scheduled, with the time it would fire.
+/// </summary>
+public static class NotificationClient
+{
+	public enum NotificationID
+	{
+		GemsSubscriptionReady,
+	}
+
+	public static readonly Dictionary<NotificationID, DateTime> Scheduled = new Dictionary<NotificationID, DateTime>();
+
+	/// <summary>
+	/// A notification of that id replaces the one scheduled before.
+	/// </summary>
+	public static void ScheduleNotification(NotificationID id, TimeSpan delay)
+	{
+		Scheduled[id] = DateTime.UtcNow + delay;
+		Debug.Log("Notification " + id + " scheduled in " + delay);
+	}
+}
