@@ -44,6 +44,7 @@ namespace GameServer
 			handlers["ProfileRequest"] = (client, m) => SendProfile(client);
 			handlers["MarkAsRead"] = (client, m) => client.Profile.last_feed = DateTime.Parse(m.GetString(0), CultureInfo.InvariantCulture);
 			handlers["UpdateOffers"] = UpdateOffers;
+			RegisterShop();
 		}
 
 		/// <summary>
