@@ -32,6 +32,8 @@ public static class Scenes
 			Manager<PlayerProfile>("PlayerProfile").gameObject.SetActive(true);
 			Manager<FeedsDownloader>("FeedsDownloader").gameObject.SetActive(true);
 			Manager<ShopOffersDownloader>("ShopOffersDownloader").gameObject.SetActive(true);
+			Manager<IAPManager>("IAPManager").gameObject.SetActive(true);
+			Manager<ClanManager>("ClanManager").gameObject.SetActive(true);
 		});
 	}
 
