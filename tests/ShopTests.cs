@@ -146,28 +146,34 @@ public class ShopTests
 		}
 	}
 
+	static IAPpopups Popups()
+	{
+		var popups = Ui.Make<IAPpopups>("Popups");
+		popups.popup = View("popup", popups.gameObject);
+		popups.waiting = View("waiting", popups.popup);
+		popups.succed = View("succed", popups.popup);
+		popups.fail = View("fail", popups.popup);
+		popups.label_error = Ui.Make<UILabel>("error", popups.popup);
+		popups.value_gems = Ui.Make<UILabel>("gems", popups.popup);
+		popups.description = Ui.Make<UILabel>("description", popups.popup);
+		popups.bundleItems = Group(popups.popup);
+		popups.bundleItemsHero = Group(popups.popup);
+		popups.gems_subscription = View("subscription", popups.popup);
+		popups.clanReward = View("clanReward", popups.popup);
+		popups.clanBanner = Ui.Make<ClanBanner>("banner", popups.clanReward);
+		popups.clanBanner.bg = Ui.Make<UISprite>("bg", popups.clanBanner.gameObject);
+		popups.popup.SetActive(false);
+		popups.gameObject.SetActive(true);
+		return popups;
+	}
+
 	[Fact]
 	public void WithTheDeliveryPanelOffThePopupShowsTheFailureAndTheGemsGrantedHere()
 	{
 		using (var game = new Game())
 		{
 			StoreReady();
-			var popups = Ui.Make<IAPpopups>("Popups");
-			popups.popup = View("popup", popups.gameObject);
-			popups.waiting = View("waiting", popups.popup);
-			popups.succed = View("succed", popups.popup);
-			popups.fail = View("fail", popups.popup);
-			popups.label_error = Ui.Make<UILabel>("error", popups.popup);
-			popups.value_gems = Ui.Make<UILabel>("gems", popups.popup);
-			popups.description = Ui.Make<UILabel>("description", popups.popup);
-			popups.bundleItems = Group(popups.popup);
-			popups.bundleItemsHero = Group(popups.popup);
-			popups.gems_subscription = View("subscription", popups.popup);
-			popups.clanReward = View("clanReward", popups.popup);
-			popups.clanBanner = Ui.Make<ClanBanner>("banner", popups.clanReward);
-			popups.clanBanner.bg = Ui.Make<UISprite>("bg", popups.clanBanner.gameObject);
-			popups.popup.SetActive(false);
-			popups.gameObject.SetActive(true);
+			IAPpopups popups = Popups();
 
 			WithGlobal("USE_SHOP_DELIVERY_PANEL", "0", () => {
 				IAPManager.instance.OnPurchaseClicked("gems_package_1");
@@ -217,7 +223,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void TheRenewalOfferSellsTheSubscription()
+	public void TheRenewalOfferSellsTheSubscriptionAndClosingItsPopupOpensTheDailyCollect()
 	{
 		using (var game = new Game())
 		{
@@ -230,15 +236,26 @@ public class ShopTests
 			Assert.Equal("30", controller.renew.amount_days.text);
 			Assert.Equal("0.99 USD", controller.renew.cost.text);
 
-			StoreHost.answer = StoreHost.Answer.Paid;
-			game.Server.ReceiptsValid = true;
-			controller.renew.OnBuy();
-			Assert.False(controller.renew.gameObject.activeSelf);
-			Assert.True(EngineHost.RunUntil(() => game.Profile.gems == 800, 5f));
-			Assert.Equal(300, game.Profile.gems_subscription.gems);
-			Assert.True(game.Profile.gems_subscription.expiration > DateTime.UtcNow.AddDays(29));
-			controller.gameObject.SendMessage("OnClick");
-			Assert.True(controller.popup.gameObject.activeSelf);
+			IAPpopups popups = Popups();
+			var header = Ui.Make<PanelHeaderManager>("Header");
+			UIToggle lobby = Ui.Make<UIToggle>("Button War Lobby", header.gameObject);
+			header.gameObject.SetActive(true);
+			WithGlobal("USE_SHOP_DELIVERY_PANEL", "0", () => {
+				StoreHost.answer = StoreHost.Answer.Paid;
+				game.Server.ReceiptsValid = true;
+				controller.renew.OnBuy();
+				Assert.False(controller.renew.gameObject.activeSelf);
+				Assert.True(EngineHost.RunUntil(() => popups.gems_subscription.activeSelf, 5f));
+				Assert.Equal(300, game.Profile.gems_subscription.gems);
+				Assert.True(game.Profile.gems_subscription.expiration > DateTime.UtcNow.AddDays(29));
+				Assert.True(EngineHost.RunUntil(() => game.ServerProfile.gems == 800, 5f));
+				Assert.True(game.ServerProfile.gems_subscription.expiration > DateTime.UtcNow.AddDays(29));
+
+				popups.HidePopUp();
+				Assert.False(popups.popup.activeSelf);
+				Assert.True(controller.popup.gameObject.activeSelf);
+				Assert.True(lobby.value);
+			});
 		}
 	}
 
