@@ -277,8 +277,8 @@ public class ShopTests
 			controller.Show();
 			EngineHost.Frame();
 			Assert.False(popup.collectButton.activeSelf);
-			Assert.StartsWith("2h 0m ", popup.countdown.text);
-			Assert.StartsWith("10d 0h ", popup.expiration.text);
+			Assert.Equal("2h 0m", popup.countdown.text);
+			Assert.Equal("10d 0h", popup.expiration.text);
 			Assert.Equal("TID_DAILY_GEMS_WAIT_DESC", popup.description.text);
 			popup.Collect();
 			Assert.True(EngineHost.RunUntil(() => !popup.gameObject.activeSelf, 5f));
