@@ -35,6 +35,8 @@ public static class Scenes
 			Manager<ShopOffersDownloader>("ShopOffersDownloader").gameObject.SetActive(true);
 			Manager<FriendsManager>("FriendsManager").gameObject.SetActive(true);
 			Manager<FriendsController>("FriendsController").gameObject.SetActive(true);
+			Manager<IAPManager>("IAPManager").gameObject.SetActive(true);
+			Manager<ClanManager>("ClanManager").gameObject.SetActive(true);
 		});
 	}
 

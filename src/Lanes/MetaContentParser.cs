@@ -65,6 +65,7 @@ namespace Lanes
 		public Dictionary<string, AssetBundleInfo> assetBundles = new Dictionary<string, AssetBundleInfo>();
 		public Dictionary<string, Model.Quest> quests = new Dictionary<string, Model.Quest>();
 		public List<QuestStageRow> questStages = new List<QuestStageRow>();
+		public Dictionary<string, GuaranteedBox> guaranteedBoxes = new Dictionary<string, GuaranteedBox>();
 
 		public Globals Globals { get; private set; }
 

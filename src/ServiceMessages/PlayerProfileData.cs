@@ -39,6 +39,10 @@ namespace ServiceMessages
 		public GiftStatus gift_status = new GiftStatus();
 		// One quest per quest slot.
 		public List<PlayerQuest> quests = new List<PlayerQuest>();
+		public bool has_purchased;
+		public DateTime last_purchase;
+		public GemsSubscription gems_subscription = new GemsSubscription();
+		public PlayerGuaranteedBox guaranteed_box = new PlayerGuaranteedBox();
 
 		public PlayerProfileData Copy()
 		{

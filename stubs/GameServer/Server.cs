@@ -46,6 +46,7 @@ namespace GameServer
 			handlers["UpdateOffers"] = UpdateOffers;
 			RegisterFriends();
 			RegisterBattle();
+			RegisterShop();
 		}
 
 		/// <summary>
