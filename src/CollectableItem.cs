@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// An item (coins, gems) that flies, once its object is activated, from where it is to its
-/// destination (its TweenPosition, added when missing, gives the flight's time), then broadcasts
-/// its message and hides.
+/// An item (gems, coins) that flies, once its object is activated, from where it is to the place
+/// marked as its target, or to the destination it was given (its TweenPosition, added when missing,
+/// gives the flight's time), then broadcasts its message, hides and goes back.
 /// </summary>
 public class CollectableItem : MonoBehaviour
 {
@@ -12,16 +12,17 @@ public class CollectableItem : MonoBehaviour
 		None,
 	}
 
+	GetWorldPosition.Objects target;
 	GameObject destination;
 	MessengerEventsEnum? message;
 	TweenPosition flight;
 
 	/// <summary>
-	/// A Custom target flies to the object given to SetDestination.
+	/// The clan rewards also give two texts, read by nothing yet.
 	/// </summary>
 	public void init(GetWorldPosition.Objects target, Type type, string text = "", string extra = "")
 	{
-		destination = null;
+		this.target = target;
 	}
 
 	public void SetDestination(GameObject destination)
@@ -39,7 +40,8 @@ public class CollectableItem : MonoBehaviour
 		flight = gameObject.AddMissingComponent<TweenPosition>();
 		flight.worldSpace = true;
 		flight.from = transform.position;
-		flight.to = destination ? destination.transform.position : transform.position;
+		Transform place = destination ? destination.transform : GetWorldPosition.Find(target);
+		flight.to = place ? place.position : transform.position;
 		flight.onFinished.Clear();
 		EventDelegate.Add(flight.onFinished, Arrived);
 		flight.ResetToBeginning();
@@ -52,6 +54,7 @@ public class CollectableItem : MonoBehaviour
 		{
 			Messenger.Broadcast(message.Value);
 		}
+		flight.ResetToBeginning();
 		gameObject.SetActive(false);
 	}
 }

@@ -31,8 +31,17 @@ public static class PlayTweens
 		}
 	}
 
+	/// <summary>
+	/// The seconds until the last of the group's tweens (all of them without a group) ends: its
+	/// delay plus its duration; 0 with no tween.
+	/// </summary>
+	public static float getLongestDuration(GameObject go, int group = -1)
+	{
+		return Tweens(go, group).Select(tween => tween.delay + tween.duration).DefaultIfEmpty(0f).Max();
+	}
+
 	static IEnumerable<UITweener> Tweens(GameObject go, int group)
 	{
-		return go.GetComponentsInChildren<UITweener>(true).Where(tween => tween.tweenGroup == group);
+		return go.GetComponentsInChildren<UITweener>(true).Where(tween => group < 0 || tween.tweenGroup == group);
 	}
 }

@@ -37,6 +37,17 @@ namespace ServiceMessages
 		public List<string> avatars = new List<string>();
 		public string device_id = string.Empty;
 		public GiftStatus gift_status = new GiftStatus();
+		// One quest per quest slot.
+		public List<PlayerQuest> quests = new List<PlayerQuest>();
+		public bool has_purchased;
+		public DateTime last_purchase;
+		public GemsSubscription gems_subscription = new GemsSubscription();
+		public PlayerGuaranteedBox guaranteed_box = new PlayerGuaranteedBox();
 		public DateTime last_chat_check;
+
+		public PlayerProfileData Copy()
+		{
+			return CopyAs<PlayerProfileData>();
+		}
 	}
 }

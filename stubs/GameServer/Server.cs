@@ -45,6 +45,8 @@ namespace GameServer
 			handlers["MarkAsRead"] = (client, m) => client.Profile.last_feed = DateTime.Parse(m.GetString(0), CultureInfo.InvariantCulture);
 			handlers["UpdateOffers"] = UpdateOffers;
 			RegisterFriends();
+			RegisterBattle();
+			RegisterShop();
 			RegisterClans();
 		}
 

@@ -25,5 +25,16 @@ namespace InGame.Utils
 			if (horizontal && scrollView.horizontalScrollBar) scrollView.horizontalScrollBar.value = x;
 			if (vertical && scrollView.verticalScrollBar) scrollView.verticalScrollBar.value = y;
 		}
+
+		/// <summary>
+		/// A new empty object named name under parent, on its layer.
+		/// </summary>
+		public static GameObject CreateEmptyChild(GameObject parent, string name)
+		{
+			var child = new GameObject(name);
+			child.layer = parent.layer;
+			child.transform.SetParent(parent.transform, false);
+			return child;
+		}
 	}
 }
