@@ -43,16 +43,18 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// Registers the battle scene, "Battle": the main camera with the GameManager, the unit
-	/// selection (VisualManager) and the UI: its camera, the taps on units (TapManager), the hero
-	/// buttons, the lanes, the power-up taps, surrender, the scores, the versus data, the
-	/// match-event and cinematic animators and the result's quest lines. Its prefabs are
+	/// Registers the battle scene, "Battle", and the clan boss fights' "BossFight" (the same): the
+	/// main camera with the GameManager, the unit selection (VisualManager) and the UI: its camera,
+	/// the taps on units (TapManager), the hero buttons, the lanes, the power-up taps, surrender,
+	/// the scores, the versus data, the match-event and cinematic animators and the result's
+	/// quest lines. Its prefabs are
 	/// registered with Resources (the art is blank): each battle unit's view (at the content's
 	/// prefab path, else "Prefabs/Lanes/" and the unit id), the bars and the bonus countdown.
 	/// </summary>
 	public static void RegisterBattle()
 	{
 		EngineHost.RegisterScene("Battle", BuildBattle);
+		EngineHost.RegisterScene("BossFight", BuildBattle);
 	}
 
 	static void BuildBattle()

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Launches battles in rooms. The battle is not connected yet: each launch is recorded in Launches
-/// (the room, its password, the config and whether the room is private), for the battle to take.
+/// Launches battles in rooms: the config's battle scene is loaded, and its GameManager asks the
+/// server for the match of GameManager.NextGameMode. Each launch is kept in Launches (the room, its
+/// password, the config and whether the room is private).
 /// </summary>
 public static class FightLauncher
 {
@@ -28,5 +30,6 @@ public static class FightLauncher
 	public static void LaunchOnRoom(string room, string password, BattleConfig config, bool isPrivate)
 	{
 		Launches.Add(new Launch { room = room, password = password, config = config, isPrivate = isPrivate });
+		SceneManager.LoadScene(config.sceneId);
 	}
 }

@@ -122,7 +122,7 @@ public class GameManager : MonoBehaviour
 				pool.Add(PrefabPath(unitId));
 			}
 			var player = new LanePlayer(config.connection.playerId, config.connection.team, config.army, new PlayerProfileData { pub = config.profile });
-			var invoker = simulation.AddPlayer(player);
+			var invoker = simulation.AddPlayer(player, config.health);
 			if (config.profile.id == PlayerProfile.Instance.data.pub.id)
 			{
 				playerConfig = config;

@@ -427,6 +427,7 @@ public class ClanTests
 			Assert.StartsWith("Ends in ", widget.timerLbl.text);
 			Assert.False(widget.userTakingQuest.gameObject.activeSelf);
 			Assert.Equal("60", widget.rewardCommonAmountLbl.text);
+			Scenes.RegisterBattle();
 			Click(widget.fightButton);
 			Until(() => FightLauncher.Launches.Count == 1);
 			FightLauncher.Launch launch = FightLauncher.Launches[0];
@@ -435,9 +436,27 @@ public class ClanTests
 			Assert.True(launch.isPrivate && launch.room.StartsWith("private-"));
 			Assert.Equal(EGameMode.ClanBoss, GameManager.NextGameMode);
 
-			// The fight ends at 1200 of 3000: past the first milestone; the player waits, or pays.
-			game.Server.CommitClanQuestFight(game.ServerProfile, 1200);
-			Until(() => widget.hpBar.fillAmount == 0.4f && !widget.fightButton.gameObject.activeSelf);
+			// The boss fight: the dragon comes as the opponent's titan, its life the boss's 3000.
+			Until(() => GameManager.Instance != null && GameManager.Instance.GetSimulation() != null);
+			Assert.Equal("dragon", GameManager.Instance.gameInfo.playersConfig[1].army.heroes[4]);
+			Assert.Equal(3000, GameManager.Instance.GetEnemyInvoker().health);
+			for (int i = 0; i < 100; i++) EngineHost.Frame(Common.Simulation.FrameTime);
+			GameManager.Instance.Surrender();
+			Until(() => GameManager.Instance.GameResult != null);
+			int left = (int)Math.Ceiling(GameManager.Instance.GetEnemyInvoker().health);
+			Assert.InRange(left, 1501, 3000);
+			Until(() => {
+				lock (game.Server)
+				{
+					ClanQuestProgress quest = game.Server.Clans[dragons].clanQuest;
+					return quest.bossHealth == left && quest.contribution.Any(c => c.userId == game.Profile.pub.id && c.contribution == 3000 - left);
+				}
+			});
+
+			// Back in the menu the player waits for the next fight, or pays.
+			widget = ClanScreens.BossWidget();
+			widget.gameObject.SetActive(true);
+			Until(() => widget.hpBar.fillAmount == left / 3000f && !widget.fightButton.gameObject.activeSelf);
 			Assert.True(widget.payToRetryButton.gameObject.activeSelf && widget.payToRetryButton.isEnabled);
 			int cost = int.Parse(widget.costToRetryLbl.text);
 			Assert.InRange(cost, 210, 216);
@@ -449,8 +468,8 @@ public class ClanTests
 			// The hub shows the boss reward, which is claimed once.
 			var ui = new ClanScreens(true);
 			Until(() => ui.Rewards.gameObject.activeSelf && Slots<ShopItemInfo>(ui.Rewards.grid).Length == 3);
-			Assert.Equal(new[] { "-90-", "-10-", "-3-" }, Slots<ShopItemInfo>(ui.Rewards.grid).Select(c => c.label.text));
-			Until(() => Coins(game.ServerProfile).SequenceEqual(new[] { 90, 10, 3 }));
+			Assert.Equal(new[] { "-30-", "-10-", "-3-" }, Slots<ShopItemInfo>(ui.Rewards.grid).Select(c => c.label.text));
+			Until(() => Coins(game.ServerProfile).SequenceEqual(new[] { 30, 10, 3 }));
 
 			// After five seconds the coins fly to the balance.
 			for (int i = 0; i < 14; i++) EngineHost.Frame(0.5f);
@@ -466,7 +485,7 @@ public class ClanTests
 			ui.Rewards.gameObject.SetActive(false);
 			ui.Rewards.gameObject.SetActive(true);
 			Until(() => { lock (game.Server) return game.ServerProfile.clanQuestLastCheck != claimed; });
-			Assert.Equal(new[] { 90, 10, 3 }, Coins(game.ServerProfile));
+			Assert.Equal(new[] { 30, 10, 3 }, Coins(game.ServerProfile));
 		}
 	}
 }

@@ -31,7 +31,11 @@ namespace Common {
         /// Puts a player's invoker at its base, in lane 0 (its summoner knows the player and the
         /// army), and a "tower" in each lane, TOWER_POSX in front of the base.
         /// </summary>
-        public GameObject AddPlayer(LanePlayer player) {
+        /// <summary>
+        /// invokerHealth, when above 0, is the invoker's starting health (a boss's life in a clan
+        /// boss fight); else the content's.
+        /// </summary>
+        public GameObject AddPlayer(LanePlayer player, int invokerHealth = 0) {
             var team = player.GetTeam();
             var owner = player.GetProfile().pub.id;
             var heroes = player.GetArmy().heroes;
@@ -39,6 +43,7 @@ namespace Common {
             invoker.SummonerComponent.playerId = player.GetId();
             invoker.SummonerComponent.heroes = new List<string>(heroes);
             invoker.PowerupComponent.playerId = player.GetId();
+            if (invokerHealth > 0) invoker.LivingComponent.health = invokerHealth;
             for (var lane = 0; lane < 2; lane++) {
                 Create("tower", team, lane, FromBase(team, globals.Get("TOWER_POSX")), owner);
             }

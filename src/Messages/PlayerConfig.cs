@@ -9,5 +9,7 @@ namespace Messages
 		public ServiceMessages.PublicProfile profile = new ServiceMessages.PublicProfile();
 		public PlayerConnection connection = new PlayerConnection();
 		public ServiceMessages.Army army = new ServiceMessages.Army();
+		// The invoker's starting health; 0 takes the content's (in a clan boss fight, the boss's life).
+		public int health;
 	}
 }

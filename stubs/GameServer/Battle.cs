@@ -1,7 +1,8 @@
 // Stand-in for the game's server: its battles. A player asks for a match (MatchRequest) and gets
-// one against a bot (GameStart); when the device reports the end (EndMatch, with every command
-// applied), the server plays the match again to find the result, applies the shared model (rank
-// stars and Elo with Model.Rank in a ranked match, the match score with
+// one against a bot (GameStart), in a clan boss fight against the clan's boss; when the device
+// reports the end (EndMatch, with every command applied), the server plays the match again to find
+// the result, applies the shared model (rank stars and Elo with Model.Rank in a ranked match, the
+// boss's health to the clan's quest with Model.Clans in a boss fight, the match score with
 // Model.ResultScreenReward) and the quests, and answers the result with the profile (GameResult),
 // then the profile (ProfileLoaded).
 using System;
@@ -36,7 +37,9 @@ namespace GameServer
 		/// <summary>
 		/// MatchRequest(mode): fills the player's empty quest slots (and sends the profile when it
 		/// did), then answers GameStart: the player (Red, player id 1) against a bot of their rank and
-		/// Elo (Blue, player id 2).
+		/// Elo (Blue, player id 2). In a clan boss fight (taken with ClanQuestStart) the bot is the
+		/// boss: the fight's boss is its titan, its invoker's life is the boss's health, and the
+		/// boss's cinematic comes first.
 		/// </summary>
 		void MatchRequest(Client client, Message message)
 		{
@@ -48,7 +51,16 @@ namespace GameServer
 			var info = new GameStartInfo { battleId = "battle" + ++battleCount, mode = (EGameMode)Enum.Parse(typeof(EGameMode), message.GetString(0)), seed = random.Next() };
 			info.playersConfig.Add(new PlayerConfig { profile = profile.pub, connection = { playerId = 1, team = PlayerTeam.Red }, army = ArmyOf(profile) });
 			var bot = new PublicProfile { id = info.battleId + "-bot", username = "Bot", flag = profile.pub.flag, rank = profile.pub.rank, elo = profile.pub.elo };
-			info.playersConfig.Add(new PlayerConfig { profile = bot, connection = { playerId = 2, team = PlayerTeam.Blue, bot = true, skill = BotSkill }, army = ArmyOf(null) });
+			var botConfig = new PlayerConfig { profile = bot, connection = { playerId = 2, team = PlayerTeam.Blue, bot = true, skill = BotSkill }, army = ArmyOf(null) };
+			if (info.mode == EGameMode.ClanBoss && profile.clanQuest != null)
+			{
+				MetaContentParser.BossFight fight = Content.bossFights[profile.clanQuest.id];
+				botConfig.army.heroes[4] = fight.boss;
+				botConfig.health = profile.clanQuest.bossHealth >= 0 ? profile.clanQuest.bossHealth
+					: fight.bossBaseHp > 0 ? fight.bossBaseHp : CoreContent.Units[fight.boss].stats.hp;
+				info.cinematic = CinematicSequence.BOSS_CODE + fight.id;
+			}
+			info.playersConfig.Add(botConfig);
 			battles[info.battleId] = info;
 			Message reply = Message.Create("GameStart");
 			info.Serialize(reply);
@@ -94,7 +106,7 @@ namespace GameServer
 			{
 				bool mine = config.profile.id == profile.pub.id;
 				var lanePlayer = new LanePlayer(config.connection.playerId, config.connection.team, config.army, mine ? profile : new PlayerProfileData { pub = config.profile });
-				simulation.AddPlayer(lanePlayer);
+				simulation.AddPlayer(lanePlayer, config.health);
 				if (mine) player = lanePlayer; else opponent = config.profile;
 			}
 			int next = 0;
@@ -117,6 +129,11 @@ namespace GameServer
 				double score = result == MessageType.EndMatchResult.Win ? 1 : result == MessageType.EndMatchResult.Lose ? 0 : 0.5, elo, opponentElo;
 				Model.Rank.ComputeELO(profile.pub.elo, opponent.elo, score, 1 - score, out elo, out opponentElo);
 				profile.pub.elo = elo;
+			}
+			if (info.mode == EGameMode.ClanBoss)
+			{
+				Common.GameObject boss = simulation.GetObjects().Union(simulation.GetPool()).First(o => o.type == GameObjectType.Invoker && o.team != player.GetTeam());
+				CommitClanQuestFight(profile, (int)Math.Ceiling(boss.health));
 			}
 			Model.ResultScreenReward.AddReward(simulation, player);
 			int stars = simulation.GetObjects().Union(simulation.GetPool()).First(o => o.type == GameObjectType.Invoker && o.team == player.GetTeam()).ScoreComponent.GetScore();
