@@ -1,4 +1,4 @@
-// Stand-in for Unity's static services (Unity is not here): Time follows the host's frames; Screen, Input and Application.platform hold what the host sets; PlayerPrefs in memory; Debug to standard output.
+// Stand-in for Unity's static services (Unity is not here): Time follows the host's frames; Screen, Input and Application.platform hold what the host sets; PlayerPrefs in memory; Debug to standard output; QualitySettings holds the level set.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,6 +57,17 @@ namespace UnityEngine
 	{
 		/// <summary>The device's id; the host sets it (one per device it plays).</summary>
 		public static string deviceUniqueIdentifier { get; set; } = "device-1";
+
+		/// <summary>The device's memory in MB; the host sets it.</summary>
+		public static int systemMemorySize { get; set; } = 4096;
+	}
+
+	public static class QualitySettings
+	{
+		static int level;
+
+		public static int GetQualityLevel() { return level; }
+		public static void SetQualityLevel(int index) { level = index; }
 	}
 
 	public static class PlayerPrefs
