@@ -33,5 +33,7 @@ namespace Lanes
 		public static Dictionary<string, MetaContentParser.AssetBundleInfo> AssetBundles { get { return Parser.assetBundles; } }
 
 		public static Dictionary<string, Model.Quest> Quests { get { return Parser.quests; } }
+
+		public static Dictionary<string, Model.Achievement> Achievements { get { return Parser.achievements; } }
 	}
 }

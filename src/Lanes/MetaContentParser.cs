@@ -66,6 +66,9 @@ namespace Lanes
 		public Dictionary<string, Model.Quest> quests = new Dictionary<string, Model.Quest>();
 		public List<QuestStageRow> questStages = new List<QuestStageRow>();
 		public Dictionary<string, GuaranteedBox> guaranteedBoxes = new Dictionary<string, GuaranteedBox>();
+		public Dictionary<string, Model.Achievement> achievements = new Dictionary<string, Model.Achievement>();
+		// The campaign's battles in order: the name of each.
+		public Dictionary<string, string> campaign = new Dictionary<string, string>();
 
 		public Globals Globals { get; private set; }
 

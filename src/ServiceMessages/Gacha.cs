@@ -6,5 +6,7 @@ namespace ServiceMessages
 	public class Gacha : MessageData
 	{
 		public string type = string.Empty;
+		// A box that holds the hero of that row of the content's guaranteedBoxes (0 = none).
+		public int guaranteed_id;
 	}
 }

@@ -43,6 +43,19 @@ namespace ServiceMessages
 		public DateTime last_purchase;
 		public GemsSubscription gems_subscription = new GemsSubscription();
 		public PlayerGuaranteedBox guaranteed_box = new PlayerGuaranteedBox();
+		public int numBattles;
+		// One entry per battle of the content's campaign, in its order.
+		public List<CampaignBattle> campaignBattles = new List<CampaignBattle>();
+		public List<Unit> totem_units = new List<Unit>();
+		public List<Unit> disabled_units = new List<Unit>();
+		public DateTime last_free_gacha;
+		// Which token of each row of the content's unlockOrder the player's heroes unlock in.
+		public int unlock_preset;
+		public List<Army> armies = new List<Army>();
+		public List<Achievement> achievements = new List<Achievement>();
+		public Sponsored sponsored = new Sponsored();
+		// The ids of the tutorials completed.
+		public List<string> tutorials = new List<string>();
 
 		public PlayerProfileData Copy()
 		{

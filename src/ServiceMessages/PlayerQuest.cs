@@ -9,5 +9,9 @@ namespace ServiceMessages
 	{
 		public string id = string.Empty;
 		public List<QuestStage> stages = new List<QuestStage>();
+		// When the quest was given (a StringDate); the next one is ready the quest's timeNext hours later.
+		public string timestamp = string.Empty;
+		public bool locked;
+		public bool seenNextReady;
 	}
 }

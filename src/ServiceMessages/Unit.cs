@@ -7,5 +7,7 @@ namespace ServiceMessages
 	{
 		public string name = string.Empty;
 		public int level;
+		public int power_level;
+		public int auto_level;
 	}
 }
