@@ -286,6 +286,55 @@ public class GameManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The debug panel's kill: the object dies at the next step, by a command that the server
+	/// plays again with the match.
+	/// </summary>
+	public void DevelopmentKill(Common.GameObject target)
+	{
+		if (simulation != null && !ended)
+		{
+			commands.Add(new PlayerCommand { playerId = playerConfig.connection.playerId, buttonId = GameButton.DevelopmentKill, key = target.gameObjectId });
+		}
+	}
+
+	/// <summary>
+	/// The debug panel's end of the match with that result: a win kills the opponent's invoker, a
+	/// loss surrenders, and a draw ends the match now, with both invokers standing.
+	/// </summary>
+	public void DevelopmentEndMatch(MessageType.EndMatchResult result)
+	{
+		if (result == MessageType.EndMatchResult.Win)
+		{
+			DevelopmentKill(enemyInvoker);
+		}
+		else if (result == MessageType.EndMatchResult.Lose)
+		{
+			Surrender();
+		}
+		else if (simulation != null && !ended)
+		{
+			End(false);
+		}
+	}
+
+	/// <summary>
+	/// The debug panel's rejoin test: the battle is saved and restored, as a device that joins
+	/// again gets it, and the views are made again for the restored objects.
+	/// </summary>
+	public void DevelopmentRestore()
+	{
+		simulation.SetState(simulation.GetState());
+		playerInvoker = simulation.GetObjectById(playerInvoker.gameObjectId);
+		enemyInvoker = simulation.GetObjectById(enemyInvoker.gameObjectId);
+		foreach (var view in views.Values.Where(view => view))
+		{
+			view.SetActive(false);
+		}
+		views.Clear();
+		CreateViews();
+	}
+
 	public float GetPlayerMana()
 	{
 		return playerInvoker != null ? playerInvoker.ManaComponent.Mana : 0f;

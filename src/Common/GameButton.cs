@@ -6,5 +6,6 @@ namespace Common {
         SpawnUnit,
         Powerup,
         SpawnBonus,
+        DevelopmentKill,
     }
 }

@@ -9,7 +9,8 @@ namespace InGame.Input
 	/// summoner has command.playerId. SpawnUnit summons the hero of slot key into lane laneId.
 	/// Powerup charges the active power of that player's hero of slot key, paid with the team's
 	/// mana; for slot Invoker, the invoker's own power, paid with its super-charge. SpawnBonus, the
-	/// server's, schedules the bonus it announces.
+	/// server's, schedules the bonus it announces. DevelopmentKill, the debug panel's, kills the
+	/// object whose id is key.
 	/// </summary>
 	public static class CommandHandler
 	{
@@ -22,6 +23,15 @@ namespace InGame.Input
 			{
 				simulation.ScheduleBonus(command);
 				return true;
+			}
+			if (command.buttonId == GameButton.DevelopmentKill)
+			{
+				var target = simulation.GetObjectById(command.key);
+				if (target != null)
+				{
+					GameUtils.OnUnitDied(new AttackContext(null, target, simulation, new HitParams()));
+				}
+				return target != null;
 			}
 			var invoker = simulation.GetObjects().FirstOrDefault(o => o.SummonerComponent != null && o.SummonerComponent.playerId == command.playerId);
 			if (invoker == null)
