@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -47,6 +48,7 @@ namespace GameServer
 			RegisterFriends();
 			RegisterBattle();
 			RegisterShop();
+			RegisterDebug();
 		}
 
 		/// <summary>
@@ -190,6 +192,12 @@ namespace GameServer
 				}
 			}
 			Model.Rank.FillFirstTime(profile, Content);
+			foreach (UnitData unit in Content.unitsData.Values.Where(u => u.category.IsTotemUnit()))
+			{
+				profile.totem_units.Add(new Unit { name = unit.id });
+			}
+			profile.campaignBattles.AddRange(Content.campaign.Keys.Select((id, i) => new CampaignBattle { status = i == 0 ? Campaign.Status.Fight : Campaign.Status.Locked }));
+			profile.achievements.AddRange(Content.achievements.Keys.Select(id => new Achievement { id = id }));
 			return profile;
 		}
 
@@ -207,6 +215,7 @@ namespace GameServer
 		void SendProfile(Client client)
 		{
 			Message message = Message.Create("ProfileLoaded");
+			client.Profile.armies = new List<Army> { ArmyOf(client.Profile) };
 			client.Profile.Serialize(message);
 			client.Send(message);
 		}
