@@ -37,6 +37,7 @@ public static class Scenes
 			Manager<FriendsController>("FriendsController").gameObject.SetActive(true);
 			Manager<IAPManager>("IAPManager").gameObject.SetActive(true);
 			Manager<ClanManager>("ClanManager").gameObject.SetActive(true);
+			Manager<Tutorial>("Tutorial").gameObject.SetActive(true);
 		});
 	}
 

@@ -11,7 +11,14 @@ public static class NotificationClient
 	public enum NotificationID
 	{
 		GemsSubscriptionReady,
+		Inactive7d,
 	}
+
+	/// <summary>
+	/// Set by the debug panel to have its test notification scheduled; the stand-in schedules every
+	/// notification.
+	/// </summary>
+	public static bool forceSend;
 
 	public static readonly Dictionary<NotificationID, DateTime> Scheduled = new Dictionary<NotificationID, DateTime>();
 
@@ -22,5 +29,11 @@ public static class NotificationClient
 	{
 		Scheduled[id] = DateTime.UtcNow + delay;
 		Debug.Log("Notification " + id + " scheduled in " + delay);
+	}
+
+	public static void CancelNotification(NotificationID id)
+	{
+		Scheduled.Remove(id);
+		Debug.Log("Notification " + id + " cancelled");
 	}
 }

@@ -30,6 +30,16 @@ public class PlayerProfile : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Sends the whole profile to the server, which keeps it (ProfileSave).
+	/// </summary>
+	public void SaveAll()
+	{
+		Message message = Message.Create("ProfileSave");
+		data.Serialize(message);
+		ClientSession.instance.Send(message);
+	}
+
 	void OnMessage(Message message)
 	{
 		if (message.Type == "ProfileLoaded")

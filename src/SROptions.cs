@@ -1128,7 +1128,7 @@ public class SROptions
         var r = new System.Random();
         for(int i = 0; i < n; ++i)
         {
-            var g = new Gacha();
+            var g = new ServiceMessages.Gacha();
             var bs = 
                 from b in Content.Boxes.Values
                 where b.id != "Guaranteed"
@@ -1151,7 +1151,7 @@ public class SROptions
         if (playerProfile == null)
             return;
 
-        var g = new Gacha();
+        var g = new ServiceMessages.Gacha();
         g.type = "BoxTraining";
         g.guaranteed_id = 2;
         playerProfile.data.gachas.Add(g);
