@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Stand-in for the device's local notifications (a device call, not rebuilt): it logs each
-/// notification it is asked to schedule and keeps it in Scheduled, with the time it would fire.
+/// notification it is asked to schedule or cancel and keeps the scheduled ones in Scheduled, with
+/// the time each would fire.
 /// </summary>
 public static class NotificationClient
 {
