@@ -37,6 +37,8 @@ public static class Scenes
 			Manager<FriendsController>("FriendsController").gameObject.SetActive(true);
 			Manager<IAPManager>("IAPManager").gameObject.SetActive(true);
 			Manager<ClanManager>("ClanManager").gameObject.SetActive(true);
+			Manager<ClanChatManager>("ClanChatManager").gameObject.SetActive(true);
+			Manager<InboxManager>("InboxManager").gameObject.SetActive(true);
 			Manager<Tutorial>("Tutorial").gameObject.SetActive(true);
 		});
 	}

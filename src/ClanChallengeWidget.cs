@@ -19,7 +19,7 @@ public class ClanChallengeWidget : MonoBehaviour
 	public UILabel timerLbl;
     [Comment("(Currently unsupported, so it's hidden)")]
     public UILabel numberClansAchievedLbl;
-    public GameObject panelQuestInfo;
+    public UnityEngine.GameObject panelQuestInfo;
 
     [Header("Description page")]
     public UILabel descriptionNameLbl;
@@ -32,7 +32,7 @@ public class ClanChallengeWidget : MonoBehaviour
     public UIButton fightButton;
     public UIButton payToRetryButton;
     public string tidUserTakingQuest = "'{0} is currently fighting the boss'_TID";
-    public GameObject[] enableIffCanPressButtons;
+    public UnityEngine.GameObject[] enableIffCanPressButtons;
     public bool disablePayButtonWhenQuestLocked = true;
     public bool goToBattleAfterPaying = true;
     public UILabel costToRetryLbl;
@@ -149,7 +149,7 @@ public class ClanChallengeWidget : MonoBehaviour
                                 + GetRemainingTimeString(bossQuest.started);
                     panelQuestInfo.SetActive(false);
                 }
-                else if (PlayerProfile.Instance.data.clanJoinDate < bossQuest.levelStarted)
+                else if (PlayerProfile.Instance.data.clanJoinDate > bossQuest.levelStarted)
                     timerLbl.text = LocUtils.Localize("TID_CLAN_BOSSFIGHT_NOT_AVAILABLE");
                 else
                     timerLbl.text = LocUtils.Localize("TID_CLAN_BOSSFIGHT_END")

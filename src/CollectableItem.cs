@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// An item (gems, coins) that flies, once its object is activated, from where it is to the place
-/// marked as its target (its TweenPosition, added when missing, gives the flight's time), then
-/// broadcasts its message, hides and goes back.
+/// marked as its target, or to the destination it was given (its TweenPosition, added when missing,
+/// gives the flight's time), then broadcasts its message, hides and goes back.
 /// </summary>
 public class CollectableItem : MonoBehaviour
 {
@@ -13,6 +13,7 @@ public class CollectableItem : MonoBehaviour
 	}
 
 	GetWorldPosition.Objects target;
+	GameObject destination;
 	MessengerEventsEnum? message;
 	TweenPosition flight;
 
@@ -22,6 +23,11 @@ public class CollectableItem : MonoBehaviour
 	public void init(GetWorldPosition.Objects target, Type type, string text = "", string extra = "")
 	{
 		this.target = target;
+	}
+
+	public void SetDestination(GameObject destination)
+	{
+		this.destination = destination;
 	}
 
 	public void SetCustomMsg(MessengerEventsEnum message)
@@ -34,8 +40,8 @@ public class CollectableItem : MonoBehaviour
 		flight = gameObject.AddMissingComponent<TweenPosition>();
 		flight.worldSpace = true;
 		flight.from = transform.position;
-		Transform destination = GetWorldPosition.Find(target);
-		flight.to = destination ? destination.position : transform.position;
+		Transform place = destination ? destination.transform : GetWorldPosition.Find(target);
+		flight.to = place ? place.position : transform.position;
 		flight.onFinished.Clear();
 		EventDelegate.Add(flight.onFinished, Arrived);
 		flight.ResetToBeginning();

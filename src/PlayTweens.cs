@@ -20,6 +20,18 @@ public static class PlayTweens
 	}
 
 	/// <summary>
+	/// Puts the group's tweens back at their start, without playing them.
+	/// </summary>
+	public static void ResetTweens(GameObject go, int group)
+	{
+		foreach (UITweener tween in Tweens(go, group))
+		{
+			tween.ResetToBeginning();
+			tween.enabled = false;
+		}
+	}
+
+	/// <summary>
 	/// The seconds until the last of the group's tweens (all of them without a group) ends: its
 	/// delay plus its duration; 0 with no tween.
 	/// </summary>

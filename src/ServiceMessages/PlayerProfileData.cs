@@ -43,6 +43,7 @@ namespace ServiceMessages
 		public DateTime last_purchase;
 		public GemsSubscription gems_subscription = new GemsSubscription();
 		public PlayerGuaranteedBox guaranteed_box = new PlayerGuaranteedBox();
+		public DateTime last_chat_check;
 		public int numBattles;
 		// One entry per battle of the content's campaign, in its order.
 		public List<CampaignBattle> campaignBattles = new List<CampaignBattle>();

@@ -48,6 +48,7 @@ namespace GameServer
 			RegisterFriends();
 			RegisterBattle();
 			RegisterShop();
+			RegisterClans();
 			RegisterDebug();
 		}
 
@@ -123,6 +124,7 @@ namespace GameServer
 				{
 					online.Remove(client.Profile.pub.id);
 					FriendOnline(client.Profile.pub.id, false);
+					ClanMateOnline(client.Profile.pub.id, false);
 				}
 			}
 		}
@@ -165,6 +167,7 @@ namespace GameServer
 			client.Profile = Players[id];
 			online[id] = client;
 			FriendOnline(id, true);
+			ClanMateOnline(id, true);
 			client.Send(Model.Session.LOGIN_RESPONSE, id, DateTime.UtcNow);
 			foreach (string file in ContentFiles)
 			{
