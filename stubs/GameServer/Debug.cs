@@ -28,9 +28,10 @@ namespace GameServer
 		/// <summary>
 		/// ProfileSave(profile): the player's whole profile, as the device has it, replaces the
 		/// server's. A profile of another id is another player's: a new one (a clone the debug panel
-		/// makes, with its own device and user code) is kept, an existing one is refused. What the
-		/// player bought stays as the server has it: the purchases, the delivery and the
-		/// subscription's gems, and its end, which may come sooner but not later.
+		/// makes, with its own device and user code) is kept, an existing one is refused. The clan
+		/// the player is in stays the server's, as the clans hold their members. What the player
+		/// bought stays as the server has it: the purchases, the delivery and the subscription's gems,
+		/// and its end, which may come sooner but not later.
 		/// </summary>
 		void ProfileSave(Client client, Message message)
 		{
@@ -49,6 +50,7 @@ namespace GameServer
 				Logger.LogError("Game server: " + client.Profile.pub.id + " may not save the profile of " + saved.pub.id);
 				return;
 			}
+			saved.pub.clan = stored.pub.clan;
 			saved.has_purchased = stored.has_purchased;
 			saved.last_purchase = stored.last_purchase;
 			saved.shop_delivery = stored.shop_delivery;
