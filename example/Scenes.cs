@@ -39,6 +39,7 @@ public static class Scenes
 			Manager<ClanManager>("ClanManager").gameObject.SetActive(true);
 			Manager<ClanChatManager>("ClanChatManager").gameObject.SetActive(true);
 			Manager<InboxManager>("InboxManager").gameObject.SetActive(true);
+			Manager<Tutorial>("Tutorial").gameObject.SetActive(true);
 		});
 	}
 

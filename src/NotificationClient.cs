@@ -4,14 +4,22 @@ using UnityEngine;
 
 /// <summary>
 /// Stand-in for the device's local notifications (a device call, not rebuilt): it logs each
-/// notification it is asked to schedule and keeps it in Scheduled, with the time it would fire.
+/// notification it is asked to schedule or cancel and keeps the scheduled ones in Scheduled, with
+/// the time each would fire.
 /// </summary>
 public static class NotificationClient
 {
 	public enum NotificationID
 	{
 		GemsSubscriptionReady,
+		Inactive7d,
 	}
+
+	/// <summary>
+	/// Set by the debug panel to have its test notification scheduled; the stand-in schedules every
+	/// notification.
+	/// </summary>
+	public static bool forceSend;
 
 	public static readonly Dictionary<NotificationID, DateTime> Scheduled = new Dictionary<NotificationID, DateTime>();
 
@@ -22,5 +30,11 @@ public static class NotificationClient
 	{
 		Scheduled[id] = DateTime.UtcNow + delay;
 		Debug.Log("Notification " + id + " scheduled in " + delay);
+	}
+
+	public static void CancelNotification(NotificationID id)
+	{
+		Scheduled.Remove(id);
+		Debug.Log("Notification " + id + " cancelled");
 	}
 }
