@@ -229,7 +229,9 @@ public class ClanTests
 			banners.r_icon();
 			banners.l_bg();
 			banners.saveBanner();
-			string newBanner = (int.Parse(banner[0]) - 1) + "-" + banner[1] + "-" + (int.Parse(banner[2]) + 1);
+			// The background goes one back (from the first to the last, 17), the icon one on.
+			int bg = int.Parse(banner[0]) - 1;
+			string newBanner = (bg > 0 ? bg : 17) + "-" + banner[1] + "-" + (int.Parse(banner[2]) + 1);
 			Assert.True(ui.Edit.containerEdit.activeSelf);
 			Assert.Equal("icon_" + (int.Parse(banner[2]) + 1), ui.Edit.clan_banner.icon.spriteName);
 			ui.Edit.onClickChangeFlag();
