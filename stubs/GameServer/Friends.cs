@@ -41,9 +41,9 @@ namespace GameServer
 			};
 			handlers["GiftsFriendsStatus"] = (client, m) => Reply(client, "GiftsFriendsStatusAnswer",
 				new GiftStatusList { giftStatus = Of(friends, client.Profile.pub.id).Select(StatusOf).ToList() });
-			handlers["GiftsList"] = (client, m) => Reply(client, "GiftsListAnswer", new GiftReceivedList { gifts = GiftsOf(client.Profile.pub.id) });
+			handlers["GiftsList"] = (client, m) => Reply(client, "GiftsListAnswer", new GiftReceivedList { gifts = Of(gifts, client.Profile.pub.id) });
 			handlers["GiftsClaim"] = (client, m) => {
-				foreach (GiftReceivedItem gift in GiftsOf(client.Profile.pub.id))
+				foreach (GiftReceivedItem gift in Of(gifts, client.Profile.pub.id))
 				{
 					Model.Profile.Add(new Token { id = gift.token, quantity = gift.quantity }, client.Profile, "gift");
 				}
@@ -51,26 +51,6 @@ namespace GameServer
 			};
 			handlers["GiftsRequest"] = GiftsRequest;
 			handlers["GiftsSend"] = GiftsSend;
-		}
-
-		static List<string> Of(Dictionary<string, List<string>> table, string id)
-		{
-			List<string> ids;
-			if (!table.TryGetValue(id, out ids))
-			{
-				table[id] = ids = new List<string>();
-			}
-			return ids;
-		}
-
-		List<GiftReceivedItem> GiftsOf(string id)
-		{
-			List<GiftReceivedItem> list;
-			if (!gifts.TryGetValue(id, out list))
-			{
-				gifts[id] = list = new List<GiftReceivedItem>();
-			}
-			return list;
 		}
 
 		static void Reply(Client client, string type, MessageData data)
@@ -240,7 +220,7 @@ namespace GameServer
 				{
 					Model.Gifts.SendGift(client.Profile, Content, status.gift_request, amount);
 					status.gift_request_received += amount;
-					GiftsOf(friendId).Add(new GiftReceivedItem { profile = client.Profile.pub, token = status.gift_request, quantity = amount });
+					Of(gifts, friendId).Add(new GiftReceivedItem { profile = client.Profile.pub, token = status.gift_request, quantity = amount });
 					Push(friendId, Message.Create("GiftsReceived"));
 				}
 			}
