@@ -62,9 +62,7 @@ namespace GameServer
 			}
 			info.playersConfig.Add(botConfig);
 			battles[info.battleId] = info;
-			Message reply = Message.Create("GameStart");
-			info.Serialize(reply);
-			client.Send(reply);
+			Reply(client, "GameStart", info);
 		}
 
 		/// <summary>
@@ -139,9 +137,7 @@ namespace GameServer
 			int stars = simulation.GetObjects().Union(simulation.GetPool()).First(o => o.type == GameObjectType.Invoker && o.team == player.GetTeam()).ScoreComponent.GetScore();
 			ProgressQuests(profile, info.mode, result, stars);
 
-			Message reply = Message.Create("GameResult");
-			new GameResult { result = result, profile = profile }.Serialize(reply);
-			client.Send(reply);
+			Reply(client, "GameResult", new GameResult { result = result, profile = profile });
 			SendProfile(client);
 		}
 

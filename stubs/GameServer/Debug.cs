@@ -103,9 +103,7 @@ namespace GameServer
 				profile.gachas.RemoveAt(0);
 				Bundle reward = OpenBox(gacha, profile);
 				Model.Profile.Reward(reward, profile, Content, "gacha_" + gacha.type);
-				Message reply = Message.Create("GachaThrow");
-				reward.Serialize(reply);
-				client.Send(reply);
+				Reply(client, "GachaThrow", reward);
 			}
 			SendProfile(client);
 		}
