@@ -115,9 +115,7 @@ namespace GameServer
 
 		void PushProfile(PlayerProfileData player)
 		{
-			Message message = Message.Create("ProfileLoaded");
-			player.Serialize(message);
-			Push(player.pub.id, message);
+			Push(player.pub.id, ProfileMessage(player));
 		}
 
 		/// <summary>

@@ -217,10 +217,18 @@ namespace GameServer
 
 		void SendProfile(Client client)
 		{
+			client.Send(ProfileMessage(client.Profile));
+		}
+
+		/// <summary>
+		/// ProfileLoaded: the whole profile, with the player's army.
+		/// </summary>
+		Message ProfileMessage(PlayerProfileData profile)
+		{
 			Message message = Message.Create("ProfileLoaded");
-			client.Profile.armies = new List<Army> { ArmyOf(client.Profile) };
-			client.Profile.Serialize(message);
-			client.Send(message);
+			profile.armies = new List<Army> { ArmyOf(profile) };
+			profile.Serialize(message);
+			return message;
 		}
 
 		void UpdateOffers(Client client, Message message)
