@@ -40,7 +40,7 @@ namespace GameServer
 			PlayerProfileData stored;
 			if (!Players.TryGetValue(saved.pub.id, out stored))
 			{
-				stored = NewProfile(saved.device_id);
+				stored = new PlayerProfileData();
 				Players[saved.pub.id] = stored;
 				devices[saved.device_id] = saved.pub.id;
 				saved.pub.usercode = saved.pub.usercode.Length > 0 ? saved.pub.usercode : NewUserCode();
