@@ -282,7 +282,7 @@ namespace GameServer
 			byte[] bytes = File.ReadAllBytes(file);
 			if (Path.GetFileName(file) == "metagamecontent.tsv")
 			{
-				string text = File.ReadAllText(file);
+				string text = Encoding.UTF8.GetString(bytes);
 				int header = text.IndexOf('\n', text.IndexOf('\n', text.IndexOf("[globals]")) + 1);
 				bytes = Encoding.UTF8.GetBytes(text.Insert(header + 1,
 					"SOCIAL_WALL_CONTENT\t" + contentURL + "socialwall/\nSHOP_OFFERS_CONTENT\t" + contentURL + "shopoffers/\n"));
