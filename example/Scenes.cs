@@ -11,11 +11,9 @@ public static class Scenes
 	/// </summary>
 	public static Splash Splash(float delay)
 	{
-		var go = new GameObject("Splash");
-		go.SetActive(false);
-		var splash = go.AddComponent<Splash>();
+		var splash = Root("Splash").AddComponent<Splash>();
 		splash.delay = delay;
-		go.SetActive(true);
+		splash.gameObject.SetActive(true);
 		return splash;
 	}
 
@@ -26,20 +24,20 @@ public static class Scenes
 	public static void RegisterGameFlow(int port, string contentURL)
 	{
 		EngineHost.RegisterScene("GameFlow", () => {
-			var session = Manager<ClientSession>("ClientSession");
+			var session = Root("ClientSession").AddComponent<ClientSession>();
 			session.serverPort = port;
 			session.contentURL = contentURL;
 			session.gameObject.SetActive(true);
-			Manager<PlayerProfile>("PlayerProfile").gameObject.SetActive(true);
-			Manager<FeedsDownloader>("FeedsDownloader").gameObject.SetActive(true);
-			Manager<ShopOffersDownloader>("ShopOffersDownloader").gameObject.SetActive(true);
-			Manager<FriendsManager>("FriendsManager").gameObject.SetActive(true);
-			Manager<FriendsController>("FriendsController").gameObject.SetActive(true);
-			Manager<IAPManager>("IAPManager").gameObject.SetActive(true);
-			Manager<ClanManager>("ClanManager").gameObject.SetActive(true);
-			Manager<ClanChatManager>("ClanChatManager").gameObject.SetActive(true);
-			Manager<InboxManager>("InboxManager").gameObject.SetActive(true);
-			Manager<Tutorial>("Tutorial").gameObject.SetActive(true);
+			Manager<PlayerProfile>();
+			Manager<FeedsDownloader>();
+			Manager<ShopOffersDownloader>();
+			Manager<FriendsManager>();
+			Manager<FriendsController>();
+			Manager<IAPManager>();
+			Manager<ClanManager>();
+			Manager<ClanChatManager>();
+			Manager<InboxManager>();
+			Manager<Tutorial>();
 		});
 	}
 
@@ -254,10 +252,11 @@ public static class Scenes
 		return go.AddComponent(typeof(GameManager).Assembly.GetType(script));
 	}
 
-	static T Manager<T>(string name) where T : MonoBehaviour
+	/// <summary>
+	/// A manager of GameFlow: an object named after its script, activated once built.
+	/// </summary>
+	static void Manager<T>() where T : MonoBehaviour
 	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		return go.AddComponent<T>();
+		Root(typeof(T).Name).AddComponent<T>().gameObject.SetActive(true);
 	}
 }
