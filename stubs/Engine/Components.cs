@@ -84,7 +84,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+	public enum AnimatorControllerParameterType { Trigger = 9 }
 
 	public class AnimatorControllerParameter
 	{

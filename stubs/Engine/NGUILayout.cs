@@ -7,38 +7,28 @@ using UnityEngine;
 public class UIGrid : MonoBehaviour
 {
 	public enum Arrangement { Horizontal, Vertical }
-	public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
+	public enum Sorting { None, Custom }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	public Sorting sorting = Sorting.None;
-	public int maxPerLine;
 	public float cellWidth = 200f, cellHeight = 200f;
-	public bool hideInactive;
 	public bool repositionNow;
 	public Comparison<Transform> onCustomSort;
 
 	/// <summary>The children to place, in their sorted order.</summary>
 	public List<Transform> GetChildList()
 	{
-		var list = transform.children.Where(t => !hideInactive || t.gameObject.activeSelf).ToList();
-		if (sorting == Sorting.Alphabetic) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-		else if (sorting == Sorting.Horizontal) list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-		else if (sorting == Sorting.Vertical) list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-		else if (sorting == Sorting.Custom && onCustomSort != null) list.Sort(onCustomSort);
+		var list = transform.children.ToList();
+		if (sorting == Sorting.Custom && onCustomSort != null) list.Sort(onCustomSort);
 		return list;
 	}
 
-	/// <summary>Cell i of a line of maxPerLine (0: one line), lines going right or down.</summary>
+	/// <summary>Child i in cell i of one line, going right or down.</summary>
 	public void Reposition()
 	{
 		var list = GetChildList();
 		for (int i = 0; i < list.Count; i++)
-		{
-			int along = maxPerLine > 0 ? i % maxPerLine : i, line = maxPerLine > 0 ? i / maxPerLine : 0;
-			list[i].localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(along * cellWidth, -line * cellHeight, 0f)
-				: new Vector3(line * cellWidth, -along * cellHeight, 0f);
-		}
+			list[i].localPosition = arrangement == Arrangement.Horizontal ? new Vector3(i * cellWidth, 0f, 0f) : new Vector3(0f, -i * cellHeight, 0f);
 	}
 
 	void Start() { Reposition(); }

@@ -103,17 +103,15 @@ public class TweenPosition : UITweener
 	public override void SetEndToCurrentValue() { to = endOffset ? value - from : value; }
 }
 
-/// <summary>Plays the tweens of its group on the target (its own object if none), and below it with includeChildren.</summary>
+/// <summary>Plays the tweens of its group on its object, and below it with includeChildren.</summary>
 public class UIPlayTween : MonoBehaviour
 {
-	public GameObject tweenTarget;
 	public int tweenGroup;
 	public bool includeChildren;
 
 	public void Play(bool forward)
 	{
-		var target = tweenTarget ? tweenTarget : gameObject;
-		var tweens = includeChildren ? target.GetComponentsInChildren<UITweener>(true) : target.GetComponents<UITweener>();
+		var tweens = includeChildren ? GetComponentsInChildren<UITweener>(true) : gameObject.GetComponents<UITweener>();
 		foreach (var tween in tweens.Where(t => t.tweenGroup == tweenGroup)) tween.Play(forward);
 	}
 }

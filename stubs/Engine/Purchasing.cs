@@ -11,7 +11,7 @@ namespace UnityEngine.Purchasing
 	public enum ProductType { Consumable }
 	public enum InitializationFailureReason { NoProductsAvailable }
 	public enum PurchaseFailureReason { PaymentDeclined, UserCancelled, ProductUnavailable }
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum PurchaseProcessingResult { Pending }
 
 	public interface IStoreListener
 	{
