@@ -29,11 +29,9 @@ namespace Common {
 
         /// <summary>
         /// Puts a player's invoker at its base, in lane 0 (its summoner knows the player and the
-        /// army), and a "tower" in each lane, TOWER_POSX in front of the base.
-        /// </summary>
-        /// <summary>
-        /// invokerHealth, when above 0, is the invoker's starting health (a boss's life in a clan
-        /// boss fight); else the content's.
+        /// army), and a "tower" in each lane, TOWER_POSX in front of the base. invokerHealth, when
+        /// above 0, is the invoker's starting health (a boss's life in a clan boss fight); else the
+        /// content's.
         /// </summary>
         public GameObject AddPlayer(LanePlayer player, int invokerHealth = 0) {
             var team = player.GetTeam();
