@@ -356,8 +356,7 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public float GetPowerupCooldown(UnitType unitType)
 	{
-		var unit = unitType == UnitType.Invoker ? playerInvoker : simulation.GetObjectsOfTeam(GetPlayerTeam())
-			.FirstOrDefault(o => o.unitType == unitType && o.owner == playerConfig.profile.id);
+		var unit = playerInvoker.SummonerComponent.GetHero(unitType);
 		return unit != null ? unit.PowerupComponent.Cooldown : 0f;
 	}
 }

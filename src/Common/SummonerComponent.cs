@@ -45,12 +45,20 @@ namespace Common {
         /// </summary>
         public GameObject Summon(UnitType unitType, int lane) {
             if (!CanSummon(gameObject.TierComponent.GetCurrentTier(), unitType) || HasCooldown(unitType) ||
-                simulation.GetObjectsOfTeam(gameObject.team).Any(o => o.unitType == unitType && o.PowerupComponent.playerId == playerId)) {
+                GetHero(unitType) != null) {
                 return null;
             }
             var hero = simulation.Create(heroes[1 + (int)unitType], gameObject.team, lane, gameObject.posx, gameObject.owner, unitType);
             hero.PowerupComponent.playerId = playerId;
             return hero;
+        }
+
+        /// <summary>
+        /// The player's hero of that slot while it fights (slot Invoker: the invoker); else null.
+        /// </summary>
+        public GameObject GetHero(UnitType unitType) {
+            return unitType == UnitType.Invoker ? gameObject : simulation.GetObjectsOfTeam(gameObject.team)
+                .FirstOrDefault(o => o.unitType == unitType && o.PowerupComponent.playerId == playerId);
         }
 
         public override void Update(float deltaTime) {

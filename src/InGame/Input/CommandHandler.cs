@@ -43,8 +43,7 @@ namespace InGame.Input
 			{
 				return invoker.SummonerComponent.Summon(unitType, command.laneId) != null;
 			}
-			var unit = unitType == UnitType.Invoker ? invoker : simulation.GetObjectsOfTeam(invoker.team)
-				.FirstOrDefault(o => o.unitType == unitType && o.PowerupComponent.playerId == command.playerId);
+			var unit = invoker.SummonerComponent.GetHero(unitType);
 			if (unit == null || !unit.PowerupComponent.CanDeployActive()
 				|| !invoker.ManaComponent.Drain(unit.PowerupComponent.GetActivePowerup().cost, unitType == UnitType.Invoker))
 			{
