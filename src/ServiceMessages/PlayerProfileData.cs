@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ServiceMessages
 {
@@ -28,10 +29,8 @@ namespace ServiceMessages
 		public Bundle shop_delivery;
 		public ShopOffersList shopOffers = new ShopOffersList();
 		public List<Token> tokens = new List<Token>();
-		// One entry per kind of clan coin, in this order.
-		public List<ClanCoins> clanCoins = new List<ClanCoins> {
-			new ClanCoins { type = "coinCommon" }, new ClanCoins { type = "coinRare" }, new ClanCoins { type = "coinEpic" }
-		};
+		// One entry per kind of clan coin, in the order of Model.ClanShop.type_of_clan_coins.
+		public List<ClanCoins> clanCoins = Model.ClanShop.type_of_clan_coins.Select(type => new ClanCoins { type = type }).ToList();
 		public List<Gacha> gachas = new List<Gacha>();
 		public int materials;
 		public List<string> avatars = new List<string>();
