@@ -24,7 +24,11 @@ public class ClanManager : MonoBehaviour
 	public static ClanManager Instance { get; private set; }
 
 	public Clan clan;
-	public bool clan_loaded;
+
+	public bool clan_loaded
+	{
+		get { return clan != null; }
+	}
 
 	// The clan the profile names, and whether a profile was seen before.
 	string clanId;
@@ -121,7 +125,6 @@ public class ClanManager : MonoBehaviour
 				if (loaded.info.id == clanId)
 				{
 					clan = loaded;
-					clan_loaded = true;
 					Messenger.Broadcast(MessengerEventsEnum.CLAN_DATA_LOADED);
 					Messenger.Broadcast(MessengerEventsEnum.CLAN_QUEST_REFRESH);
 					if (announce.HasValue)
@@ -200,7 +203,6 @@ public class ClanManager : MonoBehaviour
 	{
 		clanId = null;
 		clan = null;
-		clan_loaded = false;
 		Messenger.Broadcast(MessengerEventsEnum.CLAN_YOU_LEFT);
 	}
 
