@@ -37,7 +37,6 @@ public static class Downloader
 			yield break;
 		}
 		loaded.Remove(file);
-		Content.Downloaded = false;
 		WWW www = new WWW(url);
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error))
@@ -59,6 +58,5 @@ public static class Downloader
 				break;
 		}
 		loaded[file] = checksum;
-		Content.Downloaded = AllDownloaded;
 	}
 }

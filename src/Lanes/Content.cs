@@ -12,7 +12,7 @@ namespace Lanes
 		/// <summary>
 		/// True once the content files are downloaded and loaded.
 		/// </summary>
-		public static bool Downloaded;
+		public static bool Downloaded { get { return Downloader.AllDownloaded; } }
 
 		public static Globals Globals { get { return Parser.Globals; } }
 
