@@ -15,6 +15,10 @@ sealed class Game : IDisposable
 	public Game(string device = "device-1")
 	{
 		EngineHost.Reset();
+		// The game's statics that a test changes start as in a new process (a clan boss fight
+		// leaves the next match's mode ClanBoss, which the server plays unranked).
+		GameManager.NextGameMode = EGameMode.Ranked;
+		TrackingClient.Events.Clear();
 		Server.Start();
 		SystemInfo.deviceUniqueIdentifier = device;
 		Scenes.RegisterGameFlow(Server.Port, Server.ContentURL);
