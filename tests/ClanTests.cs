@@ -419,11 +419,12 @@ public class ClanTests
 			Assert.False(widget.fightButton.isEnabled);
 			Assert.Empty(FightLauncher.Launches);
 
-			// b kills the boss: the next level, which the player may fight.
+			// b kills the boss: the next level, which the player may fight. The quest's update comes
+			// before the clan, which brings the level's start.
 			PlayerProfileData fighter;
 			lock (game.Server) fighter = game.Server.Players[b.Id];
 			game.Server.CommitClanQuestFight(fighter, 0);
-			Until(() => widget.levelLbl.text == "2");
+			Until(() => widget.levelLbl.text == "2" && ClanManager.Instance.clan.clanQuest.levelStarted > game.Profile.clanJoinDate);
 			widget.gameObject.SetActive(false);
 			widget.gameObject.SetActive(true);
 			Assert.StartsWith("Ends in ", widget.timerLbl.text);
