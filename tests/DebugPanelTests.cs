@@ -159,23 +159,27 @@ public class DebugPanelTests
 			options.DebugSetApply();
 
 			// The next quests are ready 5 s after the server's time, once the quest's hours have passed.
+			DateTime pressed = DateTime.UtcNow;
 			options.SetDebugQuestsNextReady();
 			Wait(() => game.ServerProfile.quests.All(q => q.locked));
+			DateTime saved = DateTime.UtcNow;
 			foreach (PlayerQuest quest in game.ServerProfile.quests)
 			{
 				Assert.True(quest.stages.All(s => s.completed));
 				DateTime ready = StringDate.DateTime(quest.timestamp).AddHours(Content.Quests[quest.id].timeNext);
-				Assert.InRange((ready - DateTime.UtcNow).TotalSeconds, 0, 5);
+				Assert.InRange(ready, pressed.AddSeconds(5), saved.AddSeconds(5));
 			}
 			Assert.Equal("quest_win", game.ServerProfile.quests[0].id);
+			pressed = DateTime.UtcNow;
 			options.SetDebugQuestsSkippable();
 			options.SetDebugQuestsClaimableSkippable();
 			Wait(() => game.ServerProfile.quests.All(q => !q.locked));
 
-			// The sponsored time ends 30 s after the server's.
+			// The sponsored time ends 30 s after the server's time, which may be the answer to the
+			// second of the two options above: both took the first answer.
 			options.sponsoredTimer();
-			Wait(() => game.ServerProfile.sponsored.started > DateTime.UtcNow.AddSeconds(-24));
-			Assert.InRange((game.ServerProfile.sponsored.started.AddSeconds(24) - DateTime.UtcNow).TotalSeconds, 25, 30);
+			Wait(() => game.ServerProfile.sponsored.started > pressed);
+			Assert.InRange(game.ServerProfile.sponsored.started.AddSeconds(24), pressed.AddSeconds(30), DateTime.UtcNow.AddSeconds(30));
 		}
 	}
 
