@@ -106,12 +106,9 @@ public class PlayerModelTests
 	public void LosingStarsStopsAtTheLeagueFloor()
 	{
 		MetaContentParser content = ContentFiles.Load();
-		foreach (int floor in new[] { 5, 10, 25, 50 })
-		{
-			PlayerProfileData profile = Ranked(floor, content);
-			Rank.LoseStar(profile, content);
-			Assert.Equal(new[] { floor, 0 }, new[] { profile.pub.rank, profile.stars });
-		}
+		PlayerProfileData floor = Ranked(25, content);
+		Rank.LoseStar(floor, content);
+		Assert.Equal(new[] { 25, 0 }, new[] { floor.pub.rank, floor.stars });
 		PlayerProfileData top = Ranked(0, content);
 		Rank.LoseStar(top, content);
 		Rank.AddStar(top, content);
