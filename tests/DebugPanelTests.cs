@@ -44,6 +44,38 @@ public class DebugPanelTests
 	}
 
 	[Fact]
+	public void ASceneOptionLoadsItsSceneAndTheSessionStays()
+	{
+		using (var game = new Game())
+		{
+			bool built = false;
+			EngineHost.RegisterScene("Main_Menu", () => built = true);
+			ClientSession session = ClientSession.instance;
+			Open().Main_Menu();
+			EngineHost.Frame();
+			Assert.True(built);
+			Assert.Same(session, ClientSession.instance);
+			Assert.True(ClientSession.IsConnected);
+		}
+	}
+
+	[Fact]
+	public void TheCampaignOptionsSetTheBattlesBeforeTheChosenOneDone()
+	{
+		using (var game = new Game())
+		{
+			var options = Open();
+			Assert.Equal(0, options.CampaignCurrentBattle);
+			options.CampaignCurrentBattle = 1;
+			Assert.Equal(new[] { Campaign.Status.Completed, Campaign.Status.Fight, Campaign.Status.Locked }, game.Profile.campaignBattles.Select(b => b.status));
+			Assert.Equal(1, options.CampaignCurrentBattle);
+			options.CampaignAllClaimable();
+			Assert.True(game.Profile.campaignBattles.All(b => b.status == Campaign.Status.Claim));
+			Assert.Equal(2, options.CampaignCurrentBattle);
+		}
+	}
+
+	[Fact]
 	public void ApplySavesTheEditedGemsRankAndHeroLevelsSoThatTheyComeBackAfterAReload()
 	{
 		using (var game = new Game())
@@ -337,5 +369,45 @@ public class DebugPanelTests
 			options.Vungle = false;
 			Assert.True(options.Vungle);
 		}
+	}
+
+	[Fact]
+	public void ADebugToggleHidesAndShowsItsObjectAndTheResolutionChangesOnApply()
+	{
+		EngineHost.Reset();
+		var options = SROptions.Current;
+		var scenery = new UnityEngine.GameObject("Scenery");
+		options.Scenery();
+		Assert.False(scenery.activeSelf);
+		options.Scenery();
+		Assert.True(scenery.activeSelf);
+		options.Width = 800;
+		options.Height = 600;
+		Assert.Equal(1280, options.Width);
+		options.ScreenResolutionApply();
+		Assert.Equal(new[] { 800, 600 }, new[] { options.Width, options.Height });
+	}
+
+	[Fact]
+	public void TheGiftSpeedUpPutsTheLastRequestTheWaitBack()
+	{
+		using (var game = new Game())
+		{
+			DateTime pressed = DateTime.UtcNow;
+			Open().SpeedupRequest();
+			Wait(() => game.ServerProfile.gift_status.last_gift_request != DateTime.MinValue);
+			int wait = Content.Globals.GetInt("GIFT_REQUEST_TIME");
+			Assert.InRange(game.ServerProfile.gift_status.last_gift_request, pressed.AddSeconds(-wait), DateTime.UtcNow.AddSeconds(-wait));
+		}
+	}
+
+	[Fact]
+	public void TheTestNotificationIsScheduledInFifteenSecondsAndCancelled()
+	{
+		DateTime pressed = DateTime.UtcNow;
+		SROptions.Current.ScheduleNotification();
+		Assert.InRange(NotificationClient.Scheduled[NotificationClient.NotificationID.Inactive7d], pressed.AddSeconds(15), DateTime.UtcNow.AddSeconds(15));
+		SROptions.Current.CancelNotification();
+		Assert.False(NotificationClient.Scheduled.ContainsKey(NotificationClient.NotificationID.Inactive7d));
 	}
 }
