@@ -1,10 +1,37 @@
+using Lanes;
+using UnityEngine;
+
 /// <summary>
-/// The connection's errors.
+/// The connection error popup: a game error (GAME_ON_ERROR) shows its text, and the retry button
+/// (Retry) connects and logs in again. lastError is the reason of the last error, e.g.
+/// "game_ping_timeout".
 /// </summary>
-public static class ConnectionError
+public class ConnectionError : MonoBehaviour
 {
-	/// <summary>
-	/// The reason of the last error, e.g. "game_ping_timeout".
-	/// </summary>
 	public static string lastError;
+
+	public GameObject popup;
+	public UILabel message;
+
+	void Awake()
+	{
+		Messenger<string>.AddListener(MessengerEventsEnum.GAME_ON_ERROR, Show);
+	}
+
+	void OnDestroy()
+	{
+		Messenger<string>.RemoveListener(MessengerEventsEnum.GAME_ON_ERROR, Show);
+	}
+
+	void Show(string text)
+	{
+		message.text = text;
+		popup.SetActive(true);
+	}
+
+	public void Retry()
+	{
+		popup.SetActive(false);
+		ClientSession.instance.RestartClient();
+	}
 }

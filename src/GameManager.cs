@@ -100,6 +100,8 @@ public class GameManager : MonoBehaviour
 		{
 			GameResult = new Messages.GameResult();
 			GameResult.ParseFromMessage(message);
+			// The next match is a ranked one, unless a launcher sets another mode (a clan boss fight).
+			NextGameMode = EGameMode.Ranked;
 			Messenger.Broadcast(MessengerEventsEnum.GAME_ON_FINISHED);
 		}
 	}

@@ -410,4 +410,50 @@ public class DebugPanelTests
 		SROptions.Current.CancelNotification();
 		Assert.False(NotificationClient.Scheduled.ContainsKey(NotificationClient.NotificationID.Inactive7d));
 	}
+
+	[Fact]
+	public void TriggerTimeoutShowsTheConnectionErrorAndItsRetryLogsInAgain()
+	{
+		using (var game = new Game())
+		{
+			var error = Ui.Make<ConnectionError>("ConnectionError");
+			error.popup = Ui.Make<Transform>("Popup", error.gameObject).gameObject;
+			error.popup.SetActive(false);
+			error.message = Ui.Make<UILabel>("Message", error.popup);
+			error.gameObject.SetActive(true);
+			Open().TriggerTimeout();
+			Assert.True(error.popup.activeSelf);
+			Assert.Equal("Ping was too high", error.message.text);
+			Assert.Equal("game_ping_timeout", ConnectionError.lastError);
+
+			bool restarted = false;
+			ClientSession.instance.OnSessionRestart += () => restarted = true;
+			error.Retry();
+			Wait(() => restarted);
+			Assert.False(error.popup.activeSelf);
+			UnityEngine.Object.Destroy(error.gameObject);
+			EngineHost.Frame();
+		}
+	}
+
+	[Fact]
+	public void RequestPermissionsAsksThePlayerThenTheDevice()
+	{
+		EngineHost.Reset();
+		var request = Ui.Make<PermissionRequest>("Permission");
+		request.popup = Ui.Make<Transform>("Popup", request.gameObject).gameObject;
+		request.popup.SetActive(false);
+		request.gameObject.SetActive(true);
+		SROptions.Current.RequestPermissions();
+		Assert.True(request.popup.activeSelf);
+		var log = new System.IO.StringWriter();
+		var console = Console.Out;
+		Console.SetOut(log);
+		request.Accept();
+		Console.SetOut(console);
+		Assert.False(request.popup.activeSelf);
+		Assert.Contains("Storage permissions granted!", log.ToString());
+		UnityEngine.Object.Destroy(request.gameObject);
+		EngineHost.Frame();
+	}
 }
