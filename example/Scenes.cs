@@ -103,7 +103,7 @@ public static class Scenes
 		var visuals = Root("VisualManager");
 		visuals.AddComponent<VisualManager>();
 
-		var ui = Root("UI Root");
+		var ui = Root("UI_Root");
 		ui.layer = uiLayer;
 		var uiCamera = Part<Camera>("Camera", ui);
 		uiCamera.gameObject.layer = uiLayer;

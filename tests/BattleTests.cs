@@ -90,7 +90,7 @@ public class BattleTests
 
 	static int Bars()
 	{
-		return UnityEngine.GameObject.Find("UI Root").GetComponentsInChildren<GenericBar>(true).Length;
+		return UnityEngine.GameObject.Find("UI_Root").GetComponentsInChildren<GenericBar>(true).Length;
 	}
 
 	[Fact]
