@@ -182,19 +182,29 @@ public class StartAndSessionTests
 			UnityEngine.Object.Destroy(FeedsDownloader.Instance.gameObject);
 			UnityEngine.Object.Destroy(ShopOffersDownloader.Instance.gameObject);
 			EngineHost.Frame();
-			var feeds = Ui.Make<FeedsDownloader>("Feeds again");
-			var offers = Ui.Make<ShopOffersDownloader>("Offers again");
-			feeds.gameObject.SetActive(true);
-			offers.gameObject.SetActive(true);
-			EngineHost.RunUntil(() => false, 2f);
-			Assert.False(feeds.feedsDownloaded);
-			Assert.Empty(feeds.SocialWall());
-			Assert.False(offers.offersDownloaded);
-			Assert.False(offers.offersAvailable);
+			var log = new System.IO.StringWriter();
+			var console = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				var feeds = Ui.Make<FeedsDownloader>("Feeds again");
+				var offers = Ui.Make<ShopOffersDownloader>("Offers again");
+				feeds.gameObject.SetActive(true);
+				offers.gameObject.SetActive(true);
+				Assert.True(EngineHost.RunUntil(() => log.ToString().Contains("Error parsing content ParseFeeds")
+					&& log.ToString().Contains("Error parsing content ParseShopOffers"), 10f));
+				Assert.False(feeds.feedsDownloaded);
+				Assert.Empty(feeds.SocialWall());
+				Assert.False(offers.offersAvailable);
 
-			// Content named by the server in the meantime cannot be fetched: it counts as not loaded.
-			ClientSession.instance.onChecksumUpdated(Lanes.Globals.MetaContentFile, "changed");
-			EngineHost.RunUntil(() => false, 1f);
+				// Content named by the server in the meantime cannot be fetched: it counts as not loaded.
+				ClientSession.instance.onChecksumUpdated(Lanes.Globals.MetaContentFile, "changed");
+				Assert.True(EngineHost.RunUntil(() => log.ToString().Contains("Content download failed"), 10f));
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
 			Assert.False(Content.Downloaded);
 		}
 	}
