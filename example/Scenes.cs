@@ -163,7 +163,14 @@ public static class Scenes
 		unit.AddComponent<BoxCollider>();
 		var anchor = Part("Anchor", unit).transform;
 		anchor.localPosition = new Vector3(0f, 1f, 0f);
-		unit.AddComponent<ModelConnection>();
+		var connection = unit.AddComponent<ModelConnection>();
+		if (id == "archer")
+		{
+			// The archer's power bar fills through its volley and the rain's charge, then drains
+			// through the rain's repeats.
+			connection.powerupChainNumber = 1;
+			connection.powerupChainLast = 1;
+		}
 		unit.AddComponent<CharacterEffects>().anchorTargetHit = anchor;
 		unit.AddComponent<CharacterUI>().anchorPoint = anchor;
 		unit.AddComponent<UnitView>().projectilePrefab = projectile;

@@ -42,6 +42,11 @@ public static class CoreContent
 
 	public static Dictionary<string, UnitDescription> Units = new Dictionary<string, UnitDescription>();
 
+	/// <summary>
+	/// The powers by id, the depths of a chain among them.
+	/// </summary>
+	public static Dictionary<string, UnitPower> Powers = new Dictionary<string, UnitPower>();
+
 	public static Common.Globals Globals;
 
 	public static Dictionary<string, Tables.BonusRow> Bonuses = new Dictionary<string, Tables.BonusRow>();
@@ -52,6 +57,7 @@ public static class CoreContent
 		Lanes.MetaContentParser.Fill(tables, tsv, new Dictionary<string, ServiceMessages.Bundle>());
 		Globals = new Common.Globals(tables.globals);
 		Bonuses = tables.bonuses;
+		Powers = tables.powers;
 		Units = tables.units.ToDictionary(row => row.Key, row => new UnitDescription {
 			type = row.Value.type,
 			bonus = row.Value.bonus,

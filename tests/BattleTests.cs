@@ -343,6 +343,38 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AChainedPowersBarFillsThroughItsFirstDepthAndDrainsThroughTheRepeats()
+	{
+		using (var game = new Game())
+		{
+			var battle = StartBattle(Match(game));
+			TapLane(UnitType.Unit2, 0);
+			EngineHost.Frame(Simulation.FrameTime);
+			var archer = Hero(battle, UnitType.Unit2);
+			var power = UnityEngine.GameObject.Find("Bars_" + battle.views[archer.gameObjectId].name).GetComponentInChildren<PowerBar>(true);
+			RunUntil(() => battle.GetPlayerMana() >= 2, 10);
+			Tap("Lane0");
+			var shown = new List<float>();
+			int rainHits = 0;
+			RunUntil(() => archer.PowerupComponent.Attacking, 1);
+			for (var chain = archer.PowerupComponent; chain.Attacking; EngineHost.Frame(Simulation.FrameTime))
+			{
+				rainHits += chain.Depth == 1 && chain.CurrentState == PowerupComponent.State.Deploying ? 1 : 0;
+				if (power.gameObject.activeSelf)
+				{
+					shown.Add(power.slider.value);
+				}
+			}
+			Assert.Equal(3, rainHits);
+			int full = shown.IndexOf(shown.Max());
+			Assert.Equal(shown.Take(full + 1).OrderBy(v => v), shown.Take(full + 1));
+			Assert.Equal(shown.Skip(full).OrderByDescending(v => v), shown.Skip(full));
+			Assert.True(shown[0] < 0.1f && shown[full] > 0.99f && shown.Last() < 0.2f);
+			Assert.InRange(full, 15, shown.Count - 10);
+		}
+	}
+
+	[Fact]
 	public void TappingAUnitSelectsIt()
 	{
 		using (var game = new Game())

@@ -87,7 +87,7 @@ public class SimulationTests
 		{
 			before = knight.health;
 			battle.Sim.Step();
-		} while (golem.PowerupComponent.Attacking);
+		} while (golem.PowerupComponent.CurrentState != PowerupComponent.State.Deploying);
 		Assert.InRange(before - knight.health, 59.9f, 60);
 
 		// "once": it does not fire again, though hp stays low and the cooldown is over.
@@ -135,30 +135,17 @@ public class SimulationTests
 	}
 
 	[Fact]
-	public void StunEvasionUnstoppableRegenerationAndMagicResistance()
+	public void StunRegenerationAndMagicResistance()
 	{
 		var battle = new Battle();
 		var red = battle.Add("knight", PlayerTeam.Red, 10);
 		var blue = battle.Add("knight", PlayerTeam.Blue, 20, 1);
-		var living = blue.LivingComponent;
 
-		living.Evade(2, blue);
-		Hit(battle, red, blue, new HitParams { damage = 30, stun_time = 1 });
-		Assert.Equal(300, blue.health);
-		Assert.Equal(0, blue.stunCooldown);
-		Assert.Equal(0, living.evasionTime);
 		Hit(battle, red, blue, new HitParams { damage = 30 });
 		Assert.Equal(270, blue.health);
 		battle.Run(1);
 		Assert.Equal(272, blue.health, 2);
 
-		living.Unstoppable(2, blue);
-		Hit(battle, red, blue, new HitParams { damage = 10, stun_time = 1, shove_speed = 5, shove_amount = 2 });
-		Assert.Equal(262, blue.health, 2);
-		Assert.Equal(0, blue.stunCooldown);
-		Assert.False(blue.MoveComponent.Retreating);
-
-		battle.Run(2.1f);
 		Hit(battle, red, blue, new HitParams { stun_time = 1, shove_speed = 5, shove_amount = 2 });
 		Assert.Equal(1, blue.stunCooldown);
 		Assert.True(blue.MoveComponent.Retreating);
@@ -173,6 +160,61 @@ public class SimulationTests
 		var golem = battle.Add("golem", PlayerTeam.Blue, 25, 1);
 		Hit(battle, red, golem, new HitParams { magic_damage = 100 });
 		Assert.Equal(730, golem.health, 2);
+	}
+
+	[Fact]
+	public void AShotThatSlowsSlowsItsTargetsAttacksForItsTime()
+	{
+		var battle = new Battle();
+		var healer = battle.Add("healer", PlayerTeam.Red, 10);
+		var knight = battle.Add("knight", PlayerTeam.Blue, 14);
+		battle.RunUntil(() => knight.Stats.attack_rate > 1, 2);
+		Assert.Equal(new[] { 2f, 0.6f, 0.6f, 0.8f }, new[] { knight.Stats.attack_rate, knight.Stats.charge, knight.Stats.recover, knight.Stats.attack_idle });
+		Assert.Equal(1, knight.StatsComponent.Original.attack_rate);
+		GameUtils.OnUnitDied(new AttackContext(null, healer, battle.Sim, new HitParams()));
+		battle.Run(0.7f);
+		Assert.Equal(2, knight.Stats.attack_rate);
+		battle.Run(0.2f);
+		Assert.Equal(1, knight.Stats.attack_rate);
+	}
+
+	[Fact]
+	public void TheDodgeFiresWhenItsUnitIsHitAndSoaksTheNextHitOrSlow()
+	{
+		var battle = new Battle();
+		var dragon = battle.Add("dragon", PlayerTeam.Blue, 15);
+		battle.Add("knight", PlayerTeam.Red, 14);
+		battle.RunUntil(() => dragon.LivingComponent.evasionTime > 0, 4);
+		float health = dragon.health;
+		battle.RunUntil(() => dragon.LivingComponent.evasionTime == 0, 2);
+		Assert.Equal(health, dragon.health);
+		battle.RunUntil(() => dragon.health < health, 2);
+
+		// A slow that comes while it evades is shrugged off: the attacks get no slower.
+		battle = new Battle();
+		dragon = battle.Add("dragon", PlayerTeam.Blue, 15);
+		battle.Add("healer", PlayerTeam.Red, 11);
+		battle.RunUntil(() => dragon.LivingComponent.evasionTime > 0, 4);
+		float rate = 0;
+		while (dragon.LivingComponent.evasionTime > 0)
+		{
+			rate = dragon.Stats.attack_rate;
+			battle.Sim.Step();
+		}
+		Assert.True(dragon.Stats.attack_rate <= rate);
+	}
+
+	[Fact]
+	public void AnOnDeathPowerFiresWhenItsUnitDies()
+	{
+		var battle = new Battle();
+		var mage = battle.Add("mage", PlayerTeam.Red, 14);
+		var golem = battle.Add("golem", PlayerTeam.Blue, 15);
+		battle.RunUntil(() => mage.health <= 0, 10);
+		Assert.True(mage.PowerupComponent.Attacking);
+		float before = golem.health;
+		battle.RunUntil(() => battle.Dead(mage), 1);
+		Assert.Equal(before - 42, golem.health, 3);
 	}
 
 	[Fact]
@@ -235,6 +277,8 @@ public class SimulationTests
 		var battle = new Battle();
 		battle.Hero("knight", battle.Red, UnitType.Unit1, 14);
 		battle.Hero("archer", battle.Blue, UnitType.Unit2, 18);
+		battle.Add("archer", PlayerTeam.Blue, 25, 1).PowerupComponent.Charge(PowerType.Active);
+		battle.Add("healer", PlayerTeam.Blue, 16);
 		battle.Add("knight", PlayerTeam.Red, 14, 1);
 		battle.Add("bonus_break", PlayerTeam.None, 15, 1);
 		battle.Add("bonus_control", PlayerTeam.None, 8);
@@ -245,6 +289,8 @@ public class SimulationTests
 		Assert.Contains(saved.objects, o => o.projectileState != null && o.projectileState.projectiles.Count == 1);
 		Assert.Contains(saved.objects, o => o.unitId == "bonus_break" && o.bonusState.value1 == 30);
 		Assert.Contains(saved.objects, o => o.unitId == "bonus_control" && o.bonusState.value1 > 0.5f);
+		Assert.Contains(saved.objects, o => o.unitId == "archer" && o.powerupState.depth == 1);
+		Assert.Contains(saved.objects, o => o.unitId == "knight" && o.statsState.modifiers.Count == 1);
 		Message message = Message.Create("Rejoin");
 		saved.Serialize(message);
 		var received = new SimulationState();
@@ -292,6 +338,11 @@ public class SimulationTests
 		Assert.Equal(1.5f, spot.x, 3);
 		spot = tickets.FindSpot(new UnityEngine.Vector2(0.5f, 0), 0.5f, PlayerTeam.Blue, none, none, 10, none, false, out found);
 		Assert.Equal(0.5f, spot.x, 3);
+		// A spot pushed onto the edge of a circle is free, whatever the float rounding.
+		tickets.AddReservation(new InGame.View.Reservation { position = new UnityEngine.Vector2(4, 0), radius = 0.5f, team = PlayerTeam.Blue });
+		spot = tickets.FindSpot(new UnityEngine.Vector2(3.5f, 0), 0.3f, PlayerTeam.Red, none, none, 10, none, false, out found);
+		Assert.True(found);
+		Assert.Equal(3.2f, spot.x, 3);
 
 		// Between two overlapping circles the spot goes to a point that touches both.
 		tickets.AddReservation(new InGame.View.Reservation { position = new UnityEngine.Vector2(2, 0), radius = 1, team = PlayerTeam.Unknown });

@@ -32,11 +32,12 @@ namespace Common {
         }
 
         /// <summary>
-        /// A live enemy of self whose kind is among the influence's units (a bonus has no kind), in
-        /// the lane or the common zone; an invoker's influence reaches both lanes.
+        /// A live enemy of self (self itself for a Self influence) whose kind is among the
+        /// influence's units (a bonus has no kind), in the lane or the common zone; an invoker's
+        /// influence reaches both lanes.
         /// </summary>
         private static bool Affects(Simulation simulation, Messages.Influence influence, GameObject self, GameObject o, float center, int lane) {
-            return o.team != self.team && o.health > 0 && (o.type & ~influence.units) == 0 &&
+            return (influence.side == InfluenceSide.Self ? o == self : o.team != self.team) && o.health > 0 && (o.type & ~influence.units) == 0 &&
                 (self.type == GameObjectType.Invoker || o.lane == lane || GameUtils.CommonZone(simulation.globals, o.posx, center));
         }
     }

@@ -1,8 +1,9 @@
 namespace Common {
     /// <summary>
-    /// The side an influence affects.
+    /// The side an influence affects: the enemies, or the object itself.
     /// </summary>
     public enum InfluenceSide {
         Enemy,
+        Self,
     }
 }

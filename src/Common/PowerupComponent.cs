@@ -1,8 +1,12 @@
 namespace Common {
     /// <summary>
     /// Charges and fires an object's powers: the active one (a player's power-up, or a claimed
-    /// bonus's) and the automatic one its trigger fires. After the power's charge time it hits whom
-    /// its influence affects around the object; an active power then waits its cooldown.
+    /// bonus's) and the automatic one its trigger fires. A power is a chain of depths, each the
+    /// power its previous one names as "next" (a power with none is a chain of one). Each depth
+    /// charges for its charge time, then deploys: it hits whom its influence affects around the
+    /// object (granting them the "evasion" and "unstoppable" seconds of its parameters), fires
+    /// again "repeat" times "repeat_cooldown" apart, recovers for its recover time, and the next
+    /// depth starts. After the last depth an active power waits its cooldown.
     /// </summary>
     public class PowerupComponent : Component {
         private GameObject gameObject;
@@ -10,7 +14,10 @@ namespace Common {
         private Messages.UnitPower active;
         private Messages.UnitPower automatic;
         private PowerType charging = PowerType.None;
-        private float chargeTime;
+        private State state;
+        private int depth;
+        private int repeatCount;
+        private float timeLeft;
         private float cooldown;
 
         /// <summary>
@@ -27,8 +34,8 @@ namespace Common {
         }
 
         /// <summary>
-        /// The phase of the power: Charging while one charges. These powers fire at the end of their
-        /// charge, so they have no recovering or deploying phase.
+        /// The phase of the depth in play: Charging before a hit (the charge, or the wait for a
+        /// repeat), Deploying in the step of a hit, then Recovering.
         /// </summary>
         public enum State {
             None,
@@ -42,30 +49,36 @@ namespace Common {
         }
 
         public State CurrentState {
-            get { return Attacking ? State.Charging : State.None; }
+            get { return state; }
         }
 
         /// <summary>
         /// The seconds left in CurrentState.
         /// </summary>
         public float GetStateTimeLeft() {
-            return Attacking ? chargeTime : 0;
+            return Attacking ? timeLeft : 0;
         }
 
         /// <summary>
-        /// The depth in the power's chain, and the repeats done at it: these powers have no chain
-        /// and no repeats.
+        /// The depth in the chain being played, and the repeats fired or waited for at it.
         /// </summary>
         public int Depth {
-            get { return 0; }
+            get { return depth; }
         }
 
         public int RepeatCount {
-            get { return 0; }
+            get { return repeatCount; }
         }
 
+        /// <summary>
+        /// The last depth of the active power's chain.
+        /// </summary>
         public int MaxActiveDepth {
-            get { return 0; }
+            get {
+                var last = 0;
+                while (GetPowerup(PowerType.Active, last + 1) != null) last++;
+                return last;
+            }
         }
 
         /// <summary>
@@ -80,12 +93,15 @@ namespace Common {
         }
 
         /// <summary>
-        /// The power of that type at a depth of its chain. These powers have no chain, so only
-        /// depth 0 has one.
+        /// The power of that type at a depth of its chain, or null past its end.
         /// </summary>
         public Messages.UnitPower GetPowerup(PowerType type, int depth) {
-            if (depth > 0) return null;
-            return type == PowerType.Active ? active : type == PowerType.Automatic ? automatic : null;
+            var power = type == PowerType.Active ? active : type == PowerType.Automatic ? automatic : null;
+            for (var i = 0; i < depth && power != null; i++) {
+                var next = Parameter.ParseString(power.parameters, "next", null);
+                power = next != null ? CoreContent.Powers[next] : null;
+            }
+            return power;
         }
 
         public bool CanDeployActive() {
@@ -93,28 +109,62 @@ namespace Common {
         }
 
         public void Charge(PowerType type) {
-            var power = GetPowerup(type, 0);
-            if (power == null) return;
+            if (GetPowerup(type, 0) == null) return;
             charging = type;
-            chargeTime = power.charge;
-            gameObject.DispatchEvent(new ViewEventArgs { type = "OnViewCharge", target = gameObject, powerType = type, powerId = power.id });
+            depth = 0;
+            ChargeDepth();
+        }
+
+        private void ChargeDepth() {
+            var power = GetPowerup(charging, depth);
+            repeatCount = 0;
+            state = State.Charging;
+            timeLeft = power.charge;
+            gameObject.DispatchEvent(new ViewEventArgs { type = "OnViewCharge", target = gameObject, powerType = charging, powerId = power.id });
         }
 
         public override void Update(float deltaTime) {
             if (cooldown > 0) cooldown -= deltaTime;
             if (!Attacking) return;
-            chargeTime -= deltaTime;
-            if (chargeTime > 0) return;
-            var type = charging;
-            var power = GetPowerup(type, 0);
-            charging = PowerType.None;
-            if (type == PowerType.Active) cooldown = power.cooldown;
+            timeLeft -= deltaTime;
+            if (timeLeft > 0) return;
+            var power = GetPowerup(charging, depth);
+            if (state == State.Charging) {
+                Deploy(power);
+            } else if (state == State.Deploying && repeatCount < Parameter.ParseInt(power.parameters, "repeat", 0)) {
+                repeatCount++;
+                state = State.Charging;
+                timeLeft = Parameter.ParseFloat(power.parameters, "repeat_cooldown", 0);
+            } else if (state == State.Deploying && power.recover > 0) {
+                state = State.Recovering;
+                timeLeft = power.recover;
+            } else if (GetPowerup(charging, depth + 1) != null) {
+                depth++;
+                ChargeDepth();
+            } else {
+                End();
+            }
+        }
+
+        private void Deploy(Messages.UnitPower power) {
+            state = State.Deploying;
+            timeLeft = 0;
+            var evasion = Parameter.ParseFloat(power.parameters, "evasion", 0);
+            var unstoppable = Parameter.ParseFloat(power.parameters, "unstoppable", 0);
             foreach (var target in InfluenceHelper.FindTargets(simulation, power.influence, gameObject, gameObject.posx, gameObject.lane)) {
+                if (evasion > 0) target.LivingComponent.Evade(evasion, gameObject);
+                if (unstoppable > 0) target.LivingComponent.Unstoppable(unstoppable, gameObject);
                 GameUtils.AttackUnit(new AttackContext(gameObject, target, simulation, power.hitParams.Copy()), true);
             }
             gameObject.DispatchEvent(new ViewEventArgs {
-                type = "OnViewDeploy", target = gameObject, powerType = type, powerId = power.id, position = gameObject.posx, lane = gameObject.lane
+                type = "OnViewDeploy", target = gameObject, powerType = charging, powerId = power.id, position = gameObject.posx, lane = gameObject.lane
             });
+        }
+
+        private void End() {
+            if (charging == PowerType.Active) cooldown = active.cooldown;
+            charging = PowerType.None;
+            state = State.None;
             if (mustDieAfterPowerup) {
                 GameUtils.OnUnitDied(new AttackContext(null, gameObject, simulation, new Messages.HitParams()));
             }
@@ -122,7 +172,10 @@ namespace Common {
 
         public override void SetState(Messages.GameObjectState s) {
             charging = s.powerupState.charging;
-            chargeTime = s.powerupState.chargeTime;
+            state = s.powerupState.state;
+            depth = s.powerupState.depth;
+            repeatCount = s.powerupState.repeatCount;
+            timeLeft = s.powerupState.timeLeft;
             cooldown = s.powerupState.cooldown;
             playerId = s.powerupState.playerId;
             mustDieAfterPowerup = s.powerupState.mustDieAfterPowerup;
@@ -130,7 +183,8 @@ namespace Common {
 
         public override void GetState(Messages.GameObjectState s) {
             s.powerupState = new Messages.PowerupComponentState {
-                charging = charging, chargeTime = chargeTime, cooldown = cooldown, playerId = playerId, mustDieAfterPowerup = mustDieAfterPowerup
+                charging = charging, state = state, depth = depth, repeatCount = repeatCount, timeLeft = timeLeft, cooldown = cooldown,
+                playerId = playerId, mustDieAfterPowerup = mustDieAfterPowerup
             };
         }
     }

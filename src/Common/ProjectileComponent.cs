@@ -6,7 +6,7 @@ namespace Common {
     /// <summary>
     /// A ranged unit's shots. A shot flies for the distance to its target over its speed, then
     /// hits whom its influence affects around the target (or where the target was, when it is
-    /// gone).
+    /// gone), and gives them its stat modifiers unless they evade them.
     /// </summary>
     public class ProjectileComponent : Component {
         private GameObject gameObject;
@@ -29,6 +29,7 @@ namespace Common {
                 lane = target.lane,
                 time = Math.Abs(target.posx - gameObject.posx) / config.parameters.speed,
                 hitParams = config.hitParams,
+                statModifiers = config.statModifiers,
                 influence = config.influence,
                 shoveToTarget = config.shoveToTarget,
                 shoveTarget = config.shoveTarget
@@ -57,6 +58,9 @@ namespace Common {
             var center = target != null ? target.posx : projectile.targetPosx;
             var lane = target != null ? target.lane : projectile.lane;
             foreach (var o in InfluenceHelper.FindTargets(simulation, projectile.influence, gameObject, center, lane)) {
+                if (projectile.statModifiers.Count > 0 && !o.LivingComponent.EvadeModifiers(projectile.statModifiers)) {
+                    o.StatsComponent.AddModifiers(projectile.statModifiers);
+                }
                 GameUtils.AttackUnit(new AttackContext(gameObject, o, simulation, projectile.hitParams.Copy()), true);
                 if (projectile.shoveToTarget && o.health > 0 && o.MoveComponent != null) {
                     o.MoveComponent.Shove(projectile.shoveTarget, projectile.hitParams.shove_speed);
@@ -75,7 +79,7 @@ namespace Common {
         private static Messages.ProjectileState Copy(Messages.ProjectileState p) {
             return new Messages.ProjectileState {
                 targetId = p.targetId, targetPosx = p.targetPosx, lane = p.lane, time = p.time, hitParams = p.hitParams,
-                influence = p.influence, shoveToTarget = p.shoveToTarget, shoveTarget = p.shoveTarget
+                statModifiers = p.statModifiers, influence = p.influence, shoveToTarget = p.shoveToTarget, shoveTarget = p.shoveTarget
             };
         }
     }

@@ -64,7 +64,7 @@ namespace Common {
                 owner = owner, unitType = unitType
             };
             var fighter = description.type != default(GameObjectType);
-            o.AddComponent(new StatsComponent(stats));
+            o.AddComponent(new StatsComponent(o, stats));
             if (fighter || description.bonus == "BreakBonus") {
                 // A break bonus lives only so that units can target it; its pools take the damage.
                 o.AddComponent(new LivingComponent(o, this, stats.hp, unitType));

@@ -24,5 +24,6 @@ namespace Messages
 		public ScoreComponentState scoreState;
 		public ProjectileComponentState projectileState;
 		public ShieldComponentState shieldState;
+		public StatsComponentState statsState;
 	}
 }

@@ -11,6 +11,7 @@ namespace Messages
 		public int lane;
 		public float time;
 		public HitParams hitParams;
+		public System.Collections.Generic.List<StatModifier> statModifiers;
 		public Influence influence;
 		public bool shoveToTarget;
 		public float shoveTarget;

@@ -29,5 +29,10 @@ namespace Messages
 		public ProjectileParams projectile_params;
 		public HitParams hitParams;
 		public List<StatModifier> statModifiers = new List<StatModifier>();
+
+		public UnitStats Copy()
+		{
+			return (UnitStats)MemberwiseClone();
+		}
 	}
 }

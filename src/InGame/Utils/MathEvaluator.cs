@@ -6,7 +6,7 @@ namespace InGame.Utils
 	/// <summary>
 	/// Evaluates a numeric expression: numbers, parentheses, unary minus, * /, + -, and the
 	/// comparisons &lt; &lt;= &gt; &gt;= == != that give 1 or 0, in that order of precedence.
-	/// Example: "1*(0.35&lt;0.5)" gives 1.
+	/// A name left in the expression reads as 0 (false). Example: "1*(0.35&lt;0.5)" gives 1.
 	/// </summary>
 	public static class MathEvaluator
 	{
@@ -82,6 +82,14 @@ namespace InGame.Utils
 				return value;
 			}
 			int start = position;
+			while (position < text.Length && char.IsLetter(text[position]))
+			{
+				position++;
+			}
+			if (position > start)
+			{
+				return 0;
+			}
 			while (position < text.Length && (char.IsDigit(text[position]) || text[position] == '.'))
 			{
 				position++;

@@ -60,7 +60,7 @@ namespace InGame.View
                 }
 
                 var collisions = reservations
-                    .Where(r => (r.team==PlayerTeam.Unknown ||  r.team != team) && (target - r.position).sqrMagnitude < MathUtils.Sqr(radius + r.radius)).ToList();
+                    .Where(r => (r.team==PlayerTeam.Unknown ||  r.team != team) && (target - r.position).sqrMagnitude < MathUtils.Sqr(radius + r.radius - 0.0001f)).ToList();
 
                 switch(collisions.Count)
                 {

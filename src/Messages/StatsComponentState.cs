@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Messages
+{
+	public class StatsComponentState
+	{
+		public List<StatModifier> modifiers = new List<StatModifier>();
+	}
+}
