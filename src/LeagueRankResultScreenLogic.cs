@@ -1,13 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// A badge of the result screen's rank strip: the league icon and the number in the league of its
-/// rank; completedLook shows once its league is completed.
+/// A badge of the result screen's rank strip: the league icon and name and the number in the league
+/// of its rank; completedLook shows once its league is completed.
 /// </summary>
 public class LeagueRankResultScreenLogic : MonoBehaviour
 {
 	public UISprite icon;
 	public UILabel number;
+	public UILabel leagueName;
 	public GameObject completedLook;
 
 	public void Initialize(int rank)
@@ -19,6 +20,10 @@ public class LeagueRankResultScreenLogic : MonoBehaviour
 		if (number)
 		{
 			number.text = Model.Rank.ConvertRankToRomanNumbers(rank);
+		}
+		if (leagueName)
+		{
+			leagueName.text = InGame.Utils.LocUtils.Localize(Model.Rank.GetName(rank));
 		}
 	}
 
