@@ -46,7 +46,7 @@ public static class Scenes
 	/// main camera with the GameManager, the unit selection (VisualManager) and the UI: its camera,
 	/// the taps on units (TapManager), the hero buttons, the lanes, the power-up taps, surrender,
 	/// the scores, the versus data, the match-event and cinematic animators and the result's
-	/// quest lines. Its prefabs are
+	/// quest lines and rank change (the rank strip, the rank tag and the stars). Its prefabs are
 	/// registered with Resources (the art is blank): each battle unit's view (at the content's
 	/// prefab path, else "Prefabs/Lanes/" and the unit id), the bars and the bonus countdown.
 	/// </summary>
@@ -147,6 +147,21 @@ public static class Scenes
 			quest.check = Part("Check", quest.gameObject);
 			quest.check.SetActive(false);
 		}
+		var rank = Part<ResultRankProgress>("Rank", ui);
+		rank.strip = Part<RankFlagsCtrl>("Strip", rank.gameObject);
+		rank.strip.grid = Part<UICenterOnChild>("Grid", rank.strip.gameObject).gameObject;
+		rank.strip.badge_prefab = RankBadge();
+		rank.rankTag = Part<RankTag>("Tag", rank.gameObject);
+		rank.rankTag.transform.localPosition = new Vector3(0f, 200f, 0f);
+		rank.rankTag.prevRankLabel = Part<UILabel>("Prev", rank.rankTag.gameObject);
+		rank.rankTag.sameRankLabel = Part<UILabel>("Same", rank.rankTag.gameObject);
+		rank.rankTag.nextRankLabel = Part<UILabel>("Next", rank.rankTag.gameObject);
+		rank.rankTag.badgeFlightHook = Part("Hook", rank.rankTag.gameObject).transform;
+		rank.badges = new BadgeRanking[5];
+		for (int i = 0; i < rank.badges.Length; i++)
+		{
+			rank.badges[i] = Star("Star" + i, rank.gameObject);
+		}
 
 		camera.gameObject.SetActive(true);
 		visuals.SetActive(true);
@@ -190,6 +205,44 @@ public static class Scenes
 		view.playerControlled = new Color(0.2f, 0.4f, 1f);
 		view.enemyControlled = new Color(1f, 0.2f, 0.2f);
 		return zone;
+	}
+
+	/// <summary>
+	/// A badge of the rank strip: its league's icon, which grows when it is the rank's and fades
+	/// when it is far from it, its number and its league's name.
+	/// </summary>
+	static GameObject RankBadge()
+	{
+		var badge = Asset("RankBadge").AddComponent<LeagueRankResultScreenLogic>();
+		badge.icon = Part<UISprite>("rank_icon", badge.gameObject);
+		var grow = badge.icon.gameObject.AddComponent<TweenScale>();
+		grow.to = new Vector3(1.5f, 1.5f, 1.5f);
+		grow.enabled = false;
+		var fade = badge.icon.gameObject.AddComponent<TweenAlpha>();
+		fade.to = 0.3f;
+		fade.enabled = false;
+		badge.number = Part<UILabel>("Number", badge.gameObject);
+		badge.leagueName = Part<UILabel>("League", badge.gameObject);
+		return badge.gameObject;
+	}
+
+	/// <summary>
+	/// A star of the result screen: its looks (named as its Reset finds them), its burn and
+	/// sparkle, and its flight.
+	/// </summary>
+	static BadgeRanking Star(string name, GameObject parent)
+	{
+		var star = Part<BadgeRanking>(name, parent);
+		foreach (var look in new[] { "black", "white", "red", "green", "new" })
+		{
+			Part(look, star.gameObject);
+		}
+		star.Reset();
+		star.burnFx = Part("Burn", star.gameObject);
+		star.sparkleFx = Part("Sparkle", star.gameObject);
+		star.gameObject.AddComponent<TweenPosition>().enabled = false;
+		star.gameObject.AddComponent<BadgeRankingFlying>().tweenersOnFlight = star.gameObject.AddComponent<UIPlayTween>();
+		return star;
 	}
 
 	static T Bar<T>(string path) where T : GenericBar
