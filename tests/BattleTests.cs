@@ -446,120 +446,57 @@ public class BattleTests
 		}
 	}
 
-	/// <summary>
-	/// The result screen's rank strip for the rank, from the badge prefab its scene holds: a rank
-	/// icon that grows (TweenScale) and fades (TweenAlpha), in a centring grid.
-	/// </summary>
-	static RankFlagsCtrl RankStrip(int rank)
-	{
-		var badge = Ui.Prefab<LeagueRankResultScreenLogic>("Badge");
-		badge.icon = Ui.Make<UISprite>("rank_icon", badge.gameObject);
-		var grow = badge.icon.gameObject.AddComponent<TweenScale>();
-		grow.to = new Vector3(1.5f, 1.5f, 1.5f);
-		grow.enabled = false;
-		var fade = badge.icon.gameObject.AddComponent<TweenAlpha>();
-		fade.to = 0.3f;
-		fade.enabled = false;
-		var strip = Ui.Make<RankFlagsCtrl>("Strip");
-		strip.badge_prefab = badge.gameObject;
-		strip.grid = Ui.Make<UICenterOnChild>("Grid", strip.gameObject).gameObject;
-		strip.gameObject.SetActive(true);
-		strip.Initialize(rank);
-		EngineHost.Frame();
-		return strip;
-	}
-
-	static string Centered(RankFlagsCtrl strip)
-	{
-		return strip.grid.GetComponent<UICenterOnChild>().centeredObject.name;
-	}
-
-	static UISprite Icon(RankFlagsCtrl strip, int rank)
-	{
-		return strip.grid.transform.Find("Badge" + rank).gameObject.GetChildByName("rank_icon").GetComponent<UISprite>();
-	}
-
 	[Fact]
-	public void TheResultScreensRankStripMovesAtBothEndsAndItsTagAndBadgesFollow()
+	public void ARankedMatchWonThenOneLostShowTheirRankChangeOnTheResultScreen()
 	{
 		using (var game = new Game())
 		{
-			int lowest = game.Profile.ranking_rewards.Count - 1;
-			var top = RankStrip(0);
-			Assert.Equal("Badge0", Centered(top));
-			Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), Icon(top, 0).transform.localScale);
-			Assert.Equal("rank_league_icon_0", Icon(top, 0).spriteName);
-			Assert.Equal(1f, Icon(top, 1).color.a);
-			Assert.Equal(0.3f, Icon(top, 2).color.a);
-
-			// The top rank cannot go up; down and up again, the top badge grows back.
-			top.StartCoroutine(top.Upgrade());
-			Run(1.1f);
-			Assert.Equal("Badge0", Centered(top));
-			top.Downgrade();
-			Assert.Equal("Badge1", Centered(top));
-			Assert.True(Icon(top, 1).GetComponent<TweenScale>().enabled);
-			Run(1.1f);
-			top.StartCoroutine(top.Upgrade());
-			Run(1.1f);
-			Assert.Equal("Badge0", Centered(top));
-			Run(1.1f);
-			Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), Icon(top, 0).transform.localScale);
-
-			// The lowest rank cannot go down; far from it, the top badge is faded too.
-			var bottom = RankStrip(lowest);
-			Assert.Equal(0.3f, Icon(bottom, 0).color.a);
-			bottom.Downgrade();
-			Assert.Equal("Badge" + lowest, Centered(bottom));
-			bottom.StartCoroutine(bottom.Upgrade());
-			Run(1.1f);
-			Assert.Equal("Badge" + (lowest - 1), Centered(bottom));
-
-			// The rank tag shows the rank it moves from, then to.
-			var tag = Ui.Make<RankTag>("RankTag");
-			tag.prevRankLabel = Ui.Make<UILabel>("Prev", tag.gameObject);
-			tag.sameRankLabel = Ui.Make<UILabel>("Same", tag.gameObject);
-			tag.nextRankLabel = Ui.Make<UILabel>("Next", tag.gameObject);
-			tag.fxRankUp = Ui.Make<Transform>("FxUp", tag.gameObject).gameObject;
-			tag.badgeFlightHook = Ui.Make<Transform>("Hook", tag.gameObject);
-			tag.badgeFlightHook.position = new Vector3(4, 2, 0);
-			tag.gameObject.SetActive(true);
-			tag.Initialize(12, 11);
-			Assert.Equal("12", tag.prevRankLabel.text);
-			Assert.False(tag.sameRankLabel.gameObject.activeSelf);
-			Assert.False(tag.nextRankLabel.gameObject.activeSelf);
-			Assert.False(tag.fxRankUp.activeSelf);
-			tag.Upgrade();
-			Assert.Equal("11", tag.nextRankLabel.text);
-			Assert.True(tag.nextRankLabel.gameObject.activeSelf);
-			Assert.True(tag.fxRankUp.activeSelf);
-
-			// A won badge flies to the tag and lands as a new one, sparkling.
-			var badge = Ui.Make<BadgeRanking>("Badge");
-			foreach (var look in new[] { "black", "white", "red", "green", "new" })
+			SRDebug.Instance.ShowDebugPanel();
+			var options = SROptions.Current;
+			options.Rank = 12;
+			options.Badges = 4;
+			options.Apply();
+			Assert.True(EngineHost.RunUntil(() => game.ServerProfile.stars == 4, 10f));
+			foreach (bool won in new[] { true, false })
 			{
-				Ui.Make<Transform>(look, badge.gameObject);
+				var battle = StartBattle();
+				if (won) options.WinMatch(); else options.LoseMatch();
+				Assert.True(EngineHost.RunUntil(() => battle.GameResult != null, 10f));
+				Run(1.5f);
+				Assert.Equal(won ? 11 : 12, game.Profile.pub.rank);
+				var rank = Find<ResultRankProgress>("Rank");
+				var centred = rank.strip.grid.GetComponent<UICenterOnChild>().centeredObject;
+				Assert.Equal(won ? "Badge11" : "Badge12", centred.name);
+				Assert.Equal("Diamond", centred.GetComponent<LeagueRankResultScreenLogic>().leagueName.text);
+				Assert.Equal(won ? "12" : "11", rank.rankTag.prevRankLabel.text);
+				Assert.Equal(won ? "11" : "12", rank.rankTag.nextRankLabel.text);
+				Assert.True(rank.rankTag.nextRankLabel.gameObject.activeSelf);
+
+				// The fifth star was won and flew to the tag; with none held, the first burnt.
+				var star = rank.badges[won ? 4 : 0];
+				Assert.Equal(won ? BadgeRanking.TypeEnum.New : BadgeRanking.TypeEnum.Lost, star.Type);
+				Assert.True((won ? star.sparkleFx : star.burnFx).activeSelf);
+				Assert.Equal(won, star.transform.position == rank.rankTag.badgeFlightHook.position);
 			}
-			badge.sparkleFx = Ui.Make<Transform>("Sparkle", badge.gameObject).gameObject;
-			badge.Reset();
-			badge.gameObject.SetActive(true);
-			badge.Type = BadgeRanking.TypeEnum.Won;
-			Assert.Equal(new[] { "green" }, badge.All.Where(o => o.activeSelf).Select(o => o.name));
-			var flying = Ui.Make<BadgeRankingFlying>("Flying");
-			var flight = Ui.Make<TweenPosition>("Flight", flying.gameObject);
-			flight.duration = 0.5f;
-			flight.enabled = false;
-			flying.tweenersOnFlight = flying.gameObject.AddComponent<UIPlayTween>();
-			flying.tweenersOnFlight.includeChildren = true;
-			flying.gameObject.SetActive(true);
-			flying.SetBadge(badge);
-			flying.SetFlightPosition(tag.badgeFlightHook);
-			flying.Fly();
-			Run(0.6f);
-			Assert.Equal(tag.badgeFlightHook.position, flight.transform.position);
-			Assert.Equal(BadgeRanking.TypeEnum.New, badge.Type);
-			Assert.Equal(new[] { "new" }, badge.All.Where(o => o.activeSelf).Select(o => o.name));
-			Assert.True(badge.sparkleFx.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void TheRankStripGoesNeitherAboveTheTopNorBelowTheLowestRank()
+	{
+		using (var game = new Game())
+		{
+			foreach (int end in new[] { 0, Model.Rank.MAX_RANK })
+			{
+				StartBattle();
+				var strip = Find<ResultRankProgress>("Rank").strip;
+				strip.Initialize(end);
+				if (end == 0) strip.StartCoroutine(strip.Upgrade()); else strip.Downgrade();
+				Run(2);
+				var centred = strip.grid.GetComponent<UICenterOnChild>().centeredObject;
+				Assert.Equal("Badge" + end, centred.name);
+				Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), centred.GetChildByName("rank_icon").transform.localScale);
+			}
 		}
 	}
 }
