@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the shop. Receipt validation (a billing service, not rebuilt)
-// answers invalid unless a test's own call sets ReceiptsValid.
+// answers invalid unless a test's own call sets ReceiptsValid. BuyByGems(offer id) buys an offer
+// with gems (Model.ShopOffers.BuyByGems) and answers the profile.
 using System;
 using System.Linq;
 using Lanes;
@@ -20,6 +21,10 @@ namespace GameServer
 			handlers[Model.Shop.SHOP_DELIVERED] = (client, m) => Model.Shop.ShopDelivered(client.Profile);
 			handlers["GetDelivery"] = (client, m) => Model.GemsSubscribe.Collect(client.Profile, Content, DateTime.UtcNow);
 			handlers["GachaGuaranteed"] = GachaGuaranteed;
+			handlers[Model.ShopOffers.BUY_BY_GEMS] = (client, m) => {
+				Model.ShopOffers.BuyByGems(client.Profile, Content, m.GetString(0));
+				SendProfile(client);
+			};
 		}
 
 		/// <summary>
