@@ -130,19 +130,68 @@ public class ShopTests
 		}
 	}
 
+	/// <summary>
+	/// The shop offers' panel with its row prefab and confirmation, opened once the offers are reported.
+	/// </summary>
+	static ShopOffersManager Offers(Game game)
+	{
+		Assert.True(EngineHost.RunUntil(() => ShopOffersDownloader.Instance.offersDownloaded && game.ServerProfile.shopOffers.offer.Count == 2, 10f));
+		var panel = Ui.Make<ShopOffersManager>("Offers");
+		panel.grid = Ui.Make<UIGrid>("grid", panel.gameObject);
+		var row = Ui.Prefab<ShopOfferBundle>("Offer");
+		row.title = Ui.Make<UILabel>("title", row.gameObject);
+		panel.shop_offer_prefab = row.gameObject;
+		var confirmation = panel.confirmationPopup = Ui.Make<ShopOfferConfirmation>("Confirmation");
+		confirmation.title = Ui.Make<UILabel>("title", confirmation.gameObject);
+		confirmation.price = Ui.Make<UILabel>("price", confirmation.gameObject);
+		panel.gameObject.SetActive(true);
+		return panel;
+	}
+
+	static void Open(ShopOffersManager offers, string title)
+	{
+		offers.grid.GetComponentsInChildren<ShopOfferBundle>().Single(r => r.title.text == title).gameObject.SendMessage("OnClick");
+		Assert.Equal(title, offers.confirmationPopup.title.text);
+	}
+
 	[Fact]
-	public void AnOfferBoughtFromTheStoreUnlocksItsHero()
+	public void AnOfferBoughtFromItsRowInTheStoreUnlocksItsHero()
 	{
 		using (var game = new Game())
 		{
 			StoreReady();
-			Assert.True(EngineHost.RunUntil(() => ShopOffersDownloader.Instance.offersDownloaded && game.ServerProfile.shopOffers.offer.Count == 2, 10f));
+			ShopOffersManager offers = Offers(game);
+			Open(offers, "Unlock the Golem");
+			Assert.Equal("0.99 USD", offers.confirmationPopup.price.text);
 			StoreHost.answer = StoreHost.Answer.Paid;
 			game.Server.ReceiptsValid = true;
-			IAPManager.instance.OnPurchaseClicked("offer_unlock_golem");
+			offers.confirmationPopup.Buy();
+			Assert.False(offers.confirmationPopup.gameObject.activeSelf);
 			Assert.True(EngineHost.RunUntil(() => Model.ShopOffers.IsBought(game.Profile, "offer_unlock_golem"), 5f));
 			Assert.Equal(1, game.Profile.units.Find(u => u.name == "golem").level);
 			Assert.Equal(new[] { "offer_price_1" }, StoreHost.Confirmed);
+		}
+	}
+
+	[Fact]
+	public void AnOfferPricedInGemsIsBoughtByTheServerOnlyWithEnoughGems()
+	{
+		using (var game = new Game())
+		{
+			ShopOffersManager offers = Offers(game);
+			Open(offers, "Knight tokens");
+			Assert.Equal("150", offers.confirmationPopup.price.text);
+			lock (game.Server) game.ServerProfile.gems = 100;
+			offers.confirmationPopup.Buy();
+			Assert.True(EngineHost.RunUntil(() => game.Profile.gems == 100, 5f));
+			Assert.False(Model.ShopOffers.IsBought(game.ServerProfile, "offer_tokens_knight"));
+
+			lock (game.Server) game.ServerProfile.gems = 500;
+			Open(offers, "Knight tokens");
+			offers.confirmationPopup.Buy();
+			Assert.True(EngineHost.RunUntil(() => Model.ShopOffers.IsBought(game.Profile, "offer_tokens_knight"), 5f));
+			Assert.Equal(400, game.ServerProfile.gems);
+			Assert.Equal(30, game.ServerProfile.tokens.Find(t => t.id == "knight").quantity);
 		}
 	}
 
