@@ -377,8 +377,15 @@ public class ShopTests
 		}
 	}
 
+	static ShopBundleButton BundleButton(string name, GameObject parent)
+	{
+		var button = Ui.Make<ShopBundleButton>(name, parent);
+		button.GetComponent<ShopBundleData>().group = Group(button.gameObject);
+		return button;
+	}
+
 	[Fact]
-	public void ABundleButtonOpensItsConfirmationOnlyWhileAvailableAndBuyingThereUnlocksTheHero()
+	public void TheShopListsTheProfilesBundlesAndABundleBoughtThereIsNoLongerOpened()
 	{
 		using (var game = new Game())
 		{
@@ -391,13 +398,14 @@ public class ShopTests
 			ClientSession.instance.Send("ProfileRequest");
 			Assert.True(EngineHost.RunUntil(() => game.Profile.starter_pack != null, 5f));
 
-			var confirmation = Ui.Make<ShopBundleConfirmation>("Confirmation");
+			var list = Ui.Make<ShopBundleList>("Bundles");
+			var confirmation = list.confirmation = Ui.Make<ShopBundleConfirmation>("Confirmation");
 			confirmation.data = Ui.Make<ShopBundleData>("data", confirmation.gameObject);
 			confirmation.data.group = Group(confirmation.data.gameObject);
-			var button = Ui.Make<ShopBundleButton>("Bundle");
-			button.GetComponent<ShopBundleData>().group = Group(button.gameObject);
-			button.gameObject.SetActive(true);
-			button.Initialize(game.Profile.starter_pack, confirmation);
+			ShopBundleButton button = list.starterPack = BundleButton("Starter", list.gameObject);
+			ShopBundleButton current = list.currentBundle = BundleButton("Current", list.gameObject);
+			list.gameObject.SetActive(true);
+			Assert.False(current.gameObject.activeSelf);
 			Assert.Equal(new[] { "300 icon_currency", "1 box_rare" }, Rows(button.GetComponent<ShopBundleData>().group));
 
 			game.Profile.starter_pack.is_available = false;
@@ -412,10 +420,23 @@ public class ShopTests
 			game.Server.ReceiptsValid = true;
 			confirmation.Buy();
 			Assert.False(confirmation.gameObject.activeSelf);
-			Assert.True(EngineHost.RunUntil(() => !game.Profile.starter_pack.is_available, 5f));
+			Assert.True(EngineHost.RunUntil(() => !button.gameObject.activeSelf, 5f));
+			Assert.False(game.Profile.starter_pack.is_available);
 			Assert.Equal(1, game.Profile.units.Find(u => u.name == "golem").level);
 			Assert.Equal(800, game.Profile.gems);
 			Assert.Equal(new[] { "box_rare" }, game.Profile.gachas.Select(g => g.type));
+
+			// The debug panel's targeted bundle, bought with the delivery panel off (the list hears SHOP_BUNDLE_REFRESH).
+			game.Profile.current_bundle = new ShopBundle { finished = DateTime.UtcNow.AddDays(1), is_available = true };
+			SRDebug.Instance.ShowDebugPanel();
+			SROptions.Current.SetTargetedBundle_6();
+			Assert.True(EngineHost.RunUntil(() => current.gameObject.activeSelf, 5f));
+			current.gameObject.SendMessage("OnClick");
+			WithGlobal("USE_SHOP_DELIVERY_PANEL", "0", () => {
+				confirmation.Buy();
+				Assert.True(EngineHost.RunUntil(() => !current.gameObject.activeSelf, 5f));
+			});
+			Assert.Equal(1300, game.Profile.gems);
 		}
 	}
 
