@@ -130,19 +130,68 @@ public class ShopTests
 		}
 	}
 
+	/// <summary>
+	/// The shop offers' panel with its row prefab and confirmation, opened once the offers are reported.
+	/// </summary>
+	static ShopOffersManager Offers(Game game)
+	{
+		Assert.True(EngineHost.RunUntil(() => ShopOffersDownloader.Instance.offersDownloaded && game.ServerProfile.shopOffers.offer.Count == 2, 10f));
+		var panel = Ui.Make<ShopOffersManager>("Offers");
+		panel.grid = Ui.Make<UIGrid>("grid", panel.gameObject);
+		var row = Ui.Prefab<ShopOfferBundle>("Offer");
+		row.title = Ui.Make<UILabel>("title", row.gameObject);
+		panel.shop_offer_prefab = row.gameObject;
+		var confirmation = panel.confirmationPopup = Ui.Make<ShopOfferConfirmation>("Confirmation");
+		confirmation.title = Ui.Make<UILabel>("title", confirmation.gameObject);
+		confirmation.price = Ui.Make<UILabel>("price", confirmation.gameObject);
+		panel.gameObject.SetActive(true);
+		return panel;
+	}
+
+	static void Open(ShopOffersManager offers, string title)
+	{
+		offers.grid.GetComponentsInChildren<ShopOfferBundle>().Single(r => r.title.text == title).gameObject.SendMessage("OnClick");
+		Assert.Equal(title, offers.confirmationPopup.title.text);
+	}
+
 	[Fact]
-	public void AnOfferBoughtFromTheStoreUnlocksItsHero()
+	public void AnOfferBoughtFromItsRowInTheStoreUnlocksItsHero()
 	{
 		using (var game = new Game())
 		{
 			StoreReady();
-			Assert.True(EngineHost.RunUntil(() => ShopOffersDownloader.Instance.offersDownloaded && game.ServerProfile.shopOffers.offer.Count == 2, 10f));
+			ShopOffersManager offers = Offers(game);
+			Open(offers, "Unlock the Golem");
+			Assert.Equal("0.99 USD", offers.confirmationPopup.price.text);
 			StoreHost.answer = StoreHost.Answer.Paid;
 			game.Server.ReceiptsValid = true;
-			IAPManager.instance.OnPurchaseClicked("offer_unlock_golem");
+			offers.confirmationPopup.Buy();
+			Assert.False(offers.confirmationPopup.gameObject.activeSelf);
 			Assert.True(EngineHost.RunUntil(() => Model.ShopOffers.IsBought(game.Profile, "offer_unlock_golem"), 5f));
 			Assert.Equal(1, game.Profile.units.Find(u => u.name == "golem").level);
 			Assert.Equal(new[] { "offer_price_1" }, StoreHost.Confirmed);
+		}
+	}
+
+	[Fact]
+	public void AnOfferPricedInGemsIsBoughtByTheServerOnlyWithEnoughGems()
+	{
+		using (var game = new Game())
+		{
+			ShopOffersManager offers = Offers(game);
+			Open(offers, "Knight tokens");
+			Assert.Equal("150", offers.confirmationPopup.price.text);
+			lock (game.Server) game.ServerProfile.gems = 100;
+			offers.confirmationPopup.Buy();
+			Assert.True(EngineHost.RunUntil(() => game.Profile.gems == 100, 5f));
+			Assert.False(Model.ShopOffers.IsBought(game.ServerProfile, "offer_tokens_knight"));
+
+			lock (game.Server) game.ServerProfile.gems = 500;
+			Open(offers, "Knight tokens");
+			offers.confirmationPopup.Buy();
+			Assert.True(EngineHost.RunUntil(() => Model.ShopOffers.IsBought(game.Profile, "offer_tokens_knight"), 5f));
+			Assert.Equal(400, game.ServerProfile.gems);
+			Assert.Equal(30, game.ServerProfile.tokens.Find(t => t.id == "knight").quantity);
 		}
 	}
 
@@ -328,8 +377,15 @@ public class ShopTests
 		}
 	}
 
+	static ShopBundleButton BundleButton(string name, GameObject parent)
+	{
+		var button = Ui.Make<ShopBundleButton>(name, parent);
+		button.GetComponent<ShopBundleData>().group = Group(button.gameObject);
+		return button;
+	}
+
 	[Fact]
-	public void ABundleButtonOpensItsConfirmationOnlyWhileAvailableAndBuyingThereUnlocksTheHero()
+	public void TheShopListsTheProfilesBundlesAndABundleBoughtThereIsNoLongerOpened()
 	{
 		using (var game = new Game())
 		{
@@ -342,13 +398,14 @@ public class ShopTests
 			ClientSession.instance.Send("ProfileRequest");
 			Assert.True(EngineHost.RunUntil(() => game.Profile.starter_pack != null, 5f));
 
-			var confirmation = Ui.Make<ShopBundleConfirmation>("Confirmation");
+			var list = Ui.Make<ShopBundleList>("Bundles");
+			var confirmation = list.confirmation = Ui.Make<ShopBundleConfirmation>("Confirmation");
 			confirmation.data = Ui.Make<ShopBundleData>("data", confirmation.gameObject);
 			confirmation.data.group = Group(confirmation.data.gameObject);
-			var button = Ui.Make<ShopBundleButton>("Bundle");
-			button.GetComponent<ShopBundleData>().group = Group(button.gameObject);
-			button.gameObject.SetActive(true);
-			button.Initialize(game.Profile.starter_pack, confirmation);
+			ShopBundleButton button = list.starterPack = BundleButton("Starter", list.gameObject);
+			ShopBundleButton current = list.currentBundle = BundleButton("Current", list.gameObject);
+			list.gameObject.SetActive(true);
+			Assert.False(current.gameObject.activeSelf);
 			Assert.Equal(new[] { "300 icon_currency", "1 box_rare" }, Rows(button.GetComponent<ShopBundleData>().group));
 
 			game.Profile.starter_pack.is_available = false;
@@ -363,10 +420,23 @@ public class ShopTests
 			game.Server.ReceiptsValid = true;
 			confirmation.Buy();
 			Assert.False(confirmation.gameObject.activeSelf);
-			Assert.True(EngineHost.RunUntil(() => !game.Profile.starter_pack.is_available, 5f));
+			Assert.True(EngineHost.RunUntil(() => !button.gameObject.activeSelf, 5f));
+			Assert.False(game.Profile.starter_pack.is_available);
 			Assert.Equal(1, game.Profile.units.Find(u => u.name == "golem").level);
 			Assert.Equal(800, game.Profile.gems);
 			Assert.Equal(new[] { "box_rare" }, game.Profile.gachas.Select(g => g.type));
+
+			// The debug panel's targeted bundle, bought with the delivery panel off (the list hears SHOP_BUNDLE_REFRESH).
+			game.Profile.current_bundle = new ShopBundle { finished = DateTime.UtcNow.AddDays(1), is_available = true };
+			SRDebug.Instance.ShowDebugPanel();
+			SROptions.Current.SetTargetedBundle_6();
+			Assert.True(EngineHost.RunUntil(() => current.gameObject.activeSelf, 5f));
+			current.gameObject.SendMessage("OnClick");
+			WithGlobal("USE_SHOP_DELIVERY_PANEL", "0", () => {
+				confirmation.Buy();
+				Assert.True(EngineHost.RunUntil(() => !current.gameObject.activeSelf, 5f));
+			});
+			Assert.Equal(1300, game.Profile.gems);
 		}
 	}
 
