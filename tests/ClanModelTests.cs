@@ -45,6 +45,8 @@ public class ClanModelTests
 		Assert.Equal("TID_GEN_COLEADER", Clans.Role(Clans.Credentials.CO_ADMIN));
 		Assert.Equal("TID_GEN_MEMBER", Clans.Role(Clans.Credentials.MEMBER));
 		Assert.Equal("TID_GEN_PRIVATE", Clans.Visibility(Clans.Access.PRIVATE));
+		Assert.Equal("TID_GEN_HIDEN", Clans.Visibility(Clans.Access.HIDDEN));
+		Assert.Equal("TID_GEN_PUBLIC", Clans.Visibility(Clans.Access.PUBLIC));
 		Clans.updatePlayerClanInfo(member, new ClanInfo { name = "Wolves", banner = "1-2-3" });
 		Assert.Equal("Wolves", member.pub.clan.name);
 		Assert.Equal("1-2-3", member.pub.clan.banner);

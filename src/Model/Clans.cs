@@ -258,11 +258,11 @@ public static class Clans
 	public static string Visibility(Access access) {
 		switch (access) {
 		case Access.HIDDEN:
-			return "TID_GEN_PUBLIC";
+			return "TID_GEN_HIDEN";
 		case Access.PRIVATE:
 			return "TID_GEN_PRIVATE";
 		}
-		return "TID_GEN_HIDEN";
+		return "TID_GEN_PUBLIC";
 	}
 
 	public static Credentials getUserCredentials(Clan clan, PublicProfile member) {
