@@ -368,6 +368,7 @@ sealed class ClanScreens
 		GameObject go = widget.gameObject;
 		widget.nameLbl = Label("Name", go);
 		widget.levelLbl = Label("Level", go);
+		widget.descriptionTextLbl = Label("Description", go);
 		widget.unitSprite = Ui.Make<UI2DSprite>("Boss", go);
 		widget.hpBar = Ui.Make<UISprite>("Health", go);
 		widget.panelQuestInfo = Child("QuestInfo", go);

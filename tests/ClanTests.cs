@@ -407,6 +407,7 @@ public class ClanTests
 			ClanChallengeWidget widget = ClanScreens.BossWidget();
 			widget.gameObject.SetActive(true);
 			Assert.Equal("TID_UNIT_DRAGON", widget.nameLbl.text);
+			Assert.Equal("A winged beast whose fire scorches whole lanes", widget.descriptionTextLbl.text);
 			Assert.Equal("dragon_hud", widget.unitSprite.sprite2D.name);
 			Assert.Equal("1", widget.levelLbl.text);
 			Assert.Equal(1f, widget.hpBar.fillAmount);
