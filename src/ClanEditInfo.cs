@@ -44,6 +44,7 @@ public class ClanEditInfo : MonoBehaviour
 	    this.clan = clan;
 		clanID = clan.info.id;
 		clan_name.text = clan.info.name;
+		clan_description.GetComponent<UIInput>().value = clan.info.desc;
 		clan_description.GetComponent<UILabel>().text = !string.IsNullOrEmpty(clan.info.desc) ? clan.info.desc : InGame.Utils.LocUtils.Localize("TID_DESC_CLAN");
 		current_banner = clan.info.banner;
         clan_banner.GetComponent<ClanBanner>().init(current_banner);
