@@ -203,6 +203,8 @@ public class ClanManager : MonoBehaviour
 	{
 		clanId = null;
 		clan = null;
+		// ClanKicked comes before the profile: the screens see the player without a clan at once.
+		PlayerProfile.Instance.data.pub.clan = null;
 		Messenger.Broadcast(MessengerEventsEnum.CLAN_YOU_LEFT);
 	}
 
