@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// A clan's header: banner, name, flag, members against capacity and points (the members'
-/// scores). The edit button shows on the player's own clan when the player may edit it, and opens
-/// the editor (CLAN_EDIT_INFO); the info button opens the clan's description.
+/// scores). The edit button shows on the player's own clan when the player may edit it, follows
+/// role changes, and opens the editor (CLAN_EDIT_INFO); the info button opens the clan's description.
 /// </summary>
 public class SlotHeaderClanInfo : MonoBehaviour
 {
@@ -18,6 +18,18 @@ public class SlotHeaderClanInfo : MonoBehaviour
 
 	Clan clan;
 
+	void Awake()
+	{
+		Messenger<string>.AddListener(MessengerEventsEnum.CLAN_PROMOTE, roleChanged);
+		Messenger<string>.AddListener(MessengerEventsEnum.CLAN_DEMOTE, roleChanged);
+	}
+
+	void OnDestroy()
+	{
+		Messenger<string>.RemoveListener(MessengerEventsEnum.CLAN_PROMOTE, roleChanged);
+		Messenger<string>.RemoveListener(MessengerEventsEnum.CLAN_DEMOTE, roleChanged);
+	}
+
 	public void init(Clan clan)
 	{
 		this.clan = clan;
@@ -29,6 +41,11 @@ public class SlotHeaderClanInfo : MonoBehaviour
 		trophies.text = Model.Clans.getClanScore(clan, Content.Parser).ToString();
 		buttonEdit.SetActive(Model.Clans.isMyClan(clan.info.id, me)
 			&& Model.CredentialsUtils.CanEditClan(Model.Clans.CredentialsOf(clan, me.id)));
+	}
+
+	void roleChanged(string playerId)
+	{
+		if (clan != null) init(clan);
 	}
 
 	public void showInfo()
