@@ -297,6 +297,45 @@ public class ClanTests
 	}
 
 	[Fact]
+	public void ACoLeaderEditsOnlyTheFlagTheHeaderFollowsTheRoleAndAKickedPlayerSeesNoClan()
+	{
+		using (var game = new Game("device-a"))
+		using (var b = new RemotePlayer(game.Server, "device-b"))
+		{
+			string fish = CreateClan(b, "Fishers", "us", Model.Clans.Access.PUBLIC);
+			lock (game.Server) game.Server.Clans[fish].info.desc = "Fish first, fight later";
+			var ui = new ClanScreens(true);
+			Messenger<string>.Broadcast(MessengerEventsEnum.CLAN_JOIN, fish);
+			Until(() => ui.Header.clanName.text == "Fishers");
+			Assert.False(ui.Header.buttonEdit.activeSelf);
+			string me = game.Profile.pub.id;
+
+			// Made co-leader, the player gets the edit button and changes only the flag.
+			b.Request(Model.Clans.PROMOTE_PLAYER, Model.Clans.PROMOTE_PLAYER, me);
+			b.Request(Model.Clans.PROMOTE_PLAYER, Model.Clans.PROMOTE_PLAYER, me);
+			Until(() => ui.Header.buttonEdit.activeSelf && game.Profile.pub.clan.credentials == Model.Clans.Credentials.CO_ADMIN);
+			Click(ui.Header.buttonEdit);
+			ui.Edit.onClickChangeFlag();
+			Click(Slots<UIButton>(ui.Edit.containerFlags.GetComponent<SelectCountryFlag>().grid)[2]);
+			Click(ui.Edit.button_update);
+			Assert.Equal(Model.Clans.UpdateInfo.Flag, b.WaitFor<ClanInfoUpdate>(Model.Clans.UPDATE_INFO).flags);
+			lock (game.Server) Assert.Equal("Fish first, fight later", game.Server.Clans[fish].info.desc);
+			Until(() => ui.Header.flag.flag.spriteName == "es");
+
+			// Demoted while the hub is closed: reopened, the header has no edit button.
+			ui.Hub.gameObject.SetActive(false);
+			b.Request(Model.Clans.DEMOTE_PLAYER, Model.Clans.DEMOTE_PLAYER, me);
+			Until(() => game.Profile.pub.clan.credentials == Model.Clans.Credentials.ELDER);
+			ui.Hub.gameObject.SetActive(true);
+			Assert.True(ui.Hub.panelClan.activeSelf && !ui.Header.buttonEdit.activeSelf);
+
+			// Kicked while the hub is open: the no-clan view, without reopening it.
+			b.Send(Model.Clans.KICK, me);
+			Until(() => ui.Hub.panelNoClan.activeSelf && !ui.Hub.panelClan.activeSelf);
+		}
+	}
+
+	[Fact]
 	public void AFriendIsInvitedToThePrivateClanAndMembersChat()
 	{
 		using (var game = new Game("device-a"))
