@@ -19,7 +19,8 @@ public static class Scenes
 
 	/// <summary>
 	/// Registers the GameFlow scene: the game's managers, with the session's settings pointing at
-	/// the game server (port) and its content (contentURL).
+	/// the game server (port) and its content (contentURL), and the connection error and
+	/// permission popups (hidden), each with its button.
 	/// </summary>
 	public static void RegisterGameFlow(int port, string contentURL)
 	{
@@ -38,6 +39,17 @@ public static class Scenes
 			Manager<ClanChatManager>();
 			Manager<InboxManager>();
 			Manager<Tutorial>();
+			var error = Root("ConnectionError").AddComponent<ConnectionError>();
+			error.popup = Part("Popup", error.gameObject);
+			error.popup.SetActive(false);
+			error.message = Part<UILabel>("Message", error.popup);
+			EventDelegate.Add(Part<UIButton>("Retry", error.popup).onClick, error.Retry);
+			error.gameObject.SetActive(true);
+			var permission = Root("PermissionRequest").AddComponent<PermissionRequest>();
+			permission.popup = Part("Popup", permission.gameObject);
+			permission.popup.SetActive(false);
+			EventDelegate.Add(Part<UIButton>("Accept", permission.popup).onClick, permission.Accept);
+			permission.gameObject.SetActive(true);
 		});
 	}
 

@@ -416,11 +416,7 @@ public class DebugPanelTests
 	{
 		using (var game = new Game())
 		{
-			var error = Ui.Make<ConnectionError>("ConnectionError");
-			error.popup = Ui.Make<Transform>("Popup", error.gameObject).gameObject;
-			error.popup.SetActive(false);
-			error.message = Ui.Make<UILabel>("Message", error.popup);
-			error.gameObject.SetActive(true);
+			var error = UnityEngine.Object.FindObjectOfType<ConnectionError>();
 			Open().TriggerTimeout();
 			Assert.True(error.popup.activeSelf);
 			Assert.Equal("Ping was too high", error.message.text);
@@ -428,32 +424,27 @@ public class DebugPanelTests
 
 			bool restarted = false;
 			ClientSession.instance.OnSessionRestart += () => restarted = true;
-			error.Retry();
+			UnityEngine.GameObject.Find("Retry").SendMessage("OnClick");
 			Wait(() => restarted);
 			Assert.False(error.popup.activeSelf);
-			UnityEngine.Object.Destroy(error.gameObject);
-			EngineHost.Frame();
 		}
 	}
 
 	[Fact]
 	public void RequestPermissionsAsksThePlayerThenTheDevice()
 	{
-		EngineHost.Reset();
-		var request = Ui.Make<PermissionRequest>("Permission");
-		request.popup = Ui.Make<Transform>("Popup", request.gameObject).gameObject;
-		request.popup.SetActive(false);
-		request.gameObject.SetActive(true);
-		SROptions.Current.RequestPermissions();
-		Assert.True(request.popup.activeSelf);
-		var log = new System.IO.StringWriter();
-		var console = Console.Out;
-		Console.SetOut(log);
-		request.Accept();
-		Console.SetOut(console);
-		Assert.False(request.popup.activeSelf);
-		Assert.Contains("Storage permissions granted!", log.ToString());
-		UnityEngine.Object.Destroy(request.gameObject);
-		EngineHost.Frame();
+		using (new Game())
+		{
+			var request = UnityEngine.Object.FindObjectOfType<PermissionRequest>();
+			Open().RequestPermissions();
+			Assert.True(request.popup.activeSelf);
+			var log = new System.IO.StringWriter();
+			var console = Console.Out;
+			Console.SetOut(log);
+			UnityEngine.GameObject.Find("Accept").SendMessage("OnClick");
+			Console.SetOut(console);
+			Assert.False(request.popup.activeSelf);
+			Assert.Contains("Storage permissions granted!", log.ToString());
+		}
 	}
 }
