@@ -18,10 +18,16 @@ public class ClanChatManager : MonoBehaviour
 
 	void Awake()
 	{
-		Instance = this;
-		DontDestroyOnLoad(gameObject);
-		Messenger.AddListener(MessengerEventsEnum.CLAN_DATA_LOADED, ClanLoaded);
-		Messenger.AddListener(MessengerEventsEnum.CLAN_YOU_LEFT, Left);
+		// Keeps a single instance across scene loads; later copies destroy themselves.
+		if (Instance != null)
+			Destroy(gameObject);
+		else
+		{
+			Instance = this;
+			DontDestroyOnLoad(gameObject);
+			Messenger.AddListener(MessengerEventsEnum.CLAN_DATA_LOADED, ClanLoaded);
+			Messenger.AddListener(MessengerEventsEnum.CLAN_YOU_LEFT, Left);
+		}
 	}
 
 	void Start()

@@ -38,11 +38,17 @@ public class ClanManager : MonoBehaviour
 
 	void Awake()
 	{
-		Instance = this;
-		DontDestroyOnLoad(gameObject);
-		Messenger<string>.AddListener(MessengerEventsEnum.CLAN_JOIN, Join);
-		Messenger<string>.AddListener(MessengerEventsEnum.CLAN_JOIN_REQUEST, JoinRequest);
-		Messenger<string>.AddListener(MessengerEventsEnum.CLAN_INVITE, Invite);
+		// Keeps a single instance across scene loads; later copies destroy themselves.
+		if (Instance != null)
+			Destroy(gameObject);
+		else
+		{
+			Instance = this;
+			DontDestroyOnLoad(gameObject);
+			Messenger<string>.AddListener(MessengerEventsEnum.CLAN_JOIN, Join);
+			Messenger<string>.AddListener(MessengerEventsEnum.CLAN_JOIN_REQUEST, JoinRequest);
+			Messenger<string>.AddListener(MessengerEventsEnum.CLAN_INVITE, Invite);
+		}
 	}
 
 	void Start()

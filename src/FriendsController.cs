@@ -15,9 +15,15 @@ public class FriendsController : MonoBehaviour
 
 	void Awake()
 	{
-		Instance = this;
-		DontDestroyOnLoad(gameObject);
-		RequestFriendId = string.Empty;
+		// Keeps a single instance across scene loads; later copies destroy themselves.
+		if (Instance != null)
+			Destroy(gameObject);
+		else
+		{
+			Instance = this;
+			DontDestroyOnLoad(gameObject);
+			RequestFriendId = string.Empty;
+		}
 	}
 
 	/// <summary>

@@ -38,8 +38,14 @@ public class FriendsManager : MonoBehaviour
 
 	void Awake()
 	{
-		Instance = this;
-		DontDestroyOnLoad(gameObject);
+		// Keeps a single instance across scene loads; later copies destroy themselves.
+		if (Instance != null)
+			Destroy(gameObject);
+		else
+		{
+			Instance = this;
+			DontDestroyOnLoad(gameObject);
+		}
 	}
 
 	void Start()

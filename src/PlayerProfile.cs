@@ -13,8 +13,14 @@ public class PlayerProfile : MonoBehaviour
 
 	void Awake()
 	{
-		Instance = this;
-		DontDestroyOnLoad(gameObject);
+		// Keeps a single instance across scene loads; later copies destroy themselves.
+		if (Instance != null)
+			Destroy(gameObject);
+		else
+		{
+			Instance = this;
+			DontDestroyOnLoad(gameObject);
+		}
 	}
 
 	void Start()

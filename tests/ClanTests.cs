@@ -47,7 +47,7 @@ public class ClanTests
 	/// <summary>
 	/// A remote player creates a clan (the answer and its profile taken) and gives its id.
 	/// </summary>
-	static string CreateClan(RemotePlayer player, string name, string flag, Model.Clans.Access access)
+	internal static string CreateClan(RemotePlayer player, string name, string flag, Model.Clans.Access access)
 	{
 		var info = new ClanInfo { name = name, banner = "1-1-1", countryflag = flag, access = access };
 		Message message = Message.Create(Model.Clans.CREATE_CLAN);

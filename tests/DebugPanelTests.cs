@@ -44,17 +44,25 @@ public class DebugPanelTests
 	}
 
 	[Fact]
-	public void ASceneOptionLoadsItsSceneAndTheSessionStays()
+	public void GameFlowLoadedAgainKeepsOneSessionAndProfileAndAClanJoinReachesTheServerOnce()
 	{
 		using (var game = new Game())
+		using (var b = new RemotePlayer(game.Server, "device-b"))
 		{
-			bool built = false;
-			EngineHost.RegisterScene("Main_Menu", () => built = true);
 			ClientSession session = ClientSession.instance;
-			Open().Main_Menu();
+			PlayerProfile profile = PlayerProfile.Instance;
+			var error = UnityEngine.Object.FindObjectOfType<ConnectionError>();
+			Open().GameFlow();
 			EngineHost.Frame();
-			Assert.True(built);
+			Assert.NotSame(error, UnityEngine.Object.FindObjectOfType<ConnectionError>());
+
+			int answers = 0;
+			session.OnMessage += m => answers += m.Type == Model.Clans.JOIN_ANSWER ? 1 : 0;
+			Messenger<string>.Broadcast(MessengerEventsEnum.CLAN_JOIN, ClanTests.CreateClan(b, "Dragons", "us", Model.Clans.Access.PUBLIC));
+			Wait(() => ClanManager.Instance.clan != null);
+			Assert.Equal(1, answers);
 			Assert.Same(session, ClientSession.instance);
+			Assert.Same(profile, PlayerProfile.Instance);
 			Assert.True(ClientSession.IsConnected);
 		}
 	}

@@ -38,9 +38,15 @@ namespace Lanes
 
 		void Awake()
 		{
-			instance = this;
-			DontDestroyOnLoad(gameObject);
-			Connect();
+			// Keeps a single instance across scene loads; later copies destroy themselves.
+			if (instance != null)
+				Destroy(gameObject);
+			else
+			{
+				instance = this;
+				DontDestroyOnLoad(gameObject);
+				Connect();
+			}
 		}
 
 		void Connect()
@@ -125,7 +131,11 @@ namespace Lanes
 
 		void OnDestroy()
 		{
-			Disconnect();
+			// A later copy never connected; the live session stays.
+			if (instance == this)
+			{
+				Disconnect();
+			}
 		}
 
 		void Disconnect()
