@@ -1,7 +1,7 @@
 // The start: plays Unity's part and no more. It starts the game server stand-in on free loopback
-// ports, runs the first scene (Splash), which loads GameFlow (the game's managers), runs frames
-// until the session is logged in and the content, the profile, the social wall and the shop offers
-// are loaded, and prints what happened.
+// ports, registers the scenes (GameFlow, the game's managers, and the battle scenes), runs the
+// first scene (Splash), which loads GameFlow, runs frames until the session is logged in and the
+// content, the profile, the social wall and the shop offers are loaded, and prints what happened.
 using System;
 using Lanes;
 using UnityEngine;
@@ -15,6 +15,7 @@ static class Program
 			server.Start();
 			Console.WriteLine("Game server stand-in on 127.0.0.1:" + server.Port + ", content at " + server.ContentURL);
 			Scenes.RegisterGameFlow(server.Port, server.ContentURL);
+			Scenes.RegisterBattle();
 			Scenes.Splash(1f);
 			bool ready = EngineHost.RunUntil(() => ClientSession.IsConnected && Content.Downloaded
 				&& PlayerProfile.Instance != null && PlayerProfile.Instance.data != null

@@ -16,7 +16,6 @@ public class BattleTests
 {
 	static GameManager StartBattle(GameStartInfo info = null)
 	{
-		Scenes.RegisterBattle();
 		SceneManager.LoadScene("Battle");
 		EngineHost.Frame();
 		if (info != null)

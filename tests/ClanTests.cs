@@ -430,7 +430,6 @@ public class ClanTests
 			Assert.StartsWith("Ends in ", widget.timerLbl.text);
 			Assert.False(widget.userTakingQuest.gameObject.activeSelf);
 			Assert.Equal("60", widget.rewardCommonAmountLbl.text);
-			Scenes.RegisterBattle();
 			Click(widget.fightButton);
 			Until(() => FightLauncher.Launches.Count == 1);
 			FightLauncher.Launch launch = FightLauncher.Launches[0];

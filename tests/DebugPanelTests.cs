@@ -36,7 +36,6 @@ public class DebugPanelTests
 
 	static GameManager StartBattle()
 	{
-		Scenes.RegisterBattle();
 		SceneManager.LoadScene("Battle");
 		EngineHost.Frame();
 		Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetSimulation() != null, 10f));

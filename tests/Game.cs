@@ -22,6 +22,7 @@ sealed class Game : IDisposable
 		Server.Start();
 		SystemInfo.deviceUniqueIdentifier = device;
 		Scenes.RegisterGameFlow(Server.Port, Server.ContentURL);
+		Scenes.RegisterBattle();
 		Scenes.Splash(0f);
 		Assert.True(EngineHost.RunUntil(() => ClientSession.IsConnected && Content.Downloaded
 			&& PlayerProfile.Instance != null && PlayerProfile.Instance.data != null, 20f));
