@@ -187,7 +187,7 @@ public class ShopTests
 				IAPManager.instance.OnPurchaseClicked("gems_package_1");
 				Assert.True(EngineHost.RunUntil(() => popups.succed.activeSelf, 5f));
 				Assert.Equal("100", popups.value_gems.text);
-				Assert.Equal("TID_PURCHASE_SUCCES", popups.description.text);
+				Assert.Equal("Purchase complete!", popups.description.text);
 				Assert.True(popups.clanReward.activeSelf);
 				Assert.Equal("bg_3", popups.clanBanner.bg.spriteName);
 				Assert.Equal(600, game.Profile.gems);
@@ -279,7 +279,7 @@ public class ShopTests
 			Assert.False(popup.collectButton.activeSelf);
 			Assert.Equal("2h 0m", popup.countdown.text);
 			Assert.Equal("10d 0h", popup.expiration.text);
-			Assert.Equal("TID_DAILY_GEMS_WAIT_DESC", popup.description.text);
+			Assert.Equal("Your next daily gems come in", popup.description.text);
 			popup.Collect();
 			Assert.True(EngineHost.RunUntil(() => !popup.gameObject.activeSelf, 5f));
 			Assert.Equal(500, game.Profile.gems);
@@ -293,7 +293,7 @@ public class ShopTests
 			controller.Show();
 			EngineHost.Frame();
 			Assert.True(popup.collectButton.activeSelf);
-			Assert.Equal("TID_DAILY_GEMS_CLAIM_DESC", popup.description.text);
+			Assert.Equal("Your daily gems are ready: collect them", popup.description.text);
 			popup.Collect();
 			Assert.Equal(800, game.Profile.gems);
 			Assert.True(EngineHost.RunUntil(() => !popup.gameObject.activeSelf, 5f));
