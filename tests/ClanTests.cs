@@ -47,7 +47,7 @@ public class ClanTests
 	/// <summary>
 	/// A remote player creates a clan (the answer and its profile taken) and gives its id.
 	/// </summary>
-	static string CreateClan(RemotePlayer player, string name, string flag, Model.Clans.Access access)
+	internal static string CreateClan(RemotePlayer player, string name, string flag, Model.Clans.Access access)
 	{
 		var info = new ClanInfo { name = name, banner = "1-1-1", countryflag = flag, access = access };
 		Message message = Message.Create(Model.Clans.CREATE_CLAN);
@@ -470,7 +470,6 @@ public class ClanTests
 			Assert.StartsWith("Ends in ", widget.timerLbl.text);
 			Assert.False(widget.userTakingQuest.gameObject.activeSelf);
 			Assert.Equal("60", widget.rewardCommonAmountLbl.text);
-			Scenes.RegisterBattle();
 			Click(widget.fightButton);
 			Until(() => FightLauncher.Launches.Count == 1);
 			FightLauncher.Launch launch = FightLauncher.Launches[0];
