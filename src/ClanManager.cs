@@ -9,8 +9,8 @@ using UnityEngine;
 /// kept in clan once its ClanLoadAnswer comes, then CLAN_DATA_LOADED and CLAN_QUEST_REFRESH are
 /// broadcast, and CLAN_CREATED or CLAN_JOINED for a clan the player entered since the game started;
 /// a clan the profile no longer names (left, kicked, disbanded) gives CLAN_YOU_LEFT. It sends the
-/// clan actions the screens broadcast (CLAN_JOIN, CLAN_JOIN_REQUEST, CLAN_INVITE) and the promote,
-/// demote and kick of a member. The server tells every member of a promote or demote, of a new
+/// clan actions the screens broadcast (CLAN_JOIN, CLAN_JOIN_REQUEST, CLAN_INVITE) and the promote
+/// and demote of a member. The server tells every member of a promote or demote, of a new
 /// clan info, of a boss fight's end and of a member coming online or leaving, applied here to the
 /// clan and broadcast.
 /// </summary>
@@ -102,11 +102,6 @@ public class ClanManager : MonoBehaviour
 	public void Demote(string playerId)
 	{
 		ClientSession.instance.Send(Model.Clans.DEMOTE_PLAYER, playerId);
-	}
-
-	public void Kick(string playerId)
-	{
-		ClientSession.instance.Send(Model.Clans.KICK, playerId);
 	}
 
 	void OnMessage(Message m)

@@ -18,7 +18,8 @@ public class CollectableItem : MonoBehaviour
 	TweenPosition flight;
 
 	/// <summary>
-	/// The clan rewards also give two texts, read by nothing yet.
+	/// The item flies to target's object (unless a destination is set); the type and the two texts
+	/// the clan rewards also give are not shown.
 	/// </summary>
 	public void init(GetWorldPosition.Objects target, Type type, string text = "", string extra = "")
 	{

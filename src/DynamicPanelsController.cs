@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The menu's popups and the panels opened on demand: each show* opens its panel and hands it what
-/// it shows. The player profile popup's buttons promote, demote or kick the player it shows; the
+/// it shows. The player profile popup's buttons promote or demote the player it shows; the
 /// confirmation popup's button broadcasts its event with the id of the clan it was given.
 /// </summary>
 public class DynamicPanelsController : MonoBehaviour
@@ -93,11 +93,6 @@ public class DynamicPanelsController : MonoBehaviour
 	public void demotePlayer()
 	{
 		ClanManager.Instance.Demote(playerShown.id);
-	}
-
-	public void kickPlayer()
-	{
-		ClanManager.Instance.Kick(playerShown.id);
 	}
 
 	/// <summary>

@@ -1,24 +1,12 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Launches battles in rooms: the config's battle scene is loaded, and its GameManager asks the
-/// server for the match of GameManager.NextGameMode. Each launch is kept in Launches (the room, its
-/// password, the config and whether the room is private).
+/// server for the match of GameManager.NextGameMode.
 /// </summary>
 public static class FightLauncher
 {
-	public class Launch
-	{
-		public string room;
-		public string password;
-		public BattleConfig config;
-		public bool isPrivate;
-	}
-
-	public static readonly List<Launch> Launches = new List<Launch>();
-
 	/// <summary>
 	/// A new room name that no one else knows.
 	/// </summary>
@@ -29,7 +17,6 @@ public static class FightLauncher
 
 	public static void LaunchOnRoom(string room, string password, BattleConfig config, bool isPrivate)
 	{
-		Launches.Add(new Launch { room = room, password = password, config = config, isPrivate = isPrivate });
 		SceneManager.LoadScene(config.sceneId);
 	}
 }

@@ -1,13 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The battle's looks: the unit shown as selected.
+/// The battle's looks: the highlight of the selected unit, which is art (missing here).
 /// </summary>
 public class VisualManager : MonoBehaviour
 {
 	public static VisualManager Instance { get; private set; }
-
-	public GameObject SelectedUnit { get; private set; }
 
 	private void Awake()
 	{
@@ -19,13 +17,5 @@ public class VisualManager : MonoBehaviour
 	/// </summary>
 	public void SelectUnit(GameObject unit, bool selected)
 	{
-		if (selected)
-		{
-			SelectedUnit = unit;
-		}
-		else if (SelectedUnit == unit)
-		{
-			SelectedUnit = null;
-		}
 	}
 }

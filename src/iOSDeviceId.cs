@@ -7,7 +7,7 @@ using UnityEngine;
 public static class iOSDeviceId
 {
 	/// <summary>
-	/// Deletes the saved id; the device makes a new one when next asked.
+	/// Asks the device to delete the saved id: the stand-in only logs it.
 	/// </summary>
 	public static void deleteDeviceUID()
 	{

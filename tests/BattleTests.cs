@@ -391,7 +391,6 @@ public class BattleTests
 
 			Input.mousePosition = Camera.main.WorldToScreenPoint(knight.transform.position);
 			UICamera.fallThrough.SendMessage("OnClick");
-			Assert.Same(knight, VisualManager.Instance.SelectedUnit);
 			Assert.Equal(UnitType.Unit1, Hud_HeroDeploy.UnitSelected);
 			Assert.Equal(new[] { "Unit1" }, playerClicked);
 			Assert.Equal(knight.name + "/" + game.Profile.pub.id, clicked.Last());
@@ -399,7 +398,6 @@ public class BattleTests
 
 			Input.mousePosition = Camera.main.WorldToScreenPoint(tower.transform.position);
 			UICamera.fallThrough.SendMessage("OnClick");
-			Assert.Same(tower, VisualManager.Instance.SelectedUnit);
 			Assert.Equal(tower.name + "/opponent", clicked.Last());
 			Assert.Single(playerClicked);
 			Assert.False(ControlsHelper.IsOverFriendlyUnit());
@@ -409,7 +407,7 @@ public class BattleTests
 			Messenger<Parameters>.Broadcast(MessengerEventsEnum.SET_UNITS_CLICKABLE, parameters);
 			Input.mousePosition = Camera.main.WorldToScreenPoint(knight.transform.position);
 			UICamera.fallThrough.SendMessage("OnClick");
-			Assert.Same(tower, VisualManager.Instance.SelectedUnit);
+			Assert.Equal(tower.name + "/opponent", clicked.Last());
 		}
 	}
 

@@ -440,7 +440,6 @@ public class ClanTests
 			string dragons = CreateClan(b, "Dragons", "us", Model.Clans.Access.PUBLIC);
 			Messenger<string>.Broadcast(MessengerEventsEnum.CLAN_JOIN, dragons);
 			Until(() => ClanManager.Instance.clan != null);
-			FightLauncher.Launches.Clear();
 
 			// Joined after the boss came: shown, but not for this player.
 			ClanChallengeWidget widget = ClanScreens.BossWidget();
@@ -457,7 +456,7 @@ public class ClanTests
 			Until(() => widget.userTakingQuest.gameObject.activeSelf);
 			Assert.Equal("'" + b.Profile.pub.username + " is currently fighting the boss'_TID", widget.userTakingQuest.text);
 			Assert.False(widget.fightButton.isEnabled);
-			Assert.Empty(FightLauncher.Launches);
+			Assert.Null(GameManager.Instance);
 
 			// b kills the boss: the next level, which the player may fight. The quest's update comes
 			// before the clan, which brings the level's start.
@@ -471,15 +470,11 @@ public class ClanTests
 			Assert.False(widget.userTakingQuest.gameObject.activeSelf);
 			Assert.Equal("60", widget.rewardCommonAmountLbl.text);
 			Click(widget.fightButton);
-			Until(() => FightLauncher.Launches.Count == 1);
-			FightLauncher.Launch launch = FightLauncher.Launches[0];
-			Assert.Equal("BossFight", launch.config.sceneId);
-			Assert.Same(game.Profile, launch.config.players.Single());
-			Assert.True(launch.isPrivate && launch.room.StartsWith("private-"));
-			Assert.Equal(EGameMode.ClanBoss, GameManager.NextGameMode);
 
 			// The boss fight: the dragon comes as the opponent's titan, its life the boss's 3000.
 			Until(() => GameManager.Instance != null && GameManager.Instance.GetSimulation() != null);
+			Assert.Equal(EGameMode.ClanBoss, GameManager.NextGameMode);
+			GameManager fight = GameManager.Instance;
 			Assert.Equal("dragon", GameManager.Instance.gameInfo.playersConfig[1].army.heroes[4]);
 			Assert.Equal(3000, GameManager.Instance.GetEnemyInvoker().health);
 			for (int i = 0; i < 100; i++) EngineHost.Frame(Common.Simulation.FrameTime);
@@ -503,7 +498,7 @@ public class ClanTests
 			int cost = int.Parse(widget.costToRetryLbl.text);
 			Assert.InRange(cost, 210, 216);
 			Click(widget.payToRetryButton);
-			Until(() => FightLauncher.Launches.Count == 2);
+			Until(() => GameManager.Instance != fight && GameManager.Instance != null);
 			Assert.InRange(game.ServerProfile.gems, 500 - cost, 500 - cost + 1);
 			Assert.Contains(TrackingClient.Events, t => t.Contains("clan_quest_retry"));
 

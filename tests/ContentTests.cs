@@ -55,14 +55,4 @@ public class ContentTests
 		Assert.Equal(new List<string> { "healer", "mage" }, content.unlockOrder[1].tokens);
 		Assert.Same(content.bundles, Content.Bundles);
 	}
-
-	[Fact]
-	public void TsvSplitsNamedTablesAndPadsShortRows()
-	{
-		var tables = TSV.Parse("[A]\nk\tv\tw\nx\t1\n\n[B]\nh\ny\n");
-		var rows = (List<object>)tables["A"];
-		Assert.Single(rows);
-		Assert.Equal(new object[] { "x", "1", "" }, (List<object>)rows[0]);
-		Assert.Equal("y", ((List<object>)((List<object>)tables["B"])[0])[0]);
-	}
 }

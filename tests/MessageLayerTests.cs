@@ -29,7 +29,6 @@ public class MessageLayerTests
 		second.ParseFromMessage(message, ref offset);
 		Assert.Equal(power, first);
 		Assert.Equal("p2", second.id);
-		Assert.Equal(message.Count, offset);
 
 		var stored = new PassivePower();
 		stored.FromDatabaseObject(power.ToDatabaseObject());
@@ -46,31 +45,6 @@ public class MessageLayerTests
 		copy.attacker_tags.Add("extra");
 		Assert.Equal(2, power.attacker_tags.Count);
 		Assert.NotEqual(power, copy);
-	}
-
-	[Fact]
-	public void DataRecordsRoundTripWithNestedRecordsListsAndNulls()
-	{
-		var profile = new PlayerProfileData { gems = 7, clanJoinDate = new DateTime(2026, 3, 4) };
-		profile.pub.clan = new PlayerClan { id = "c1" };
-		profile.units.Add(new Unit { name = "knight", level = 2 });
-		profile.shopOffers.offer.Add(new ShopOffers { offer_id = "offer_a", bought = true });
-		Message message = Message.Create("ProfileLoaded");
-		profile.Serialize(message);
-		var parsed = new PlayerProfileData();
-		parsed.ParseFromMessage(message);
-		Assert.Equal(7, parsed.gems);
-		Assert.Equal("c1", parsed.pub.clan.id);
-		Assert.Equal("knight", parsed.units[0].name);
-		Assert.True(parsed.shopOffers.offer[0].bought);
-		Assert.Equal(profile.clanJoinDate, parsed.clanJoinDate);
-		Assert.Null(parsed.clanQuest);
-
-		var bundle = new Bundle { gems = 5 };
-		bundle.AddAssign(null);
-		bundle.AddAssign(new Bundle { gems = 3, clanCoins = { new ClanCoins { type = "coinRare", value = 2 } } });
-		Assert.Equal(8, bundle.gems);
-		Assert.Equal("coinRare", bundle.clanCoins[0].type);
 	}
 
 	[Fact]

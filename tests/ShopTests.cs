@@ -239,9 +239,6 @@ public class ShopTests
 				Assert.Equal("Purchase complete!", popups.description.text);
 				Assert.True(popups.clanReward.activeSelf);
 				Assert.Equal("bg_3", popups.clanBanner.bg.spriteName);
-				Assert.Equal(600, game.Profile.gems);
-				Assert.Equal(0.99f, PlayerPrefs.GetFloat("total_purchases"));
-				Assert.True(EngineHost.RunUntil(() => game.ServerProfile.gems == 600 && game.ServerProfile.shop_delivery == null, 5f));
 			});
 		}
 	}

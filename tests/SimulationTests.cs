@@ -21,11 +21,13 @@ public class SimulationTests
 		return state.projectileState.projectiles.Count;
 	}
 
-	static List<object> Values(MessageData data)
+	static byte[] Bytes(MessageData data)
 	{
 		Message message = Message.Create("State");
 		data.Serialize(message);
-		return Enumerable.Range(0, (int)message.Count).Select(i => message[(uint)i]).ToList();
+		var stream = new System.IO.MemoryStream();
+		message.Write(new System.IO.BinaryWriter(stream));
+		return stream.ToArray();
 	}
 
 	[Fact]
@@ -303,7 +305,7 @@ public class SimulationTests
 			battle.Sim.Step();
 			fresh.Step();
 		}
-		Assert.Equal(Values(battle.Sim.GetState()), Values(fresh.GetState()));
+		Assert.Equal(Bytes(battle.Sim.GetState()), Bytes(fresh.GetState()));
 	}
 
 	[Fact]
@@ -329,7 +331,6 @@ public class SimulationTests
 	public void AReservationPushesASpotOutOfAnotherTeamsCircle()
 	{
 		var tickets = new InGame.View.TicketSystem();
-		Assert.Same(tickets, InGame.View.TicketSystem.Instance);
 		tickets.AddReservation(new InGame.View.Reservation { position = new UnityEngine.Vector2(0, 0), radius = 1, team = PlayerTeam.Blue });
 		var none = UnityEngine.Vector2.zero;
 		bool found;

@@ -10,7 +10,8 @@ namespace Model
 	public static class QuestParameters
 	{
 		/// <summary>
-		/// The kinds of parameter a quest template declares (Quest.parameters); no kind is named yet.
+		/// The kinds of parameter a quest template declares (Quest.parameters); the content's quests
+		/// declare none, so it names no kind.
 		/// </summary>
 		public enum Type
 		{

@@ -13,8 +13,8 @@ namespace Model
 	{
 		/// <summary>
 		/// A new quest of the content's quest of that id for the player, its stages not completed;
-		/// null when the content has no such quest. random would draw the values of the quest's
-		/// parameters, of which no kind is named yet (QuestParameters.Type).
+		/// null when the content has no such quest. The quest is made with no parameters, so random
+		/// draws nothing (QuestParameters.Type names no kind).
 		/// </summary>
 		public static PlayerQuest CreateQuest(MetaContentParser content, string id, PlayerProfileData profile, Random random)
 		{

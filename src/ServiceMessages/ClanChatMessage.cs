@@ -7,7 +7,6 @@ namespace ServiceMessages
 	{
 		public string timestamp = string.Empty;
 		public PublicProfile sender;
-		public Model.Clans.ChatMessageType type;
 		public string text = string.Empty;
 	}
 }

@@ -13,8 +13,6 @@ namespace ServiceMessages
 
 		public string Type { get; private set; }
 
-		public uint Count { get { return (uint)values.Count; } }
-
 		public static Message Create(string type, params object[] args)
 		{
 			var message = new Message { Type = type };

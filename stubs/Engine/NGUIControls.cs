@@ -127,12 +127,6 @@ public class PropertyReference
 	public Component target;
 	public string name;
 
-	public PropertyReference(Component target, string name)
-	{
-		this.target = target;
-		this.name = name;
-	}
-
 	public object Get()
 	{
 		var type = target.GetType();

@@ -139,9 +139,7 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point;
 		public float distance;
-		public Transform transform { get { return collider ? collider.transform : null; } }
 	}
 
 	public static class Physics
@@ -162,7 +160,7 @@ namespace UnityEngine
 					far = Math.Min(far, Math.Max(min / d, max / d));
 				}
 				if (near <= far && near < hitInfo.distance)
-					hitInfo = new RaycastHit { collider = box, distance = near, point = ray.origin + ray.direction * near };
+					hitInfo = new RaycastHit { collider = box, distance = near };
 			}
 			return hitInfo.collider;
 		}

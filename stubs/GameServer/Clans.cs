@@ -47,7 +47,6 @@ namespace GameServer
 			handlers[Model.Clans.JOIN_REQUEST] = ClanJoinRequest;
 			handlers[Model.Clans.JOIN_REQUEST_ACCEPTED] = ClanJoinRequestAccepted;
 			handlers[Model.Clans.INVITE] = ClanInvite;
-			handlers[Model.Clans.LEAVE] = (client, m) => Leave(client.Profile, Model.Clans.INBOX_MEMBER_LEFT);
 			handlers[Model.Clans.KICK] = ClanKick;
 			handlers[Model.Clans.PROMOTE_PLAYER] = (client, m) => ChangeCredentials(client, m.Type, m.GetString(0));
 			handlers[Model.Clans.DEMOTE_PLAYER] = (client, m) => ChangeCredentials(client, m.Type, m.GetString(0));
