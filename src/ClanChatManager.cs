@@ -64,11 +64,19 @@ public class ClanChatManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The player has seen the chat: now is the last look, here and on the server.
+	/// The player has seen the chat: now is the last look, here and on the server. The server's
+	/// clock as known here lags by the login's delay, so the last look is at least the newest
+	/// line's time: every line shown has been seen.
 	/// </summary>
 	public void MarkRead()
 	{
-		PlayerProfile.Instance.data.last_chat_check = CurrentServerTime.Instance.now();
+		var seen = CurrentServerTime.Instance.now();
+		if (Messages != null && Messages.msgs.Count > 0)
+		{
+			var newest = Messages.msgs.Max(msg => StringDate.DateTime(msg.timestamp));
+			seen = newest > seen ? newest : seen;
+		}
+		PlayerProfile.Instance.data.last_chat_check = seen;
 		ClientSession.instance.Send(Model.Clans.CHAT_READ);
 	}
 
