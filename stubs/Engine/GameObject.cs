@@ -11,7 +11,6 @@ namespace UnityEngine
 		internal bool keepOnLoad, isPrefab;
 		internal bool active = true;
 
-
 		public GameObject(string name) : this(name, true) { }
 
 		internal GameObject(string name, bool inScene)
