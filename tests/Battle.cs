@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using Common;
 using Messages;
 using ServiceMessages;
@@ -75,6 +75,6 @@ class Battle
 
 	public bool Dead(Common.GameObject o)
 	{
-		return new List<Common.GameObject>(Sim.GetPool()).Contains(o);
+		return Sim.GetPool().Contains(o);
 	}
 }

@@ -14,7 +14,7 @@ using Xunit;
 /// </summary>
 public class BattleTests
 {
-	static GameManager StartBattle(GameStartInfo info = null)
+	internal static GameManager StartBattle(GameStartInfo info = null)
 	{
 		SceneManager.LoadScene("Battle");
 		EngineHost.Frame();
@@ -51,7 +51,7 @@ public class BattleTests
 		}
 	}
 
-	static void RunUntil(Func<bool> done, float maxSeconds)
+	internal static void RunUntil(Func<bool> done, float maxSeconds)
 	{
 		for (float t = 0; !done(); t += Simulation.FrameTime)
 		{

@@ -40,12 +40,12 @@ sealed class ClanScreens
 	public static UIButton Button(string name, GameObject parent, EventDelegate.Callback click)
 	{
 		UIButton button = Ui.Make<UIButton>(name, parent);
-		if (click != null) EventDelegate.Add(button.onClick, click);
+		EventDelegate.Add(button.onClick, click);
 		return button;
 	}
 
 	/// <summary>
-	/// An input whose label is the given one (or a new one) and that calls changed on each change.
+	/// An input on go showing label, that calls changed (when given) on each change.
 	/// </summary>
 	public static UIInput Input(GameObject go, UILabel label, EventDelegate.Callback changed)
 	{

@@ -4,6 +4,7 @@ using Lanes;
 using ServiceMessages;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 /// <summary>
 /// The clan screens (U1-U12): the game's player and other players (RemotePlayer) on one server
@@ -12,11 +13,6 @@ using Xunit;
 /// </summary>
 public class ClanTests
 {
-	static void Until(Func<bool> condition)
-	{
-		Assert.True(EngineHost.RunUntil(condition, 10f));
-	}
-
 	static void Click(Component target)
 	{
 		Click(target.gameObject);

@@ -5,8 +5,8 @@ using Common;
 using Lanes;
 using ServiceMessages;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static Game;
 
 /// <summary>
 /// The debug options panel on a logged-in player: its options set and pressed as SRDebugger does,
@@ -20,26 +20,13 @@ public class DebugPanelTests
 		return SROptions.Current;
 	}
 
-	static void Wait(Func<bool> done)
-	{
-		Assert.True(EngineHost.RunUntil(done, 10f));
-	}
-
 	/// <summary>
 	/// The quest slots filled, as the server fills them when a match is asked for.
 	/// </summary>
 	static void DealQuests(Game game)
 	{
 		ClientSession.instance.Send("MatchRequest", "Ranked");
-		Wait(() => game.Profile.quests.Count == 3);
-	}
-
-	static GameManager StartBattle()
-	{
-		SceneManager.LoadScene("Battle");
-		EngineHost.Frame();
-		Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetSimulation() != null, 10f));
-		return GameManager.Instance;
+		Until(() => game.Profile.quests.Count == 3);
 	}
 
 	[Fact]
@@ -58,7 +45,7 @@ public class DebugPanelTests
 			int answers = 0;
 			session.OnMessage += m => answers += m.Type == Model.Clans.JOIN_ANSWER ? 1 : 0;
 			Messenger<string>.Broadcast(MessengerEventsEnum.CLAN_JOIN, ClanTests.CreateClan(b, "Dragons", "us", Model.Clans.Access.PUBLIC));
-			Wait(() => ClanManager.Instance.clan != null);
+			Until(() => ClanManager.Instance.clan != null);
 			Assert.Equal(1, answers);
 			Assert.Same(session, ClientSession.instance);
 			Assert.Same(profile, PlayerProfile.Instance);
@@ -99,12 +86,12 @@ public class DebugPanelTests
 			Assert.Equal(5, SRDebug.Instance.Values["UnitLevel"]);
 			options.Apply();
 			Assert.False(SRDebug.Instance.IsDebugPanelVisible);
-			Wait(() => game.ServerProfile.gems == 1234);
+			Until(() => game.ServerProfile.gems == 1234);
 
 			// Edits not applied are lost at the reload; the applied ones come back from the server.
 			options.Gems = 1;
 			options.Reload();
-			Wait(() => ClientSession.IsConnected && game.Profile.gems == 1234);
+			Until(() => ClientSession.IsConnected && game.Profile.gems == 1234);
 			Assert.Equal(10, game.Profile.pub.rank);
 			Assert.Equal(1300.5, game.Profile.pub.elo);
 			Assert.Equal(Enumerable.Range(0, game.Profile.ranking_rewards.Count).Select(i => i >= 10), game.Profile.ranking_rewards.Select(r => r.unlocked));
@@ -124,7 +111,7 @@ public class DebugPanelTests
 			PlayerProfileData before = game.Profile.Copy();
 			options.CloneProfileTimes = 2;
 			options.CloneProfile();
-			Wait(() => game.Server.Players.Count == 3);
+			Until(() => game.Server.Players.Count == 3);
 			PlayerProfileData clone;
 			lock (game.Server)
 			{
@@ -140,7 +127,7 @@ public class DebugPanelTests
 			// The subscription's end may not be moved later than what was bought.
 			options.ExpireInMinute();
 			options.DeliveryNow();
-			Wait(() => game.ServerProfile.gems_subscription.next_delivery != before.gems_subscription.next_delivery);
+			Until(() => game.ServerProfile.gems_subscription.next_delivery != before.gems_subscription.next_delivery);
 			Assert.Equal(DateTime.MinValue, game.ServerProfile.gems_subscription.expiration);
 			Assert.False(Model.GemsSubscribe.isDeliveryReady(game.ServerProfile, DateTime.UtcNow));
 		}
@@ -159,14 +146,14 @@ public class DebugPanelTests
 			Action<Message> loaded = m => reloaded |= m.Type == "ProfileLoaded";
 			ClientSession.instance.OnMessage += loaded;
 			options.AddTrainingBox();
-			Wait(() => reloaded);
+			Until(() => reloaded);
 			ClientSession.instance.OnMessage -= loaded;
 			Assert.Single(game.ServerProfile.gachas);
 
 			// The reset waits for the next profile to come.
 			options.ResetPlayerProfile();
 			Assert.False(SRDebug.Instance.IsDebugPanelVisible);
-			Wait(() => game.Profile.gems == 500 && game.Profile.guaranteed_box.id != 0);
+			Until(() => game.Profile.gems == 500 && game.Profile.guaranteed_box.id != 0);
 			Assert.Equal(id, game.Profile.pub.id);
 			Assert.Empty(game.Profile.gachas);
 			Assert.False(options.FirstBattle);
@@ -185,14 +172,14 @@ public class DebugPanelTests
 			DealQuests(game);
 
 			options.SetQuest3complete();
-			Wait(() => game.ServerProfile.quests[2].stages.Count == 1 && game.ServerProfile.quests[2].stages[0].completed);
+			Until(() => game.ServerProfile.quests[2].stages.Count == 1 && game.ServerProfile.quests[2].stages[0].completed);
 			options.SetDebugQuestsClaimable();
-			Wait(() => game.ServerProfile.quests[0].stages.All(s => s.completed));
+			Until(() => game.ServerProfile.quests[0].stages.All(s => s.completed));
 
 			options.QuestSetId = "quest_win";
 			options.QuestSetSlot = 0;
 			options.DebugSetApply();
-			Wait(() => game.ServerProfile.quests[0].id == "quest_win");
+			Until(() => game.ServerProfile.quests[0].id == "quest_win");
 			Assert.False(game.ServerProfile.quests[0].stages.Single().completed);
 			options.QuestSetId = "no_such_quest";
 			options.DebugSetApply();
@@ -200,7 +187,7 @@ public class DebugPanelTests
 			// The next quests are ready 5 s after the server's time, once the quest's hours have passed.
 			DateTime pressed = DateTime.UtcNow;
 			options.SetDebugQuestsNextReady();
-			Wait(() => game.ServerProfile.quests.All(q => q.locked));
+			Until(() => game.ServerProfile.quests.All(q => q.locked));
 			DateTime saved = DateTime.UtcNow;
 			foreach (PlayerQuest quest in game.ServerProfile.quests)
 			{
@@ -212,12 +199,12 @@ public class DebugPanelTests
 			pressed = DateTime.UtcNow;
 			options.SetDebugQuestsSkippable();
 			options.SetDebugQuestsClaimableSkippable();
-			Wait(() => game.ServerProfile.quests.All(q => !q.locked));
+			Until(() => game.ServerProfile.quests.All(q => !q.locked));
 
 			// The sponsored time ends 30 s after the server's time, which may be the answer to the
 			// second of the two options above: both took the first answer.
 			options.sponsoredTimer();
-			Wait(() => game.ServerProfile.sponsored.started > pressed);
+			Until(() => game.ServerProfile.sponsored.started > pressed);
 			Assert.InRange(game.ServerProfile.sponsored.started.AddSeconds(24), pressed.AddSeconds(30), DateTime.UtcNow.AddSeconds(30));
 		}
 	}
@@ -229,14 +216,14 @@ public class DebugPanelTests
 		{
 			var options = Open();
 			options.SetDebugAchievements();
-			Wait(() => game.ServerProfile.achievements.Last().claimed);
+			Until(() => game.ServerProfile.achievements.Last().claimed);
 			var achievements = game.ServerProfile.achievements;
 			Assert.Equal(new[] { 0, 25, 50 }, achievements.Select(a => a.value));
 			Assert.Equal(new[] { false, true, true }, achievements.Select(a => a.completed));
 			Assert.Equal(new[] { false, false, true }, achievements.Select(a => a.claimed));
 
 			options.SetAchievementsClaimable();
-			Wait(() => !game.ServerProfile.achievements.Last().claimed);
+			Until(() => !game.ServerProfile.achievements.Last().claimed);
 			achievements = game.ServerProfile.achievements;
 			Assert.Equal(new[] { 10, 25, 50 }, achievements.Select(a => a.value));
 			Assert.True(achievements.All(a => a.completed));
@@ -251,7 +238,7 @@ public class DebugPanelTests
 			var options = Open();
 			options.AddTrainingBox();
 			options.AddGacha10();
-			Wait(() => game.ServerProfile.gachas.Count == 11);
+			Until(() => game.ServerProfile.gachas.Count == 11);
 			Assert.Equal("BoxTraining", game.Profile.gachas[0].type);
 			Assert.True(game.Profile.gachas.Skip(1).All(g => Content.Boxes.ContainsKey(g.type)));
 
@@ -261,7 +248,7 @@ public class DebugPanelTests
 			};
 			ClientSession.instance.OnMessage += opened;
 			options.OpenAll();
-			Wait(() => UnityEngine.GameObject.Find("DEBUG-OpenAll") == null && game.Profile.gachas.Count == 0);
+			Until(() => UnityEngine.GameObject.Find("DEBUG-OpenAll") == null && game.Profile.gachas.Count == 0);
 			ClientSession.instance.OnMessage -= opened;
 
 			// The training box holds 10 tokens of the hero of guaranteed box 2. Each box's gems are
@@ -285,13 +272,9 @@ public class DebugPanelTests
 		using (var game = new Game())
 		{
 			var options = Open();
-			var battle = StartBattle();
+			var battle = BattleTests.StartBattle();
 			var simulation = battle.GetSimulation();
-			for (int i = 0; battle.GetPlayerMana() < 4; i++)
-			{
-				Assert.True(i < 1000);
-				EngineHost.Frame(Simulation.FrameTime);
-			}
+			BattleTests.RunUntil(() => battle.GetPlayerMana() >= 4, 40);
 			battle.DeployUnit(UnitType.Unit1, 0);
 			EngineHost.Frame(Simulation.FrameTime);
 			Assert.Single(simulation.GetObjectsByType(GameObjectType.Unit, PlayerTeam.Red));
@@ -309,12 +292,12 @@ public class DebugPanelTests
 
 			// The server plays the match again with the kills and finds the same end.
 			options.WinMatch();
-			Wait(() => battle.GameResult != null);
+			Until(() => battle.GameResult != null);
 			Assert.Equal(MessageType.EndMatchResult.Win, battle.GameResult.result);
 
-			battle = StartBattle();
+			battle = BattleTests.StartBattle();
 			options.DrawMatch();
-			Wait(() => battle.GameResult != null);
+			Until(() => battle.GameResult != null);
 			Assert.Equal(MessageType.EndMatchResult.Draft, battle.GameResult.result);
 		}
 	}
@@ -333,13 +316,13 @@ public class DebugPanelTests
 			options.ShowAltar = false;
 			Assert.False(options.ShowAltar);
 			Assert.True(options.ThirdBattle);
-			Wait(() => game.ServerProfile.tutorials.SequenceEqual(new[] { "ThirdBattle" }));
+			Until(() => game.ServerProfile.tutorials.SequenceEqual(new[] { "ThirdBattle" }));
 
 			// Turning the tutorial on opens the panel again on what it reads now.
 			options.ResetPlayerProfileForTutorial();
 			Assert.Equal(true, SRDebug.Instance.Values["TutorialEnabled"]);
 			Assert.Equal(false, SRDebug.Instance.Values["ThirdBattle"]);
-			Wait(() => game.ServerProfile.tutorials.Count == 0);
+			Until(() => game.ServerProfile.tutorials.Count == 0);
 		}
 	}
 
@@ -354,7 +337,7 @@ public class DebugPanelTests
 			options.DownloadMetaContent();
 			options.DownloadContent();
 			Assert.False(Content.Downloaded);
-			Wait(() => Content.Downloaded);
+			Until(() => Content.Downloaded);
 			Assert.NotSame(meta, Content.Parser);
 			Assert.NotSame(units, CoreContent.Units);
 			Assert.Equal(meta.unitsData.Keys, Content.UnitsData.Keys);
@@ -402,7 +385,7 @@ public class DebugPanelTests
 		{
 			DateTime pressed = DateTime.UtcNow;
 			Open().SpeedupRequest();
-			Wait(() => game.ServerProfile.gift_status.last_gift_request != DateTime.MinValue);
+			Until(() => game.ServerProfile.gift_status.last_gift_request != DateTime.MinValue);
 			int wait = Content.Globals.GetInt("GIFT_REQUEST_TIME");
 			Assert.InRange(game.ServerProfile.gift_status.last_gift_request, pressed.AddSeconds(-wait), DateTime.UtcNow.AddSeconds(-wait));
 		}
@@ -432,7 +415,7 @@ public class DebugPanelTests
 			bool restarted = false;
 			ClientSession.instance.OnSessionRestart += () => restarted = true;
 			UnityEngine.GameObject.Find("Retry").SendMessage("OnClick");
-			Wait(() => restarted);
+			Until(() => restarted);
 			Assert.False(error.popup.activeSelf);
 		}
 	}
@@ -445,13 +428,8 @@ public class DebugPanelTests
 			var request = UnityEngine.Object.FindObjectOfType<PermissionRequest>();
 			Open().RequestPermissions();
 			Assert.True(request.popup.activeSelf);
-			var log = new System.IO.StringWriter();
-			var console = Console.Out;
-			Console.SetOut(log);
-			UnityEngine.GameObject.Find("Accept").SendMessage("OnClick");
-			Console.SetOut(console);
+			Assert.Contains("Storage permissions granted!", ConsoleLog(log => UnityEngine.GameObject.Find("Accept").SendMessage("OnClick")));
 			Assert.False(request.popup.activeSelf);
-			Assert.Contains("Storage permissions granted!", log.ToString());
 		}
 	}
 }

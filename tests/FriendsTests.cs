@@ -1,10 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using Lanes;
 using ServiceMessages;
 using UnityEngine;
 using Xunit;
+using static ClanScreens;
+using static Game;
 
 /// <summary>
 /// The friends screen and gifts (F1-F5): the game's player and other players (RemotePlayer) on one
@@ -12,11 +13,6 @@ using Xunit;
 /// </summary>
 public class FriendsTests
 {
-	static GameObject Child(string name, GameObject parent)
-	{
-		return Ui.Make<UIWidget>(name, parent).gameObject;
-	}
-
 	static GameObject RowPrefab()
 	{
 		var row = Ui.Make<FriendSlot>("Row");
@@ -105,11 +101,6 @@ public class FriendsTests
 		return Rows(grid).Select(r => r.labelName.text).ToArray();
 	}
 
-	static void Until(Func<bool> condition)
-	{
-		Assert.True(EngineHost.RunUntil(condition, 10f));
-	}
-
 	[Fact]
 	public void TheFriendsScreenPagesThroughRequestsFriendsAndBlockedAndFetchesTheProfilesItLacks()
 	{
@@ -188,19 +179,10 @@ public class FriendsTests
 			Assert.Equal(string.Empty, FriendsController.Instance.RequestFriendId);
 
 			// A request to an unknown code is refused with its error text.
-			var log = new StringWriter();
-			TextWriter console = Console.Out;
-			Console.SetOut(log);
-			try
-			{
+			Assert.Contains("error=No player has the user code NOCODE", ConsoleLog(log => {
 				FriendsController.Instance.SendFriendRequest("NOCODE");
 				Until(() => FriendsController.Instance.RequestFriendId == string.Empty);
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			Assert.Contains("error=No player has the user code NOCODE", log.ToString());
+			}));
 
 			// c's request: declined, then asked again and accepted.
 			c.Request("FriendsRequestAnswer", "FriendsRequest", game.Profile.pub.usercode);

@@ -31,6 +31,33 @@ sealed class Game : IDisposable
 	public PlayerProfileData Profile { get { return PlayerProfile.Instance.data; } }
 
 	/// <summary>
+	/// Runs frames until condition holds, failing the test after 10 s.
+	/// </summary>
+	public static void Until(Func<bool> condition)
+	{
+		Assert.True(EngineHost.RunUntil(condition, 10f));
+	}
+
+	/// <summary>
+	/// What the game logs while action runs (action may read it as it grows).
+	/// </summary>
+	public static string ConsoleLog(Action<System.IO.StringWriter> action)
+	{
+		var log = new System.IO.StringWriter();
+		var console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			action(log);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
+	/// <summary>
 	/// The server's copy of the player's profile.
 	/// </summary>
 	public PlayerProfileData ServerProfile { get { lock (Server) return Server.Players[Profile.pub.id]; } }

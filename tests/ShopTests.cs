@@ -48,12 +48,20 @@ public class ShopTests
 		return panel;
 	}
 
-	static ShopBundleGroup Group(GameObject parent)
+	/// <summary>
+	/// The row prefab of the shop's item grids.
+	/// </summary>
+	internal static GameObject ItemPrefab()
 	{
 		var item = Ui.Prefab<ShopItemInfo>("Item");
 		item.label = Ui.Make<UILabel>("label", item.gameObject);
 		item.icon = Ui.Make<UISprite>("icon", item.gameObject);
-		return new ShopBundleGroup { root = View("root", parent), grid = Ui.Make<UIGrid>("grid", parent), item = item.gameObject,
+		return item.gameObject;
+	}
+
+	static ShopBundleGroup Group(GameObject parent)
+	{
+		return new ShopBundleGroup { root = View("root", parent), grid = Ui.Make<UIGrid>("grid", parent), item = ItemPrefab(),
 			hero = Ui.Make<UILabel>("hero", parent), heroTokens = Ui.Make<UILabel>("tokens", parent) };
 	}
 
@@ -133,7 +141,7 @@ public class ShopTests
 	/// <summary>
 	/// The shop offers' panel with its row prefab and confirmation, opened once the offers are reported.
 	/// </summary>
-	static ShopOffersManager Offers(Game game)
+	internal static ShopOffersManager Offers(Game game)
 	{
 		Assert.True(EngineHost.RunUntil(() => ShopOffersDownloader.Instance.offersDownloaded && game.ServerProfile.shopOffers.offer.Count == 2, 10f));
 		var panel = Ui.Make<ShopOffersManager>("Offers");

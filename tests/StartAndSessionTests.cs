@@ -16,10 +16,7 @@ public class StartAndSessionTests
 			loaded = true;
 			new GameObject("Managers");
 		});
-		var splashScene = new GameObject("Splash");
-		splashScene.SetActive(false);
-		splashScene.AddComponent<Splash>().delay = 0.5f;
-		splashScene.SetActive(true);
+		var splashScene = Scenes.Splash(0.5f).gameObject;
 		var clock = Stopwatch.StartNew();
 
 		for (int i = 0; i < 5; i++) EngineHost.Frame();
@@ -114,12 +111,7 @@ public class StartAndSessionTests
 			Assert.Equal(kept, game.ServerProfile.shopOffers.offer.Select(o => o.offer_id));
 
 			game.Profile.shopOffers.offer[0].bought = true;
-			var panel = Ui.Make<ShopOffersManager>("Offers");
-			panel.grid = Ui.Make<UIGrid>("grid", panel.gameObject);
-			var row = Ui.Prefab<ShopOfferBundle>("Offer");
-			row.title = Ui.Make<UILabel>("title", row.gameObject);
-			panel.shop_offer_prefab = row.gameObject;
-			panel.gameObject.SetActive(true);
+			var panel = ShopTests.Offers(game);
 			var rows = panel.grid.GetComponentsInChildren<ShopOfferBundle>(true);
 			Assert.Equal(new[] { "Knight tokens" }, rows.Select(r => r.title.text));
 			panel.gameObject.SetActive(false);
@@ -136,10 +128,7 @@ public class StartAndSessionTests
 			var utils = new ShopUtils();
 			var atLeast = Ui.Make<UIGrid>("atLeast");
 			var upTo = Ui.Make<UIGrid>("upTo");
-			var item = Ui.Prefab<ShopItemInfo>("Item");
-			item.label = Ui.Make<UILabel>("label", item.gameObject);
-			item.icon = Ui.Make<UISprite>("icon", item.gameObject);
-			utils.init(atLeast, upTo, item.gameObject);
+			utils.init(atLeast, upTo, ShopTests.ItemPrefab());
 			utils.GachaRewards(Content.Boxes["box_rare"].box_info);
 			Func<UIGrid, string[]> texts = grid => grid.GetComponentsInChildren<ShopItemInfo>(true).Select(i => i.label.text + " " + i.tooltip).ToArray();
 			// No epic row: the player has no unlocked epic hero below its top level.
@@ -182,11 +171,7 @@ public class StartAndSessionTests
 			UnityEngine.Object.Destroy(FeedsDownloader.Instance.gameObject);
 			UnityEngine.Object.Destroy(ShopOffersDownloader.Instance.gameObject);
 			EngineHost.Frame();
-			var log = new System.IO.StringWriter();
-			var console = Console.Out;
-			Console.SetOut(log);
-			try
-			{
+			Game.ConsoleLog(log => {
 				var feeds = Ui.Make<FeedsDownloader>("Feeds again");
 				var offers = Ui.Make<ShopOffersDownloader>("Offers again");
 				feeds.gameObject.SetActive(true);
@@ -200,11 +185,7 @@ public class StartAndSessionTests
 				// Content named by the server in the meantime cannot be fetched: it counts as not loaded.
 				ClientSession.instance.onChecksumUpdated(Lanes.Globals.MetaContentFile, "changed");
 				Assert.True(EngineHost.RunUntil(() => log.ToString().Contains("Content download failed"), 10f));
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
+			});
 			Assert.False(Content.Downloaded);
 		}
 	}
