@@ -70,17 +70,14 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying = true;
 		public float time;
 
-		public void Stop() { isPlaying = false; }
+		public void Stop() { }
 
-		/// <summary>Moves the particles' time on by t (from zero with restart).</summary>
+		/// <summary>Moves the particles' time on by t (from zero with restart); the callers simulate no children.</summary>
 		public void Simulate(float t, bool withChildren, bool restart)
 		{
 			time = restart ? t : time + t;
-			if (withChildren)
-				foreach (var p in GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this)) p.Simulate(t, false, restart);
 		}
 	}
 

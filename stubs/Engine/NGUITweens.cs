@@ -103,15 +103,13 @@ public class TweenPosition : UITweener
 	public override void SetEndToCurrentValue() { to = endOffset ? value - from : value; }
 }
 
-/// <summary>Plays the tweens of its group on its object, and below it with includeChildren.</summary>
+/// <summary>Plays the tweens of its group on its object.</summary>
 public class UIPlayTween : MonoBehaviour
 {
 	public int tweenGroup;
-	public bool includeChildren;
 
 	public void Play(bool forward)
 	{
-		var tweens = includeChildren ? GetComponentsInChildren<UITweener>(true) : gameObject.GetComponents<UITweener>();
-		foreach (var tween in tweens.Where(t => t.tweenGroup == tweenGroup)) tween.Play(forward);
+		foreach (var tween in gameObject.GetComponents<UITweener>().Where(t => t.tweenGroup == tweenGroup)) tween.Play(forward);
 	}
 }
