@@ -75,8 +75,7 @@ public static class Scenes
 		Script(projectile, "ProjectileController");
 		foreach (var unit in CoreContent.Units)
 		{
-			UnitData data;
-			EngineHost.RegisterResource(Content.UnitsData.TryGetValue(unit.Key, out data) ? data.prefab : "Prefabs/Lanes/" + unit.Key,
+			EngineHost.RegisterResource(GameManager.PrefabPath(unit.Key),
 				unit.Value.bonus == "Pickup" ? PickupPrefab(unit.Key) : unit.Value.bonus == "ControlBonus" ? ControlPrefab(unit.Key) : UnitPrefab(unit.Key, projectile));
 		}
 		var division = Asset("Division");

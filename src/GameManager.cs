@@ -209,7 +209,7 @@ public class GameManager : MonoBehaviour
 	/// <summary>
 	/// A unit's view: the content's prefab of the unit, else "Prefabs/Lanes/" and its id.
 	/// </summary>
-	private static string PrefabPath(string unitId)
+	public static string PrefabPath(string unitId)
 	{
 		UnitData data;
 		return Content.UnitsData.TryGetValue(unitId, out data) ? data.prefab : "Prefabs/Lanes/" + unitId;

@@ -100,12 +100,22 @@ namespace GameServer
 			var simulation = new Simulation(CoreContent.Globals);
 			LanePlayer player = null;
 			PublicProfile opponent = null;
+			Common.GameObject playerInvoker = null, enemyInvoker = null;
 			foreach (PlayerConfig config in info.playersConfig)
 			{
 				bool mine = config.profile.id == profile.pub.id;
 				var lanePlayer = new LanePlayer(config.connection.playerId, config.connection.team, config.army, mine ? profile : new PlayerProfileData { pub = config.profile });
-				simulation.AddPlayer(lanePlayer, config.health);
-				if (mine) player = lanePlayer; else opponent = config.profile;
+				Common.GameObject invoker = simulation.AddPlayer(lanePlayer, config.health);
+				if (mine)
+				{
+					player = lanePlayer;
+					playerInvoker = invoker;
+				}
+				else
+				{
+					opponent = config.profile;
+					enemyInvoker = invoker;
+				}
 			}
 			int next = 0;
 			while (simulation.GetFrame() < end.frame)
@@ -130,11 +140,10 @@ namespace GameServer
 			}
 			if (info.mode == EGameMode.ClanBoss)
 			{
-				Common.GameObject boss = simulation.GetObjects().Union(simulation.GetPool()).First(o => o.type == GameObjectType.Invoker && o.team != player.GetTeam());
-				CommitClanQuestFight(profile, (int)Math.Ceiling(boss.health));
+				CommitClanQuestFight(profile, (int)Math.Ceiling(enemyInvoker.health));
 			}
 			Model.ResultScreenReward.AddReward(simulation, player);
-			int stars = simulation.GetObjects().Union(simulation.GetPool()).First(o => o.type == GameObjectType.Invoker && o.team == player.GetTeam()).ScoreComponent.GetScore();
+			int stars = playerInvoker.ScoreComponent.GetScore();
 			ProgressQuests(profile, info.mode, result, stars);
 
 			Reply(client, "GameResult", new GameResult { result = result, profile = profile });
@@ -155,7 +164,7 @@ namespace GameServer
 				{
 					break;
 				}
-				profile.quests.Add(new PlayerQuest { id = quest.id, stages = quest.stages.Select(s => new QuestStage()).ToList() });
+				profile.quests.Add(Model.Quests.CreateQuest(Content, quest.id, profile, random));
 				dealt = true;
 			}
 			return dealt;

@@ -95,9 +95,7 @@ namespace GameServer
 			{
 				member.is_online = online.ContainsKey(member.id);
 			}
-			Message message = Message.Create(Model.Clans.LOAD_CLAN_ANSWER);
-			clan.Serialize(message);
-			return message;
+			return MessageOf(Model.Clans.LOAD_CLAN_ANSWER, clan);
 		}
 
 		/// <summary>
@@ -105,11 +103,7 @@ namespace GameServer
 		/// </summary>
 		void PushClan(Clan clan, string except = null)
 		{
-			Message message = ClanMessage(clan);
-			foreach (PublicProfile member in clan.members.Where(p => p.id != except))
-			{
-				Push(member.id, message);
-			}
+			Push(clan.members.Where(p => p.id != except).Select(p => p.id), ClanMessage(clan));
 		}
 
 		void PushProfile(PlayerProfileData player)
@@ -138,8 +132,7 @@ namespace GameServer
 		void Inbox(IEnumerable<string> to, string kind, PublicProfile sender)
 		{
 			var entry = new ClanInboxMessage { timestamp = StringDate.DBTimestampFromDateTime(DateTime.UtcNow), msg = kind, sender = sender };
-			Message message = Message.Create(Model.Clans.NEW_INBOX_MESSAGE);
-			entry.Serialize(message);
+			Message message = MessageOf(Model.Clans.NEW_INBOX_MESSAGE, entry);
 			foreach (string id in to.ToList())
 			{
 				List<ClanInboxMessage> inbox = Of(inboxes, id);
@@ -347,10 +340,7 @@ namespace GameServer
 			if (done)
 			{
 				Players[id].pub.clan.credentials = Model.Clans.CredentialsOf(clan, id);
-				foreach (string member in Members(clan).Where(m => m != client.Profile.pub.id))
-				{
-					Push(member, Message.Create(type, id, true));
-				}
+				Push(Members(clan).Where(m => m != client.Profile.pub.id), Message.Create(type, id, true));
 				Inbox(Members(clan), Model.Clans.INBOX_MEMBER_CREDENTIALS, Players[id].pub);
 				PushProfile(Players[id]);
 			}
@@ -381,12 +371,7 @@ namespace GameServer
 			if (has(Model.Clans.UpdateInfo.Banner)) Inbox(Members(clan), Model.Clans.INBOX_CLAN_BANNER_UPDATE, client.Profile.pub);
 			if (has(Model.Clans.UpdateInfo.Description)) Inbox(Members(clan), Model.Clans.INBOX_CLAN_DESCRIPTION_UPDATE, client.Profile.pub);
 			if (has(Model.Clans.UpdateInfo.Visibility)) Inbox(Members(clan), Model.Clans.INBOX_CLAN_VISIBILITY_UPDATE, client.Profile.pub);
-			Message pushed = Message.Create(Model.Clans.UPDATE_INFO);
-			new ClanInfoUpdate { info = info, flags = update.flags }.Serialize(pushed);
-			foreach (string member in Members(clan).Where(m => m != client.Profile.pub.id))
-			{
-				Push(member, pushed);
-			}
+			Push(Members(clan).Where(m => m != client.Profile.pub.id), MessageOf(Model.Clans.UPDATE_INFO, new ClanInfoUpdate { info = info, flags = update.flags }));
 		}
 
 		/// <summary>
@@ -417,12 +402,7 @@ namespace GameServer
 			if (clan == null) return;
 			var line = new ClanChatMessage { timestamp = StringDate.String(DateTime.UtcNow), sender = client.Profile.pub, text = message.GetString(0) };
 			Of(chats, clan.info.id).Add(line);
-			Message pushed = Message.Create(Model.Clans.NEW_CHAT_MESSAGE);
-			line.Serialize(pushed);
-			foreach (string member in Members(clan))
-			{
-				Push(member, pushed);
-			}
+			Push(Members(clan), MessageOf(Model.Clans.NEW_CHAT_MESSAGE, line));
 		}
 
 		/// <summary>
@@ -433,10 +413,7 @@ namespace GameServer
 		{
 			Clan clan = ClanOf(Players[id]);
 			if (clan == null) return;
-			foreach (string member in Members(clan).Where(m => m != id))
-			{
-				Push(member, Message.Create("ClanMemberOnline", id, isOnline));
-			}
+			Push(Members(clan).Where(m => m != id), Message.Create("ClanMemberOnline", id, isOnline));
 		}
 
 		/// <summary>
@@ -493,12 +470,7 @@ namespace GameServer
 				ClanQuestUpdate update = Model.Clans.CommitQuestStatus(clan.clanQuest, player, Content);
 				Model.Clans.RemoveLock(clan);
 				player.clanQuest = null;
-				Message message = Message.Create(Model.Clans.CLAN_QUEST_ATTEMPT_END);
-				update.Serialize(message);
-				foreach (string member in Members(clan))
-				{
-					Push(member, message);
-				}
+				Push(Members(clan), MessageOf(Model.Clans.CLAN_QUEST_ATTEMPT_END, update));
 				if (clan.clanQuest.levelStarted != levelStarted)
 				{
 					PushClan(clan);

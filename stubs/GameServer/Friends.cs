@@ -53,11 +53,27 @@ namespace GameServer
 			handlers["GiftsSend"] = GiftsSend;
 		}
 
-		static void Reply(Client client, string type, MessageData data)
+		static Message MessageOf(string type, MessageData data)
 		{
 			Message message = Message.Create(type);
 			data.Serialize(message);
-			client.Send(message);
+			return message;
+		}
+
+		static void Reply(Client client, string type, MessageData data)
+		{
+			client.Send(MessageOf(type, data));
+		}
+
+		/// <summary>
+		/// Sends to each of the players that is online.
+		/// </summary>
+		void Push(IEnumerable<string> ids, Message message)
+		{
+			foreach (string id in ids)
+			{
+				Push(id, message);
+			}
 		}
 
 		/// <summary>
@@ -86,9 +102,7 @@ namespace GameServer
 				friends = Of(friends, id).Select(friend).ToList(),
 				blocked = Of(blocked, id).Select(friend).ToList()
 			};
-			Message message = Message.Create("FriendsListAnswer");
-			lists.Serialize(message);
-			return message;
+			return MessageOf("FriendsListAnswer", lists);
 		}
 
 		/// <summary>
@@ -96,10 +110,7 @@ namespace GameServer
 		/// </summary>
 		void FriendOnline(string id, bool isOnline)
 		{
-			foreach (string friend in Of(friends, id))
-			{
-				Push(friend, Message.Create("FriendsOnline", id, isOnline));
-			}
+			Push(Of(friends, id), Message.Create("FriendsOnline", id, isOnline));
 		}
 
 		/// <summary>
@@ -193,10 +204,7 @@ namespace GameServer
 			if (ok)
 			{
 				Model.Gifts.SetRequestGift(Content, client.Profile, null, token, now);
-				foreach (string friend in Of(friends, me))
-				{
-					Push(friend, Message.Create("GiftsUserRequest", me));
-				}
+				Push(Of(friends, me), Message.Create("GiftsUserRequest", me));
 			}
 			client.Send("GiftsRequestAnswer", ok);
 		}

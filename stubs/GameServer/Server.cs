@@ -225,10 +225,8 @@ namespace GameServer
 		/// </summary>
 		Message ProfileMessage(PlayerProfileData profile)
 		{
-			Message message = Message.Create("ProfileLoaded");
 			profile.armies = new List<Army> { ArmyOf(profile) };
-			profile.Serialize(message);
-			return message;
+			return MessageOf("ProfileLoaded", profile);
 		}
 
 		void UpdateOffers(Client client, Message message)
