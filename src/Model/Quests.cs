@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Lanes;
 using ServiceMessages;
@@ -13,17 +12,16 @@ namespace Model
 	{
 		/// <summary>
 		/// A new quest of the content's quest of that id for the player, its stages not completed;
-		/// null when the content has no such quest. The quest is made with no parameters, so random
-		/// draws nothing (QuestParameters.Type names no kind).
+		/// null when the content has no such quest. A player's quest keeps no parameter values, so
+		/// profile and random are not read (QuestParameters.Type names no kind).
 		/// </summary>
 		public static PlayerQuest CreateQuest(MetaContentParser content, string id, PlayerProfileData profile, Random random)
 		{
-			Quest template;
-			if (id == null || !content.quests.TryGetValue(id, out template))
+			Quest quest;
+			if (id == null || !content.quests.TryGetValue(id, out quest))
 			{
 				return null;
 			}
-			Quest quest = template.Instantiate(content, profile, new List<QuestParameter>());
 			return new PlayerQuest { id = quest.id, stages = quest.stages.Select(stage => new QuestStage()).ToList() };
 		}
 	}

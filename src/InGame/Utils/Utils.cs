@@ -6,7 +6,7 @@ namespace InGame.Utils
 	{
 		public static int Clamp(int value, int min, int max)
 		{
-			return value < min ? min : value > max ? max : value;
+			return UnityEngine.Mathf.Clamp(value, min, max);
 		}
 
 		/// <summary>
