@@ -356,7 +356,7 @@ public class ShopOffersDownloader : MonoBehaviour {
 
     private IEnumerator GetCodeByLocation()
     {
-		WWW www = new WWW("http://geoip.nekudo.com/api");
+		WWW www = new WWW(Content.Globals.GetString("GEOIP_CONTENT", "http://geoip.nekudo.com/api"));
 		yield return www;
 		Dictionary<string, object> dict = Json.Deserialize(www.text) as Dictionary<string, object>;
 		Dictionary<string, object> country = dict["country"] as Dictionary<string, object>;

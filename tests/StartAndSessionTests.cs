@@ -121,6 +121,29 @@ public class StartAndSessionTests
 	}
 
 	[Fact]
+	public void TheShopOffersAreFilteredWithTheCountryTheLookupAnswers()
+	{
+		string log = Game.ConsoleLog(_ => {
+			using (var game = new Game())
+			{
+				Assert.True(EngineHost.RunUntil(() => ShopOffersDownloader.Instance.offersDownloaded, 10f));
+				game.Server.Country = "FR";
+				UnityEngine.Object.Destroy(ShopOffersDownloader.Instance.gameObject);
+				EngineHost.Frame();
+				var offers = Ui.Make<ShopOffersDownloader>("Offers again");
+				offers.gameObject.SetActive(true);
+				// Its Start asks for the country, then for the offers; once both have answered, the
+				// lookup, asked first, is read first.
+				EngineHost.Frame();
+				System.Threading.Thread.Sleep(1000);
+				Assert.True(EngineHost.RunUntil(() => offers.offersDownloaded, 10f));
+				Assert.Contains("offer_france", offers.validOffers.Select(o => o.offer_id));
+			}
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
 	public void TheBoxPreviewShowsTheRowsThePlayerCanGet()
 	{
 		using (var game = new Game())

@@ -1,6 +1,7 @@
 // Stand-in for the game's server (a game's server is not rebuilt): one in-memory world that answers
 // the client's messages over a loopback TCP socket, computing each reply from the requests it got
-// and the shipped content, and that serves the content files (src/Content) over HTTP.
+// and the shipped content, and that serves the content files (src/Content) over HTTP, with a plain
+// stand-in of the outside geolocation service (Country).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,6 +34,13 @@ namespace GameServer
 		HttpListener http;
 
 		public int Port { get; private set; }
+
+		/// <summary>
+		/// The country that the HTTP path "geoip/" answers as {"country":{"code":...}}: a plain
+		/// stand-in of the outside geolocation service that the shop offers' lookup asks. A test's
+		/// own call may set it; its default is the country of a new player's flag ("us").
+		/// </summary>
+		public volatile string Country = "US";
 
 		/// <summary>
 		/// Where the content files are served, ending with "/".
@@ -251,7 +259,8 @@ namespace GameServer
 				while (true)
 				{
 					HttpListenerContext context = http.GetContext();
-					byte[] body = ServedFile(context.Request.Url.AbsolutePath.TrimStart('/'), ContentURL);
+					string path = context.Request.Url.AbsolutePath.TrimStart('/');
+					byte[] body = path == "geoip/" ? Encoding.UTF8.GetBytes("{\"country\":{\"code\":\"" + Country + "\"}}") : ServedFile(path, ContentURL);
 					context.Response.StatusCode = body == null ? 404 : 200;
 					if (body != null)
 					{
@@ -267,7 +276,8 @@ namespace GameServer
 
 		/// <summary>
 		/// A file of the content folder; "x.gz" is x gzipped. The metagame content names this server
-		/// as the social-wall and shop-offers address (SOCIAL_WALL_CONTENT, SHOP_OFFERS_CONTENT).
+		/// as the social-wall, shop-offers and country lookup address (SOCIAL_WALL_CONTENT,
+		/// SHOP_OFFERS_CONTENT, GEOIP_CONTENT).
 		/// </summary>
 		static byte[] ServedFile(string path, string contentURL)
 		{
@@ -283,7 +293,7 @@ namespace GameServer
 				string text = Encoding.UTF8.GetString(bytes);
 				int header = text.IndexOf('\n', text.IndexOf('\n', text.IndexOf("[globals]")) + 1);
 				bytes = Encoding.UTF8.GetBytes(text.Insert(header + 1,
-					"SOCIAL_WALL_CONTENT\t" + contentURL + "socialwall/\nSHOP_OFFERS_CONTENT\t" + contentURL + "shopoffers/\n"));
+					"SOCIAL_WALL_CONTENT\t" + contentURL + "socialwall/\nSHOP_OFFERS_CONTENT\t" + contentURL + "shopoffers/\nGEOIP_CONTENT\t" + contentURL + "geoip/\n"));
 			}
 			if (!gzip)
 			{
