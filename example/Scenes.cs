@@ -39,18 +39,27 @@ public static class Scenes
 			Manager<ClanChatManager>();
 			Manager<InboxManager>();
 			Manager<Tutorial>();
-			var error = Root("ConnectionError").AddComponent<ConnectionError>();
-			error.popup = Part("Popup", error.gameObject);
-			error.popup.SetActive(false);
-			error.message = Part<UILabel>("Message", error.popup);
-			EventDelegate.Add(Part<UIButton>("Retry", error.popup).onClick, error.Retry);
-			error.gameObject.SetActive(true);
-			var permission = Root("PermissionRequest").AddComponent<PermissionRequest>();
-			permission.popup = Part("Popup", permission.gameObject);
-			permission.popup.SetActive(false);
-			EventDelegate.Add(Part<UIButton>("Accept", permission.popup).onClick, permission.Accept);
-			permission.gameObject.SetActive(true);
+			Popups();
 		});
+	}
+
+	/// <summary>
+	/// The connection error and permission popups (hidden), each with its button, as GameFlow and
+	/// the battle scene hold them.
+	/// </summary>
+	static void Popups()
+	{
+		var error = Root("ConnectionError").AddComponent<ConnectionError>();
+		error.popup = Part("Popup", error.gameObject);
+		error.popup.SetActive(false);
+		error.message = Part<UILabel>("Message", error.popup);
+		EventDelegate.Add(Part<UIButton>("Retry", error.popup).onClick, error.Retry);
+		error.gameObject.SetActive(true);
+		var permission = Root("PermissionRequest").AddComponent<PermissionRequest>();
+		permission.popup = Part("Popup", permission.gameObject);
+		permission.popup.SetActive(false);
+		EventDelegate.Add(Part<UIButton>("Accept", permission.popup).onClick, permission.Accept);
+		permission.gameObject.SetActive(true);
 	}
 
 	/// <summary>
@@ -58,7 +67,8 @@ public static class Scenes
 	/// main camera with the GameManager, the unit selection (VisualManager) and the UI: its camera,
 	/// the taps on units (TapManager), the hero buttons, the lanes, the power-up taps, surrender,
 	/// the scores, the versus data, the match-event and cinematic animators and the result's
-	/// quest lines and rank change (the rank strip, the rank tag and the stars). Its prefabs are
+	/// quest lines and rank change (the rank strip, the rank tag and the stars), and the connection
+	/// error and permission popups. Its prefabs are
 	/// registered with Resources (the art is blank): each battle unit's view (at the content's
 	/// prefab path, else "Prefabs/Lanes/" and the unit id), the bars and the bonus countdown.
 	/// </summary>
@@ -177,6 +187,7 @@ public static class Scenes
 		camera.gameObject.SetActive(true);
 		visuals.SetActive(true);
 		ui.SetActive(true);
+		Popups();
 	}
 
 	/// <summary>

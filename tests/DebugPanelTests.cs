@@ -402,10 +402,11 @@ public class DebugPanelTests
 	}
 
 	[Fact]
-	public void TriggerTimeoutShowsTheConnectionErrorAndItsRetryLogsInAgain()
+	public void TriggerTimeoutInAMatchShowsTheConnectionErrorAndItsRetryLogsInAgain()
 	{
 		using (var game = new Game())
 		{
+			BattleTests.StartBattle();
 			var error = UnityEngine.Object.FindObjectOfType<ConnectionError>();
 			Open().TriggerTimeout();
 			Assert.True(error.popup.activeSelf);
