@@ -159,6 +159,7 @@ public static class Scenes
 		events.gameObject.AddComponent<TriggerOnGameEvent>().animator = events;
 		var cinematics = Part<Animator>("Cinematics", ui);
 		cinematics.parameters = Triggers("boss_intro");
+		cinematics.clipLengths["boss_intro"] = 2f;
 		cinematics.gameObject.AddComponent<CinematicSequence>().animator = cinematics;
 		for (int i = 0; i < 3; i++)
 		{

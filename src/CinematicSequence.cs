@@ -45,9 +45,8 @@ public class CinematicSequence : MonoBehaviour
     private bool IsAnimatorPlaying()
     {
         var state = animator.GetCurrentAnimatorStateInfo(0);
-        // Compares clip length in seconds with normalized time; the wait loop runs until
-        // normalizedTime passes the length.
-        return state.length > state.normalizedTime;
+        // Normalized time reaches 1 when the state's clip has played once.
+        return state.normalizedTime < 1f;
     }
 
     private IEnumerator StartSequence(string id)
@@ -76,9 +75,16 @@ public class CinematicSequence : MonoBehaviour
             if (animator.parameters.Any(p => p.name == id && p.type == AnimatorControllerParameterType.Trigger))
             {
                 animator.SetTrigger(id);
+                // The trigger takes effect at the animator's next update; the sequence lasts
+                // until its clip has played.
+                yield return null;
+                while (IsAnimatorPlaying())
+                {
+                    yield return null;
+                }
             }
 
-            // The animator is switched off right after the trigger is set, in the same frame.
+            // The animator is switched off once the sequence has played.
             animator.enabled = false;
 
             Messenger.Broadcast(MessengerEventsEnum.CINEMATIC_SEQUENCE_END);

@@ -469,9 +469,13 @@ public class BattleTests
 			var battle = StartBattle(Match(game, CinematicSequence.BOSS_CODE + "boss_golem_1"));
 			var cinematics = Find<Animator>("Cinematics");
 			Assert.True(cinematics.GetBool("boss_intro"));
+			// The match waits while the cinematic's clip (2 s) plays.
+			Assert.True(cinematics.enabled);
+			Run(1.9f);
+			Assert.Equal(0, battle.GetSimulation().GetFrame());
+			Run(1.1f);
 			Assert.False(cinematics.enabled);
-			Run(1);
-			Assert.Equal(25, battle.GetSimulation().GetFrame());
+			Assert.InRange(battle.GetSimulation().GetFrame(), 20, 25);
 		}
 	}
 

@@ -94,11 +94,18 @@ namespace UnityEngine
 		public float length, normalizedTime;
 	}
 
-	/// <summary>Keeps the parameters its controller declares (set by the host) and the triggers set on it.</summary>
+	/// <summary>
+	/// Keeps the parameters its controller declares (set by the host) and the triggers set on it. A
+	/// trigger moves it to the state of that name, which plays its clip of clipLengths (seconds, set
+	/// by the host) from then on; a state without a clip has played at once.
+	/// </summary>
 	public class Animator : Behaviour
 	{
 		public AnimatorControllerParameter[] parameters = new AnimatorControllerParameter[0];
+		public Dictionary<string, float> clipLengths = new Dictionary<string, float>();
 		readonly HashSet<int> triggers = new HashSet<int>();
+		string state = "";
+		float entered;
 
 		public static int StringToHash(string name)
 		{
@@ -110,12 +117,23 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+		public void SetTrigger(string name)
+		{
+			SetTrigger(StringToHash(name));
+			state = name;
+			entered = Time.time;
+		}
 		public void SetTrigger(int id) { triggers.Add(id); }
 
 		/// <summary>Whether the trigger of that name was set.</summary>
 		public bool GetBool(string name) { return triggers.Contains(StringToHash(name)); }
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			float length;
+			return clipLengths.TryGetValue(state, out length)
+				? new AnimatorStateInfo { length = length, normalizedTime = (Time.time - entered) / length }
+				: new AnimatorStateInfo { normalizedTime = 1f };
+		}
 	}
 }
