@@ -67,6 +67,14 @@ public class SimulationTests
 		var targets = new[] { 15, 15.5f, 16.5f, 17.5f }.Select(x => battle.Add("archer", PlayerTeam.Blue, x)).ToList();
 		battle.RunUntil(() => targets[0].health < 150, 2);
 		Assert.Equal(new float[] { 110, 130, 130, 150 }, targets.Select(t => t.health));
+
+		// A target the first hit kills leaves the others' hits as they were.
+		battle = new Battle();
+		battle.Add("mage", PlayerTeam.Red, 14);
+		targets = new[] { 15, 15.5f, 16.5f }.Select(x => battle.Add("archer", PlayerTeam.Blue, x)).ToList();
+		targets[0].LivingComponent.health = 30;
+		battle.RunUntil(() => targets[0].health <= 0, 2);
+		Assert.Equal(new float[] { 130, 130 }, targets.Skip(1).Select(t => t.health));
 	}
 
 	[Fact]

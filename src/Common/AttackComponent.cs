@@ -337,13 +337,13 @@ namespace Common
             var original = gameObject.StatsComponent.Original;
             // Targets are sorted by distance from the attacker, not from the center. The nearest
             // one takes the 'first' percentage and every other one takes 'others'.
-            var enemies = FindAreaEnemies(center).OrderBy(o => Math.Abs(o.posx - gameObject.posx));
+            var enemies = FindAreaEnemies(center).OrderBy(o => Math.Abs(o.posx - gameObject.posx)).ToList();
             // The damage is truncated to whole numbers before the percentages are applied.
             // Example: 30.9 becomes 30, and first=100, others=50 give 30 and 15.
             var maxDamage = (int)(original.attack_rate*stats.dps);
             var maxMagicDamage = (int)(original.attack_rate*stats.magic_dps);
-            // The query is re-enumerated on each Count and ElementAt call, so the enemy list is
-            // read again after every hit.
+            // The targets are listed once, before the first hit, so one that a hit kills does not
+            // shift the others.
             for (var i = 0; i < enemies.Count(); i++)
             {
                 var damage = i == 0 ? maxDamage*(stats.areaAttack.first/100f) : maxDamage*(stats.areaAttack.others/100f);
