@@ -205,6 +205,9 @@ public class SimulationTests
 		dragon = battle.Add("dragon", PlayerTeam.Blue, 15);
 		battle.Add("healer", PlayerTeam.Red, 11);
 		battle.RunUntil(() => dragon.LivingComponent.evasionTime > 0, 4);
+		// A buff is no harm: it is not evaded, and the dodge goes on.
+		Assert.False(dragon.LivingComponent.EvadeModifiers(new[] { new StatModifier { field = "dps", sum = 5 } }));
+		Assert.True(dragon.LivingComponent.evasionTime > 0);
 		float rate = 0;
 		while (dragon.LivingComponent.evasionTime > 0)
 		{

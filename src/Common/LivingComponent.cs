@@ -166,10 +166,8 @@ namespace Common
 
         private bool IsHarmful(Messages.StatModifier mod)
         {
-            var bad = mod.sum < 0 || mod.factor < 0;
-            // For attack_speed, a negative value is harmful; for every other field, a positive
-            // value is treated as harmful.
-            return mod.field == "attack_speed" ? bad : !bad;
+            // A negative value is harmful, for attack_speed as for every other field.
+            return mod.sum < 0 || mod.factor < 0;
         }
 
         private bool IsHarmful(AttackContext context)
