@@ -60,7 +60,7 @@ public class PowerBar : GenericBar
 								return true;
 							case PowerupComponent.State.Recovering:
 							case PowerupComponent.State.Deploying:
-								var pow = powerComp.GetPowerup(PowerType.Active, powerupChainFirst);
+								var pow = powerComp.GetPowerup(PowerType.Active, powerupChainLast);
 
 								return !Parameter.Has(pow.parameters, "repeat") && (Parameter.Has(pow.parameters, "fraction") || (pow.recover - powerComp.GetStateTimeLeft() <= ViewEffectsData.ChargedPowerBarTime));
 							default:

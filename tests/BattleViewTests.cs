@@ -35,4 +35,20 @@ public class BattleViewTests
 		Assert.Equal(0f, reused.GetComponentInChildren<ParticleSystem>().time);
 		Assert.NotSame(reused, pool.GetResource(path));
 	}
+
+	[Fact]
+	public void APowerBarIsHiddenWhileTheLastDepthOfItsChainRepeats()
+	{
+		EngineHost.Reset();
+		var battle = new Battle();
+		var archer = battle.Hero("archer", battle.Red, Common.UnitType.Unit2, 14);
+		battle.Add("knight", Common.PlayerTeam.Blue, 16);
+		var bar = new GameObject("Bar").AddComponent<PowerBar>();
+		bar.Initialize(archer, 0, 1);
+		Hud_HeroDeploy.UnitSelected = Common.UnitType.Unit2;
+		archer.PowerupComponent.Charge(Common.PowerType.Active);
+		battle.RunUntil(() => archer.PowerupComponent.Depth == 1 && archer.PowerupComponent.CurrentState == Common.PowerupComponent.State.Deploying, 3);
+		Assert.False(bar.MustShow());
+		Hud_HeroDeploy.UnitSelected = Common.UnitType.None;
+	}
 }
