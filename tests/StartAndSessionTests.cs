@@ -181,6 +181,14 @@ public class StartAndSessionTests
 			UnityEngine.Object.Destroy(hero.gameObject);
 			EngineHost.Frame();
 			Assert.Null(AssetBundleManager.getAssetBundle(url, 2));
+
+			// One without a name logs its error and goes, releasing nothing.
+			string log = Game.ConsoleLog(_ => {
+				Ui.Make<DLCMaterial>("Nameless").gameObject.SetActive(true);
+				EngineHost.Frame();
+			});
+			Assert.Contains("DLCMaterial needs a material name.", log);
+			Assert.DoesNotContain("Exception", log);
 		}
 	}
 

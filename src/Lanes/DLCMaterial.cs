@@ -8,6 +8,7 @@ namespace Lanes {
 		public string materialName;
 		
 		string url;
+		bool acquired;
 		
 		void Start () {
             if (string.IsNullOrEmpty(materialName)) {
@@ -42,7 +43,9 @@ namespace Lanes {
 
         void OnDestroy() {
             // Paired with the Acquire in ApplyMaterial, using the same url and version.
-            AssetBundleManager.Release(url, Version);
+            if (acquired) {
+                AssetBundleManager.Release(url, Version);
+            }
         }
 
         void ApplyMaterial(AssetBundle bundle){
@@ -50,6 +53,7 @@ namespace Lanes {
 				return;
 			}
             AssetBundleManager.Acquire(url, Version);
+            acquired = true;
             try {
                 // materialName must contain a '/', and the asset name is the part after the first
                 // one.
@@ -57,8 +61,11 @@ namespace Lanes {
                 foreach (SkinnedMeshRenderer smr in gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(true)) {
                     smr.material.mainTexture = m.mainTexture;
                 }
+                Destroy(m);
             }
-            catch (System.Exception) { }
+            catch (System.Exception e) {
+                Debug.LogException(e);
+            }
 		}
 	}
 }
