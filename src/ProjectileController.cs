@@ -55,7 +55,7 @@ class ProjectileController : MonoBehaviour {
     private Vector3 deadTargetPos = Vector3.zero;
     private bool gotoDeadTargetPos = false;
     
-    public ProjectileController(){
+    private void Awake(){
         // Disabled until Setup gives it data, so Update never runs with data null.
         enabled = false;
     }
@@ -110,6 +110,7 @@ class ProjectileController : MonoBehaviour {
         // A chained projectile takes the next queued hop instead of being destroyed.
         if(chainData != null && chainData.Count > 0){
             data = null;
+            gotoDeadTargetPos = false;
             Setup(chainData[0]);
             chainData.RemoveAt(0);
         } else if(!gameObject.GetComponent<Hook>()){
