@@ -95,12 +95,12 @@ public class CharacterUI : MonoBehaviour
             case Common.GameObjectType.Wall:
                 InitializeHealthBar();
                 InitializeShield();
-                SetBarsSize();
                 if (model.team == GameManager.Instance.GetPlayerTeam())
                 {
                     InitializeRetreatIcon();
                     InitializePowerup();
                 }
+                SetBarsSize();
                 break;
             case Common.GameObjectType.Invoker:
             case Common.GameObjectType.Tower:
@@ -260,6 +260,12 @@ public class CharacterUI : MonoBehaviour
         {
             Destroy(retreatIcon);
             retreatIcon = null;
+        }
+
+        if (baseObj != null)
+        {
+            Destroy(baseObj);
+            baseObj = null;
         }
     }
 

@@ -1451,9 +1451,7 @@ public class SROptions
         set
         {
             totemUnitSelect = value;
-            // This raises "UnitSelect", the same name the unit selector uses, not
-            // "TotemUnitSelect".
-            OnPropertyChanged("UnitSelect");
+            OnPropertyChanged("TotemUnitSelect");
         }
     }
 

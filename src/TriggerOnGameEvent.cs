@@ -125,9 +125,6 @@ public class TriggerOnGameEvent : MonoBehaviour
         switch (args.type)
         {
             case "InvokerFractionDamaged":
-                // Clearing this resubscribes on the next Update and resets the tower baselines.
-                listening = false;
-
                 var isAlly = args.target.team == GameManager.Instance.GetPlayerTeam();
 
                 if (isAlly)

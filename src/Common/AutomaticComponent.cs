@@ -87,9 +87,9 @@ namespace Common
                 return false;
             }
             cooldownActive = true;
-            // "autoattack" is replaced by 1 so the rest of the expression decides; the check is
-            // case-sensitive here even though Start lowercases it.
-            if (cooldown < 0 && !Retreating && TriggerConditionMeet(automatic.trigger.Replace("autoattack", "1")))
+            // "autoattack" (in any case, as Start finds it) is replaced by 1 so the rest of the
+            // expression decides.
+            if (cooldown < 0 && !Retreating && TriggerConditionMeet(automatic.trigger.Replace("autoattack", "1", StringComparison.OrdinalIgnoreCase)))
             {
                 Deploy();
                 return true;
