@@ -60,6 +60,7 @@ public class ClanEditInfo : MonoBehaviour
 	/// Creation starts with a random banner, the player's own flag and public visibility.
 	/// </summary>
 	public void initCreateClan(string clanName){
+		clan = null;
 		clan_name.text = clanName;
 		current_banner = getTemporalBanner();
 		clan_banner.GetComponent<ClanBanner>().init(current_banner);
@@ -84,8 +85,8 @@ public class ClanEditInfo : MonoBehaviour
         return bg + "-" + frame + "-" + icon;
 	}	
 	/// <summary>
-	/// When editing, id, capacity and points are copied from the loaded clan so the update does not
-	/// clear them; a new clan leaves them unset.
+	/// When editing, id, capacity, size and points are copied from the loaded clan so the update
+	/// does not clear them; a new clan leaves them unset.
 	/// </summary>
 	ServiceMessages.ClanInfo clanInfo()
 	{
@@ -94,6 +95,7 @@ public class ClanEditInfo : MonoBehaviour
 	    {
 	        info.id = clan.info.id;
             info.maxCapacity = clan.info.maxCapacity;
+            info.currentCapacity = clan.info.currentCapacity;
             info.points = clan.info.points;
 	    }
 		info.name = clan_name.text;

@@ -209,6 +209,10 @@ public class ClanTests
 		{
 			string sharks = CreateClan(d, "Sharks", "es", Model.Clans.Access.PUBLIC);
 			ClanScreens ui = ClanWithMember(game, b);
+			// Listed, the clan has its size and points; the leader loads it again.
+			d.Request(Model.Clans.SEARCH_CLAN, Model.Clans.SEARCH_CLAN, "Lions");
+			ClientSession.instance.Send(Model.Clans.LOAD_CLAN, ClanManager.Instance.clan.info.id);
+			Until(() => ClanManager.Instance.clan.info.currentCapacity == 2);
 			ui.Header.showInfo();
 			Assert.True(ui.Info.gameObject.activeSelf);
 			Assert.Equal("Lions", ui.Info.clanInfo.clanName.text);
@@ -248,7 +252,7 @@ public class ClanTests
 			lock (game.Server) Assert.Equal(newBanner, game.Server.Players[b.Id].pub.clan.banner);
 			Until(() => ui.Header.clanName.text == "Lions Pride" && ui.Header.flag.flag.spriteName == "es");
 			Assert.Equal("Lions Pride", ui.Info.clanInfo.clanName.text);
-			Assert.Contains(TrackingClient.Events, t => t.Contains("clan_update"));
+			Assert.Contains(TrackingClient.Events, t => t.StartsWith("clan_update") && t.EndsWith(", 2, 30)"));
 
 			// The leader promotes and demotes the member from the member's slot; the member can't.
 			SlotClanMember slot = Slots<SlotClanMember>(ui.Members.grid).Single(s => s.Profile.id == b.Id);
@@ -289,6 +293,12 @@ public class ClanTests
 			Assert.False(ui.Info.gameObject.activeSelf || ui.FriendClan.gameObject.activeSelf);
 			Assert.Null(b.WaitFor<PlayerProfileData>("ProfileLoaded").pub.clan);
 			lock (game.Server) Assert.Equal(new[] { sharks }, game.Server.Clans.Keys);
+
+			// The editor then makes a new clan, without the disbanded clan's points.
+			ui.Panels.showClanCreate("Tigers");
+			Click(ui.Edit.button_create);
+			Until(() => ui.Hub.panelClan.activeSelf);
+			lock (game.Server) Assert.Equal(0, game.Server.Clans[ClanManager.Instance.clan.info.id].info.points);
 		}
 	}
 
