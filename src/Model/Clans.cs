@@ -479,15 +479,16 @@ public static class Clans
 	/// <summary>
 	/// The head is the newest message of a run. Later messages newer than head.timestamp -
 	/// timeMargin are yielded as repeats. With a margin of 60 and a head at 1000, messages at 980
-	/// and 950 are yielded, and one at 940 ends the run.
+	/// and 950 are yielded, and one at 940 ends the run and heads the next.
 	/// </summary>
 	private static IEnumerable<ClanInboxMessage> FindSpammed(double timeMargin, IGrouping<string, ClanInboxMessage> g) {
 		if (g.Key == SpammableMessage.NotSpammable.ToString()) yield break;
 
 		using (var it = g.GetEnumerator()) {
-			while (it.MoveNext()) {
+			bool more = it.MoveNext();
+			while (more) {
 				var head = it.Current;
-				while (it.MoveNext()) {
+				while (more = it.MoveNext()) {
 					var msg = it.Current;
 					if (msg.timestamp <= head.timestamp - timeMargin) break;
 					yield return msg;
