@@ -96,12 +96,15 @@ public class PanelClanMembers : MonoBehaviour {
 			Destroy(slot.gameObject);
 		}
 
-		// The invite slot is added once, only while the clan has room and the player may send
-		// invites.
-		if (!slotInviteFriendsExists && clan.members.Count < clan.info.maxCapacity
-		    && Model.Clans.CanSendInvites (PlayerProfile.Instance.data, ClanManager.Instance.clan.info.access)) {
+		// The invite slot is there only while the clan has room and the player may send invites.
+		bool canInvite = clan.members.Count < clan.info.maxCapacity
+		    && Model.Clans.CanSendInvites (PlayerProfile.Instance.data, ClanManager.Instance.clan.info.access);
+		if (!slotInviteFriendsExists && canInvite) {
 			slotInviteFriendsExists = true;
 			NGUITools.AddChild(grid.gameObject, slotInviteFriends);
+		} else if (slotInviteFriendsExists && !canInvite) {
+			slotInviteFriendsExists = false;
+			Destroy(grid.GetComponentInChildren<SlotClanMemberInviteToClan>(true).gameObject);
 		}
 		
 		grid.repositionNow = true;
