@@ -67,10 +67,9 @@ public class SlotClanMember : MonoBehaviour {
         this.profile = profile;
 
         playerName.text = profile.username;
-        // Shows the key of the first xp level whose threshold is above the player's xp; with
-        // thresholds 0, 100 and 250 and xp 120 that is the 250 entry. First throws if no level is
-        // higher.
-        xp.text = Content.Parser.xp.ToList().SkipWhile(p => p.Value.xp <= profile.xp).First().Key;
+        // Shows the key of the last xp level whose threshold the player's xp reaches; with
+        // thresholds 0, 100 and 250 and xp 120 that is the 100 entry.
+        xp.text = Content.Parser.xp.ToList().TakeWhile(p => p.Value.xp <= profile.xp).Last().Key;
         AvatarManager.Instance.Show(playerAvatar, profile.avatar, AvatarManager.Type.sprite);
 
         // The "noflag" value is rewritten to "NO_FLAG" before the lookup in Content.CountryFlags.
@@ -90,10 +89,9 @@ public class SlotClanMember : MonoBehaviour {
     }
 
     void SetOnlineStatus(PublicProfile profile){
-        // Online shows for the local player even when is_online is false, while Offline follows
-        // only is_online, so both can show for the local player.
+        // The local player always shows Online, even when is_online is false.
         status_icon[(int)status.Online].SetActive(profile.is_online || isMe);
-        status_icon[(int)status.Offline].SetActive(!profile.is_online);
+        status_icon[(int)status.Offline].SetActive(!profile.is_online && !isMe);
     }
 
     /// <summary>

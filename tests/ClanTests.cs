@@ -104,6 +104,7 @@ public class ClanTests
 			Assert.Equal("1/30", ui.Header.members.text);
 			Assert.True(ui.Header.buttonEdit.activeSelf);
 			Assert.Equal("Leader", Slots<SlotClanMember>(ui.Members.grid).Single().clan_role.text);
+			Assert.Equal("1", Slots<SlotClanMember>(ui.Members.grid).Single().xp.text);
 		}
 	}
 
@@ -194,6 +195,7 @@ public class ClanTests
 		ui.Panels.showClanCreate("Lions");
 		Click(ui.Edit.button_create);
 		Until(() => ui.Hub.panelClan.activeSelf);
+		lock (game.Server) game.Server.Players[member.Id].pub.xp = 2000;
 		Assert.Equal((int)Model.Clans.MessageResult.Success, member.Request(Model.Clans.JOIN_ANSWER, Model.Clans.JOIN, ClanManager.Instance.clan.info.id).GetInt(0));
 		Assert.Equal(Model.Clans.Credentials.MEMBER, member.WaitFor<PlayerProfileData>("ProfileLoaded").pub.clan.credentials);
 		Until(() => Slots<SlotClanMember>(ui.Members.grid).Length == 2);
@@ -257,6 +259,7 @@ public class ClanTests
 			// The leader promotes and demotes the member from the member's slot; the member can't.
 			SlotClanMember slot = Slots<SlotClanMember>(ui.Members.grid).Single(s => s.Profile.id == b.Id);
 			Assert.Equal("Member", slot.clan_role.text);
+			Assert.Equal("5", slot.xp.text);
 			Click(slot);
 			var shown = ui.Panels.panelPlayerProfile.GetComponent<PlayerClanDisplayer>();
 			Assert.Equal("Lions Pride", shown.clanName.text);
