@@ -26,8 +26,9 @@ public class ShowFriendsClan : MonoBehaviour {
         if (!string.IsNullOrEmpty(clanID)) {
             if (string.IsNullOrEmpty(currentLoadedClan) || (currentLoadedClan != clanID)) {
                 currentLoadedClan = clanID;
-                // The handler is added per request and removed on the first ClanLoadAnswer, so
-                // each load handles one reply.
+                // The handler is added once, and removed on the ClanLoadAnswer of the clan asked
+                // last.
+                ClientSession.instance.OnMessage -= OnMessage;
                 ClientSession.instance.OnMessage += OnMessage;
                 DynamicPanelsController.Instance.panelFriendClan.SetActive(true);
                 ClientSession.instance.Send("ClanLoad", clanID);
@@ -41,9 +42,12 @@ public class ShowFriendsClan : MonoBehaviour {
 
     void OnMessage(ServiceMessages.Message m) {
         if (m.Type == "ClanLoadAnswer"){
+            var loaded = new Clan();
+            loaded.ParseFromMessage(m);
+            // The answer of another clan (one asked before, or the player's own) is not shown.
+            if (loaded.info.id != currentLoadedClan) return;
             ClientSession.instance.OnMessage -= OnMessage;
-            clan = new Clan();
-            clan.ParseFromMessage(m);
+            clan = loaded;
             showClan(clan);
             Debug.Log("Loaded Clan name: " + clan.info.name + " Clan desc: " + clan.info.desc + " clan admin: " + clan.admin);
         }

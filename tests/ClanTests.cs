@@ -274,12 +274,14 @@ public class ClanTests
 			Until(() => slot.clan_role.text == "Member");
 			Assert.Equal(Model.Clans.Credentials.MEMBER, b.WaitFor<PlayerProfileData>("ProfileLoaded").pub.clan.credentials);
 
-			// Another player's clan, from the clan's banner on the player's profile.
+			// Another player's clan, from the clan's banner on the player's profile, tapped before
+			// the answer for the player's own clan: the clan tapped last shows.
 			PublicProfile other;
 			lock (game.Server) other = game.Server.Players[d.Id].pub;
 			ui.Panels.showPlayerProfile(other);
 			Assert.Equal("Sharks", shown.clanName.text);
 			Assert.Equal("Leader", shown.clanRole.text);
+			Messenger<string>.Broadcast(MessengerEventsEnum.LOAD_FRIENDS_CLAN, ClanManager.Instance.clan.info.id);
 			Click(shown.clanBannerButton);
 			Assert.True(ui.FriendClan.gameObject.activeSelf && ui.Panels.panelLoading.activeSelf);
 			Until(() => Slots<SlotHeaderClanInfo>(ui.FriendClan.clanHeader).Length == 1);
