@@ -5,7 +5,8 @@ using ServiceMessages;
 using UnityEngine;
 
 /// <summary>
-/// Claims the clan quest reward on enable and credits it to the profile when the reply arrives.
+/// Claims the clan quest reward on enable and credits it to the profile when the reply arrives
+/// while the panel is enabled.
 /// </summary>
 public class PanelClanRewards : MonoBehaviour {
 
@@ -15,6 +16,11 @@ public class PanelClanRewards : MonoBehaviour {
 		ClientSession.instance.OnMessage += OnMessage;
 		// Saves the check time when the claim is sent, before the reply comes.
 		PlayerProfile.Instance.data.clanQuestLastCheck = CurrentServerTime.Instance.now();
+	}
+
+	private void OnDisable()
+	{
+		ClientSession.instance.OnMessage -= OnMessage;
 	}
 
 	private void OnMessage(Message m)

@@ -534,6 +534,13 @@ public class ClanTests
 			ui.Rewards.gameObject.SetActive(true);
 			Until(() => { lock (game.Server) return game.ServerProfile.clanQuestLastCheck != claimed; });
 			Assert.Equal(new[] { 30, 10, 3 }, Coins(game.ServerProfile));
+
+			// Closed and shown again before the answer, the panel takes an answer once.
+			string log = ConsoleLog(l => {
+				foreach (bool on in new[] { false, true, false, true }) ui.Rewards.gameObject.SetActive(on);
+				Until(() => l.ToString().Contains("[BOSS REWARD]"));
+			});
+			Assert.Equal(2, log.Split("[BOSS REWARD]").Length);
 		}
 	}
 }
