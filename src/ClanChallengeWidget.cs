@@ -62,7 +62,7 @@ public class ClanChallengeWidget : MonoBehaviour
     {
         // Only the sign decides ended; zero counts as ended.
         ended = remaining.TotalMilliseconds <= 0;
-        remaining.Add(TimeSpan.FromSeconds(1));
+        remaining = remaining.Add(TimeSpan.FromSeconds(1));
 
         return ended ? string.Empty : remaining.Format();
     }
@@ -274,7 +274,13 @@ public class ClanChallengeWidget : MonoBehaviour
 				{
 					MetaContentParser.BossFight bossFight = Content.BossFights[bossQuest.id];
 					if (Content.UnitsData.ContainsKey(bossFight.boss)){
-						if (timerLbl) timerLbl.text = remainingTimeString;
+						// The same text as FillFields: time to the start, not available, or time to
+						// the end.
+						if (timerLbl) timerLbl.text = CurrentServerTime.Instance.now() < bossQuest.started
+							? LocUtils.Localize("TID_CLAN_BOSSFIGHT_START") + GetRemainingTimeString(bossQuest.started)
+							: PlayerProfile.Instance.data.clanJoinDate > bossQuest.levelStarted
+							? LocUtils.Localize("TID_CLAN_BOSSFIGHT_NOT_AVAILABLE")
+							: LocUtils.Localize("TID_CLAN_BOSSFIGHT_END") + remainingTimeString;
 					}
 				}
 			}
@@ -322,6 +328,7 @@ public class ClanChallengeWidget : MonoBehaviour
                     // loads.
                     if (updateCoroutine != null)
                         StopCoroutine(updateCoroutine);
+                    updateCoroutine = null;
                     BossFightStart();
                 }
             }
@@ -369,7 +376,12 @@ public class ClanChallengeWidget : MonoBehaviour
                     FightLauncher.LaunchOnRoom(FightLauncher.PrivateRoomName(), string.Empty, battleConfig, true);
                 }
                 else
+                {
                     Debug.LogWarning("StartClanQuest: Server replied with error: " + success);
+                    // The updater that PayToRetry stopped runs again.
+                    if (updateCoroutine == null && isActiveAndEnabled)
+                        updateCoroutine = StartCoroutine(UpdateTime());
+                }
             }
             else
                 Debug.LogError("StartClanQuest: Clan not loaded or no quest available");

@@ -462,6 +462,8 @@ public class ClanTests
 			Assert.Equal(1f, widget.hpBar.fillAmount);
 			Assert.Equal(new[] { "30", "10", "3" }, new[] { widget.rewardCommonAmountLbl.text, widget.rewardRareAmountLbl.text, widget.rewardEpicAmountLbl.text });
 			Assert.Equal("You joined after this boss came: wait for the next one", widget.timerLbl.text);
+			for (int i = 0; i < 3; i++) EngineHost.Frame(0.1f);
+			Assert.Equal("You joined after this boss came: wait for the next one", widget.timerLbl.text);
 			Click(widget.fightButton);
 			Assert.Equal((int)Model.Clans.QuestRequestResult.OK, b.Request(Model.Clans.START_CLAN_QUEST, Model.Clans.START_CLAN_QUEST).GetInt(0));
 			Until(() => widget.userTakingQuest.gameObject.activeSelf);
