@@ -366,6 +366,16 @@ public class PanelFriendsManager : MonoBehaviour
 			rows[friendId].GetComponent<FriendSlot>() : null;
 	}
 
+	/// <summary>
+	/// The profile on the friend's row, or in the lists when the row is not on this page.
+	/// </summary>
+	private FriendProfile findFriend(string friendId)
+	{
+		var row = findFriendSlot(friendId);
+		return row ? row.friendProfile : FriendsManager.Instance.Requests.Concat(FriendsManager.Instance.Friends)
+			.Concat(FriendsManager.Instance.Blocked).FirstOrDefault(f => f.id == friendId);
+	}
+
 	private void OnUpdateList(FriendsManager.ProfileType type, int start, ref int offset)
 	{
 		List<FriendProfile> list = null;
@@ -550,20 +560,21 @@ public class PanelFriendsManager : MonoBehaviour
 			case "FriendsBlock":
 			{
 				// Friend actions carry no id in the answer; the id stored in FriendsController
-				// before sending picks which row the answer belongs to.
+				// before sending picks which friend the answer belongs to.
 				var row = FriendsController.Instance.RequestFriendId;
 				FriendsController.Instance.RequestFriendId = string.Empty;
-				if (!string.IsNullOrEmpty(row))
+				var friend = findFriend(row);
+				if (friend != null)
 				{
 					var slot = findFriendSlot(row);
 
-					slot.ShowProcessing(false);
+					if (slot) slot.ShowProcessing(false);
 
 					if (m.Type == "FriendsAcceptRequestAnswer")
 					{
 						ShowConfirmationPopup(ConfirmationType.RequestAccepted);
-						FriendsManager.Instance.Requests.Remove(slot.friendProfile);
-						FriendsManager.Instance.Friends.Add(slot.friendProfile);
+						FriendsManager.Instance.Requests.Remove(friend);
+						FriendsManager.Instance.Friends.Add(friend);
 						FriendsManager.Instance.NotifyRefresh();
 					}
 					else if (m.Type == "FriendsBlock")
@@ -571,20 +582,20 @@ public class PanelFriendsManager : MonoBehaviour
 						var success = m.GetBoolean(0);
 						if (success)
 						{
-							// A single FriendsBlock answer serves both directions: a row in Friend
-							// mode is blocked, any other row is unblocked.
-							if (slot.CurrentMode == FriendSlot.PanelMode.Friend)
+							// A single FriendsBlock answer serves both directions: a friend (a row in
+							// Friend mode) is blocked, anyone else is unblocked.
+							if (slot ? slot.CurrentMode == FriendSlot.PanelMode.Friend : FriendsManager.Instance.Friends.Contains(friend))
 							{
 								ShowConfirmationPopup(ConfirmationType.FriendBlocked);
-								FriendsManager.Instance.Blocked.Add(slot.friendProfile);
-								FriendsManager.Instance.Friends.Remove(slot.friendProfile);
-								FriendsManager.Instance.SetFriendChallenged(slot.friendProfile.id, false);
+								FriendsManager.Instance.Blocked.Add(friend);
+								FriendsManager.Instance.Friends.Remove(friend);
+								FriendsManager.Instance.SetFriendChallenged(friend.id, false);
 							}
 							else
 							{
 								ShowConfirmationPopup(ConfirmationType.FriendUnblocked);
-								FriendsManager.Instance.Blocked.Remove(slot.friendProfile);
-								FriendsManager.Instance.Friends.Add(slot.friendProfile);
+								FriendsManager.Instance.Blocked.Remove(friend);
+								FriendsManager.Instance.Friends.Add(friend);
 							}
 							FriendsManager.Instance.NotifyRefresh();
 						}
@@ -603,19 +614,18 @@ public class PanelFriendsManager : MonoBehaviour
 				var row = FriendsController.Instance.RequestFriendId;
 				FriendsController.Instance.RequestFriendId = string.Empty;
 
-				if (!string.IsNullOrEmpty(row))
+				var friend = findFriend(row);
+				if (friend != null)
 				{
-					var slot = findFriendSlot(row);
-
 					if (m.Type == "FriendsDeclineRequestAnswer")
 					{
-						FriendsManager.Instance.Requests.Remove(slot.friendProfile);
+						FriendsManager.Instance.Requests.Remove(friend);
 						FriendsManager.Instance.NotifyRefresh();
 					}
 					else if (m.Type == "FriendsUnfriendAnswer")
 					{
 						ShowConfirmationPopup(ConfirmationType.FriendRemoved);
-						FriendsManager.Instance.Friends.Remove(slot.friendProfile);
+						FriendsManager.Instance.Friends.Remove(friend);
 						FriendsManager.Instance.NotifyRefresh();
 					}
 				}
@@ -675,7 +685,8 @@ public class PanelFriendsManager : MonoBehaviour
 				var success = m.GetBoolean(0);
 				if (success)
 				{
-					var friendStatus = giftStatusFriends.FirstOrDefault(p => p.user_id == friendId);
+					// The status list is null between a friends refresh and its new status answer.
+					var friendStatus = giftStatusFriends == null ? null : giftStatusFriends.FirstOrDefault(p => p.user_id == friendId);
 					if (friendStatus != null)
 					{
 						var giftAmount = m.GetInt(2);

@@ -143,9 +143,11 @@ public class FriendsTests
 			Assert.Equal(FriendSlot.PanelMode.Friend, rowD.CurrentMode);
 			Assert.True(rowD.iconOnline.activeSelf);
 			rowD.OnBlockClick();
-			Until(() => Rows(panel.grid_blocked).Length == 1);
-			Assert.Equal(FriendSlot.PanelMode.Blocked, Row(panel, d.Id).CurrentMode);
-			Assert.True(panel.labelFriendBlocked.activeSelf);
+			// The answer comes with d's row off the page.
+			panel.PrevPage();
+			Until(() => panel.labelFriendBlocked.activeSelf);
+			panel.NextPage();
+			Assert.Equal(FriendSlot.PanelMode.Blocked, Assert.Single(Rows(panel.grid_blocked)).CurrentMode);
 			Assert.True(panel.blocked_label.activeSelf);
 			Assert.False(panel.NextPageEnabled);
 			panel.PrevPage();
