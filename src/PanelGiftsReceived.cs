@@ -33,5 +33,6 @@ public class PanelGiftsReceived : MonoBehaviour
                 view.LoadReceivedGift(gift);
             }
         }
+        grid.repositionNow = true;
     }
 }

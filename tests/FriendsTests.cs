@@ -303,6 +303,16 @@ public class FriendsTests
 			Until(() => Tokens(game.Profile, "knight") == 2);
 			Assert.Equal(2, Tokens(game.ServerProfile, "knight"));
 			lock (game.Server) Assert.Equal(3, Tokens(game.Server.Players[b.Id], "knight"));
+
+			// Opened again with two gifts, the rows stand one after the other.
+			list.gifts.Add(list.gifts[0]);
+			var collect = panel.panelGiftsCollect.GetComponent<PanelGiftsReceived>();
+			collect.GiftList = list;
+			panel.panelGiftsCollect.SetActive(false);
+			panel.panelGiftsCollect.SetActive(true);
+			EngineHost.Frame();
+			var rows = collect.grid.GetChildList();
+			Assert.NotEqual(rows[0].localPosition, rows[1].localPosition);
 		}
 	}
 }
