@@ -104,6 +104,7 @@ public class ClanTests
 			Assert.Equal("1/30", ui.Header.members.text);
 			Assert.True(ui.Header.buttonEdit.activeSelf);
 			Assert.Equal("Leader", Slots<SlotClanMember>(ui.Members.grid).Single().clan_role.text);
+			Assert.Equal("1", Slots<SlotClanMember>(ui.Members.grid).Single().xp.text);
 		}
 	}
 
@@ -194,6 +195,7 @@ public class ClanTests
 		ui.Panels.showClanCreate("Lions");
 		Click(ui.Edit.button_create);
 		Until(() => ui.Hub.panelClan.activeSelf);
+		lock (game.Server) game.Server.Players[member.Id].pub.xp = 2000;
 		Assert.Equal((int)Model.Clans.MessageResult.Success, member.Request(Model.Clans.JOIN_ANSWER, Model.Clans.JOIN, ClanManager.Instance.clan.info.id).GetInt(0));
 		Assert.Equal(Model.Clans.Credentials.MEMBER, member.WaitFor<PlayerProfileData>("ProfileLoaded").pub.clan.credentials);
 		Until(() => Slots<SlotClanMember>(ui.Members.grid).Length == 2);
@@ -209,6 +211,10 @@ public class ClanTests
 		{
 			string sharks = CreateClan(d, "Sharks", "es", Model.Clans.Access.PUBLIC);
 			ClanScreens ui = ClanWithMember(game, b);
+			// Listed, the clan has its size and points; the leader loads it again.
+			d.Request(Model.Clans.SEARCH_CLAN, Model.Clans.SEARCH_CLAN, "Lions");
+			ClientSession.instance.Send(Model.Clans.LOAD_CLAN, ClanManager.Instance.clan.info.id);
+			Until(() => ClanManager.Instance.clan.info.currentCapacity == 2);
 			ui.Header.showInfo();
 			Assert.True(ui.Info.gameObject.activeSelf);
 			Assert.Equal("Lions", ui.Info.clanInfo.clanName.text);
@@ -248,11 +254,12 @@ public class ClanTests
 			lock (game.Server) Assert.Equal(newBanner, game.Server.Players[b.Id].pub.clan.banner);
 			Until(() => ui.Header.clanName.text == "Lions Pride" && ui.Header.flag.flag.spriteName == "es");
 			Assert.Equal("Lions Pride", ui.Info.clanInfo.clanName.text);
-			Assert.Contains(TrackingClient.Events, t => t.Contains("clan_update"));
+			Assert.Contains(TrackingClient.Events, t => t.StartsWith("clan_update") && t.EndsWith(", 2, 30)"));
 
 			// The leader promotes and demotes the member from the member's slot; the member can't.
 			SlotClanMember slot = Slots<SlotClanMember>(ui.Members.grid).Single(s => s.Profile.id == b.Id);
 			Assert.Equal("Member", slot.clan_role.text);
+			Assert.Equal("5", slot.xp.text);
 			Click(slot);
 			var shown = ui.Panels.panelPlayerProfile.GetComponent<PlayerClanDisplayer>();
 			Assert.Equal("Lions Pride", shown.clanName.text);
@@ -267,12 +274,14 @@ public class ClanTests
 			Until(() => slot.clan_role.text == "Member");
 			Assert.Equal(Model.Clans.Credentials.MEMBER, b.WaitFor<PlayerProfileData>("ProfileLoaded").pub.clan.credentials);
 
-			// Another player's clan, from the clan's banner on the player's profile.
+			// Another player's clan, from the clan's banner on the player's profile, tapped before
+			// the answer for the player's own clan: the clan tapped last shows.
 			PublicProfile other;
 			lock (game.Server) other = game.Server.Players[d.Id].pub;
 			ui.Panels.showPlayerProfile(other);
 			Assert.Equal("Sharks", shown.clanName.text);
 			Assert.Equal("Leader", shown.clanRole.text);
+			Messenger<string>.Broadcast(MessengerEventsEnum.LOAD_FRIENDS_CLAN, ClanManager.Instance.clan.info.id);
 			Click(shown.clanBannerButton);
 			Assert.True(ui.FriendClan.gameObject.activeSelf && ui.Panels.panelLoading.activeSelf);
 			Until(() => Slots<SlotHeaderClanInfo>(ui.FriendClan.clanHeader).Length == 1);
@@ -289,6 +298,12 @@ public class ClanTests
 			Assert.False(ui.Info.gameObject.activeSelf || ui.FriendClan.gameObject.activeSelf);
 			Assert.Null(b.WaitFor<PlayerProfileData>("ProfileLoaded").pub.clan);
 			lock (game.Server) Assert.Equal(new[] { sharks }, game.Server.Clans.Keys);
+
+			// The editor then makes a new clan, without the disbanded clan's points.
+			ui.Panels.showClanCreate("Tigers");
+			Click(ui.Edit.button_create);
+			Until(() => ui.Hub.panelClan.activeSelf);
+			lock (game.Server) Assert.Equal(0, game.Server.Clans[ClanManager.Instance.clan.info.id].info.points);
 		}
 	}
 
@@ -447,6 +462,8 @@ public class ClanTests
 			Assert.Equal(1f, widget.hpBar.fillAmount);
 			Assert.Equal(new[] { "30", "10", "3" }, new[] { widget.rewardCommonAmountLbl.text, widget.rewardRareAmountLbl.text, widget.rewardEpicAmountLbl.text });
 			Assert.Equal("You joined after this boss came: wait for the next one", widget.timerLbl.text);
+			for (int i = 0; i < 3; i++) EngineHost.Frame(0.1f);
+			Assert.Equal("You joined after this boss came: wait for the next one", widget.timerLbl.text);
 			Click(widget.fightButton);
 			Assert.Equal((int)Model.Clans.QuestRequestResult.OK, b.Request(Model.Clans.START_CLAN_QUEST, Model.Clans.START_CLAN_QUEST).GetInt(0));
 			Until(() => widget.userTakingQuest.gameObject.activeSelf);
@@ -519,6 +536,13 @@ public class ClanTests
 			ui.Rewards.gameObject.SetActive(true);
 			Until(() => { lock (game.Server) return game.ServerProfile.clanQuestLastCheck != claimed; });
 			Assert.Equal(new[] { 30, 10, 3 }, Coins(game.ServerProfile));
+
+			// Closed and shown again before the answer, the panel takes an answer once.
+			string log = ConsoleLog(l => {
+				foreach (bool on in new[] { false, true, false, true }) ui.Rewards.gameObject.SetActive(on);
+				Until(() => l.ToString().Contains("[BOSS REWARD]"));
+			});
+			Assert.Equal(2, log.Split("[BOSS REWARD]").Length);
 		}
 	}
 }

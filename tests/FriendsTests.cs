@@ -143,9 +143,11 @@ public class FriendsTests
 			Assert.Equal(FriendSlot.PanelMode.Friend, rowD.CurrentMode);
 			Assert.True(rowD.iconOnline.activeSelf);
 			rowD.OnBlockClick();
-			Until(() => Rows(panel.grid_blocked).Length == 1);
-			Assert.Equal(FriendSlot.PanelMode.Blocked, Row(panel, d.Id).CurrentMode);
-			Assert.True(panel.labelFriendBlocked.activeSelf);
+			// The answer comes with d's row off the page.
+			panel.PrevPage();
+			Until(() => panel.labelFriendBlocked.activeSelf);
+			panel.NextPage();
+			Assert.Equal(FriendSlot.PanelMode.Blocked, Assert.Single(Rows(panel.grid_blocked)).CurrentMode);
 			Assert.True(panel.blocked_label.activeSelf);
 			Assert.False(panel.NextPageEnabled);
 			panel.PrevPage();
@@ -301,6 +303,16 @@ public class FriendsTests
 			Until(() => Tokens(game.Profile, "knight") == 2);
 			Assert.Equal(2, Tokens(game.ServerProfile, "knight"));
 			lock (game.Server) Assert.Equal(3, Tokens(game.Server.Players[b.Id], "knight"));
+
+			// Opened again with two gifts, the rows stand one after the other.
+			list.gifts.Add(list.gifts[0]);
+			var collect = panel.panelGiftsCollect.GetComponent<PanelGiftsReceived>();
+			collect.GiftList = list;
+			panel.panelGiftsCollect.SetActive(false);
+			panel.panelGiftsCollect.SetActive(true);
+			EngineHost.Frame();
+			var rows = collect.grid.GetChildList();
+			Assert.NotEqual(rows[0].localPosition, rows[1].localPosition);
 		}
 	}
 }
