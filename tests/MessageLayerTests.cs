@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Common;
 using Messages;
 using ServiceMessages;
@@ -56,6 +57,16 @@ public class MessageLayerTests
 		Assert.Throws<FormatException>(() => StringDate.DateTime("2026-01-02 03:04:05"));
 		Assert.Equal("1970-01-02 00:00:00.5000000", StringDate.StringFromDBTimestamp(86400.5));
 		Assert.Equal(86400.5, StringDate.DBTimestampFromString("1970-01-02 00:00:00.5000000"));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("") { DateTimeFormat = { TimeSeparator = "." } };
+		try
+		{
+			Assert.Equal(date, StringDate.DateTime(StringDate.String(date)));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

@@ -21,8 +21,9 @@ namespace Common {
         }
 
         public static string String(DateTime dateTime) {
-            // Always writes the seven-digit form, so output parses back with the first format.
-            return dateTime.ToString(Formats[0]);            
+            // Always writes the seven-digit form in the invariant culture, so output parses back with
+            // the first format whatever the device's calendar and separators.
+            return dateTime.ToString(Formats[0], CultureInfo.InvariantCulture);            
         }
 
         /// <summary>
