@@ -29,6 +29,7 @@ public class MessageLayerTests
 		var second = new PassivePower();
 		second.ParseFromMessage(message, ref offset);
 		Assert.Equal(power, first);
+		Assert.Equal(power.GetHashCode(), first.GetHashCode());
 		Assert.Equal("p2", second.id);
 
 		var stored = new PassivePower();

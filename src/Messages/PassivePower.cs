@@ -158,13 +158,16 @@ namespace Messages
 		}
 
 		/// <summary>
-		/// Keys absent from the database object leave the strings empty and add nothing to the
-		/// lists.
+		/// The lists are emptied first. Keys absent from the database object leave the strings and
+		/// the lists empty.
 		/// </summary>
 		public void FromDatabaseObject (DatabaseObject dbObject)
 		{
 			id = dbObject.GetString("id", string.Empty);
 			trigger = dbObject.GetString("trigger", string.Empty);
+			this.attacker_tags.Clear();
+			this.enemy_tags.Clear();
+			this.parameters.Clear();
 			DatabaseArray attacker_tags = dbObject.GetArray("attacker_tags");
 			if (attacker_tags != null)
 			{
@@ -267,10 +270,10 @@ namespace Messages
 			int hash = 13;
 			hash = (hash * 7) + id.GetHashCode();
 			hash = (hash * 7) + trigger.GetHashCode();
-			hash = (hash * 7) + attacker_tags.GetHashCode();
-			hash = (hash * 7) + enemy_tags.GetHashCode();
+			hash = (hash * 7) + string.Join(",", attacker_tags).GetHashCode();
+			hash = (hash * 7) + string.Join(",", enemy_tags).GetHashCode();
 			hash = (hash * 7) + effect.GetHashCode();
-			hash = (hash * 7) + parameters.GetHashCode();
+			hash = (hash * 7) + string.Join(",", parameters).GetHashCode();
 			hash = (hash * 7) + tidName.GetHashCode();
 			return hash;
 		}
