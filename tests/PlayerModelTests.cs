@@ -28,7 +28,7 @@ public class PlayerModelTests
 		Assert.Equal("q1(3,knight)", quest.ParametrizedId(parameters));
 		Assert.Equal("q1", quest.ParametrizedId(new List<QuestParameter>()));
 
-		Condition instance = quest.stages[0].conditions[0].Instantiate(content, new PlayerProfileData(), parameters);
+		Condition instance = quest.stages[0].conditions[0];
 		Assert.Equal(3, instance.repeat);
 		Assert.Equal(5, instance.eval_last);
 		Assert.Equal("knight", instance.target);

@@ -64,9 +64,8 @@ public class Quest
 		{
 			var stage = new Stage();
 
-			// Conditions are shared by reference with the template rather than parametrized here;
-			// Condition.Instantiate does that work.
-			stage.conditions = queststage.conditions;
+			// Each condition is parametrized by Condition.Instantiate into a copy of its own.
+			stage.conditions = queststage.conditions.Select(condition => condition.Instantiate(content, profile, parameters)).ToList();
 			stage.reward = QuestParameters.Apply(queststage.reward,parameters,content,profile);
 			stage.text = QuestParameters.Apply(queststage.text,parameters,content,profile);
 			stage.textArgs = queststage.textArgs.Select(arg => QuestParameters.Apply(arg,parameters,content,profile)).ToList();
