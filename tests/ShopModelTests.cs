@@ -118,11 +118,12 @@ public class ShopModelTests
 	}
 
 	[Fact]
-	public void AnOfferCostingMoreGemsThanThePlayerHasChangesNothing()
+	public void AnUnknownOfferOrOneCostingMoreGemsThanThePlayerHasChangesNothing()
 	{
 		MetaContentParser content = ContentFiles.Load();
 		PlayerProfileData profile = WithOffers(149);
 		Model.ShopOffers.BuyByGems(profile, content, "offer_tokens");
+		Model.ShopOffers.BuyByGems(profile, content, "offer_x");
 		Assert.Equal(149, profile.gems);
 		Assert.Empty(profile.tokens);
 		Assert.False(Model.ShopOffers.IsBought(profile, "offer_tokens"));

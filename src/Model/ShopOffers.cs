@@ -26,6 +26,7 @@ public class ShopOffers
 	public static void BuyByGems(PlayerProfileData profile, MetaContentParser content, string offer_id)
 	{
 		string product_id = GetProductID(profile, offer_id);
+		if(!content.shopOffers.Keys.Contains(product_id)){return;}
 		Lanes.ShopOffers def = content.shopOffers[product_id];
 		if (def == null){return;}
 		int price = def.price_gems;
