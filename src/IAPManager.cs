@@ -167,8 +167,9 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
     public void OnPurchaseClicked(string productID, string bundle_items = "")
     {
-        // Purchases are only started when the global flag is 1; otherwise the click does nothing.
-        if (Content.Globals.GetInt("IAP_GOOGLE_ON") == 1)
+        // Purchases are only started when the global flag is 1 and the store is initialised;
+        // otherwise the click does nothing.
+        if (Content.Globals.GetInt("IAP_GOOGLE_ON") == 1 && controller != null)
         {
 
             this.productID = productID;

@@ -75,12 +75,19 @@ public class ShopTests
 	{
 		using (var game = new Game())
 		{
+			// A click before the store is initialised (a new store manager) does nothing either.
+			UnityEngine.Object.Destroy(IAPManager.instance);
+			EngineHost.Frame();
+			Ui.Make<IAPManager>("Store").gameObject.SetActive(true);
+			ShopDelivery panel = DeliveryPanel();
+			IAPManager.instance.OnPurchaseClicked("gems_package_1");
+			Assert.False(panel.popup.activeSelf);
+			Assert.False(IAPManager.PurchaseInProgress);
 			StoreReady();
 			Product[] products = IAPManager.instance.productCollection.all;
 			Assert.Equal(Content.SKUs.Keys, products.Select(p => p.definition.id));
 			Assert.Equal(Content.SKUs.Values.Select(s => s.google_sku_id), products.Select(p => p.definition.storeSpecificId));
 
-			ShopDelivery panel = DeliveryPanel();
 			WithGlobal("IAP_GOOGLE_ON", "0", () => IAPManager.instance.OnPurchaseClicked("gems_package_1"));
 			Assert.False(panel.popup.activeSelf);
 			Assert.False(IAPManager.PurchaseInProgress);
