@@ -232,6 +232,13 @@ public class IAPManager : MonoBehaviour, IStoreListener
             amount = (float)args.purchasedProduct.metadata.localizedPrice;
             currency = args.purchasedProduct.metadata.isoCurrencyCode;
 
+            // A purchase that no click started (pending at start, or restored) is validated and
+            // delivered as its own SKU.
+            if (current_sku != id)
+            {
+                productID = id;
+                current_bundle = Content.Parser.skus[id].items;
+            }
             current_sku = id;
             Debug.Log("IAP: id: " + id);
             Debug.Log("IAP: receipt received");
@@ -252,7 +259,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
     private void ValidateReceipt()
     {
         // The receipt is sent with the product id the player clicked, which for offers is the
-        // offer id rather than the store SKU.
+        // offer id rather than the store SKU (the SKU for a purchase that no click started).
         var m = Message.Create("ShopValidateReceipt", productID, receipt, amount.ToString(), currency);
         ClientSession.instance.Send(m);
 
@@ -305,7 +312,8 @@ public class IAPManager : MonoBehaviour, IStoreListener
             Messenger<ShopDelivery.ShopState>.Broadcast(MessengerEventsEnum.SHOW_SHOP_DELIVERY, ShopDelivery.ShopState.FAIL);
         }
 
-        // current_bundle and productID are left set here and are overwritten by the next click.
+        // current_bundle and productID are left set here and are overwritten by the next click or
+        // by a purchase that no click started.
         receipt = string.Empty;
         current_sku = string.Empty;
         transactionID = string.Empty;

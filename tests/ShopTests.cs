@@ -142,6 +142,13 @@ public class ShopTests
 			Assert.True(EngineHost.RunUntil(() => panel.fail.activeSelf, 5f));
 			Assert.Equal(600, game.ServerProfile.gems);
 			Assert.Equal(new[] { "gems_package_1", "gems_package_2" }, StoreHost.Confirmed);
+
+			// A purchase that no click started (pending at start, or restored) is delivered as its own SKU.
+			game.Server.ReceiptsValid = true;
+			var pending = new PurchaseEventArgs();
+			typeof(PurchaseEventArgs).GetProperty("purchasedProduct").SetValue(pending, IAPManager.instance.productCollection.WithID("gems_package_1"));
+			IAPManager.instance.ProcessPurchase(pending);
+			Assert.True(EngineHost.RunUntil(() => game.Profile.gems == 700, 5f));
 		}
 	}
 
