@@ -79,8 +79,9 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
     void OnSessionRefresh()
     {
-        // Subscribes again on every refresh; each extra subscription runs OnSessionRestart once
-        // more per restart.
+        // Subscribes again on every refresh, dropping the earlier subscription first so that a
+        // restart runs OnSessionRestart once.
+        ClientSession.instance.OnSessionRestart -= OnSessionRestart;
         ClientSession.instance.OnSessionRestart += OnSessionRestart;
         OnSessionRestart();
     }
@@ -263,7 +264,9 @@ public class IAPManager : MonoBehaviour, IStoreListener
         var m = Message.Create("ShopValidateReceipt", productID, receipt, amount.ToString(), currency);
         ClientSession.instance.Send(m);
 
-        // The handler is added on every send and removed only when a validation reply arrives.
+        // The handler is added once, however often the receipt is sent, and removed when a
+        // validation reply arrives.
+        ClientSession.instance.OnMessage -= OnValidateReceipt;
         ClientSession.instance.OnMessage += OnValidateReceipt;
     }
 

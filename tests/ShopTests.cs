@@ -153,6 +153,50 @@ public class ShopTests
 	}
 
 	/// <summary>
+	/// A paid click whose receipt the server holds while then runs.
+	/// </summary>
+	static void PendingReceipt(Game game, Action then)
+	{
+		lock (game.Server)
+		{
+			Game.ConsoleLog(log => {
+				IAPManager.instance.OnPurchaseClicked("gems_package_1");
+				Game.Until(() => log.ToString().Contains("receipt received"));
+			});
+			then();
+		}
+	}
+
+	[Fact]
+	public void AReceiptSentAgainBeforeItsReplyIsDeliveredOnceAndARestartSendsItOnce()
+	{
+		using (var game = new Game())
+		{
+			StoreReady();
+			StoreHost.answer = StoreHost.Answer.Paid;
+			game.Server.ReceiptsValid = true;
+			int replies = 0;
+			ClientSession.instance.OnMessage += m => replies += m.Type == "ShopValidateReceipt" ? 1 : 0;
+			WithGlobal("USE_SHOP_DELIVERY_PANEL", "0", () => {
+				// Two session refreshes send the held receipt twice more: it is delivered once.
+				PendingReceipt(game, () => {
+					Messenger.Broadcast(MessengerEventsEnum.SESSION_REFRESH);
+					Messenger.Broadcast(MessengerEventsEnum.SESSION_REFRESH);
+				});
+				Game.Until(() => replies >= 3 && !IAPManager.PurchaseInProgress);
+				EngineHost.RunUntil(() => false, 0.5f);
+				Assert.Equal(600, game.Profile.gems);
+
+				// A restart then sends a held receipt once.
+				PendingReceipt(game, ClientSession.instance.RestartClient);
+				Game.Until(() => replies >= 4);
+				EngineHost.RunUntil(() => false, 0.5f);
+				Assert.Equal(4, replies);
+			});
+		}
+	}
+
+	/// <summary>
 	/// The shop offers' panel with its row prefab and confirmation, opened once the offers are reported.
 	/// </summary>
 	internal static ShopOffersManager Offers(Game game)
