@@ -29,7 +29,7 @@ public class FeedsManager : MonoBehaviour
 	}
 	
 	void MarkAsRead(){
-		string markasreaddate = CurrentServerTime.Instance.now().ToString("yyyy-MM-dd");
+		string markasreaddate = CurrentServerTime.Instance.now().ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         Lanes.ClientSession.instance.Send("MarkAsRead", markasreaddate);
 		PlayerProfile.Instance.data.last_feed = DateTime.Parse(markasreaddate, CultureInfo.InvariantCulture);
 		Messenger.Broadcast (MessengerEventsEnum.FEEDS_NOTIFICATION);
