@@ -51,7 +51,8 @@ public class GuaranteedBoxController : MonoBehaviour
             DateTime starteDate = PlayerProfile.Instance.data.guaranteed_box.started;
             // timer is in seconds. Example: 3600 gives a one hour window from the start date.
             duration = new TimeSpan(0, 0, timer);
-            if (starteDate + duration < CurrentServerTime.Instance.now())
+            // A box just asked for above is not asked for again.
+            if (PlayerProfile.Instance.data.guaranteed_box.id != 0 && starteDate + duration < CurrentServerTime.Instance.now())
                 ChangeGuaranteedBox();
         }
     }
