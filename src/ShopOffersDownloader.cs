@@ -102,7 +102,7 @@ public class ShopOffersDownloader : MonoBehaviour {
             yield return null;
 
         // Profile flag is the first country value. GetCodeByLocation overwrites it whenever its
-        // response arrives, and filtering uses whichever value is set at that moment.
+        // response names a country, and filtering uses whichever value is set at that moment.
         country = PlayerProfile.Instance.data.pub.flag.ToLower();
 
         StartCoroutine(GetCodeByLocation());
@@ -359,6 +359,8 @@ public class ShopOffersDownloader : MonoBehaviour {
 		WWW www = new WWW(Content.Globals.GetString("GEOIP_CONTENT", "http://geoip.nekudo.com/api"));
 		yield return www;
 		Dictionary<string, object> dict = Json.Deserialize(www.text) as Dictionary<string, object>;
+		// A failed lookup, or one that names no country, keeps the profile's flag.
+		if (dict == null || !dict.ContainsKey("country")) yield break;
 		Dictionary<string, object> country = dict["country"] as Dictionary<string, object>;
 		// Lowercased so it compares with the lowercase codes in offer country lists. The local
 		// named country hides the field, hence this.country.
