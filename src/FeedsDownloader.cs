@@ -73,6 +73,7 @@ public class FeedsDownloader : MonoBehaviour {
 		WWW www = new WWW(url);
 		yield return www;
 		var content = www.text;
+		www.Dispose();
 		ParseDict(Common.TSV.Parse(content));
 	}
 	

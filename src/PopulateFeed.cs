@@ -33,6 +33,7 @@ public class PopulateFeed : MonoBehaviour
 		WWW www = new WWW(url);
 		yield return www;
 		image.mainTexture = www.texture;
+		www.Dispose();
 	}
 	
 	public void OpenURL() 

@@ -47,5 +47,8 @@ namespace UnityEngine
 		public Texture2D texture { get { return new Texture2D { name = url }; } }
 
 		public AssetBundle assetBundle { get { return new AssetBundle(text); } }
+
+		/// <summary>Unity frees the request's native resources here; the stand-in holds none.</summary>
+		public void Dispose() { }
 	}
 }
