@@ -79,8 +79,9 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
     void OnSessionRefresh()
     {
-        // Subscribes again on every refresh; each extra subscription runs OnSessionRestart once
-        // more per restart.
+        // Subscribes again on every refresh, dropping the earlier subscription first so that a
+        // restart runs OnSessionRestart once.
+        ClientSession.instance.OnSessionRestart -= OnSessionRestart;
         ClientSession.instance.OnSessionRestart += OnSessionRestart;
         OnSessionRestart();
     }
@@ -167,8 +168,9 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
     public void OnPurchaseClicked(string productID, string bundle_items = "")
     {
-        // Purchases are only started when the global flag is 1; otherwise the click does nothing.
-        if (Content.Globals.GetInt("IAP_GOOGLE_ON") == 1)
+        // Purchases are only started when the global flag is 1 and the store is initialised;
+        // otherwise the click does nothing.
+        if (Content.Globals.GetInt("IAP_GOOGLE_ON") == 1 && controller != null)
         {
 
             this.productID = productID;
@@ -231,6 +233,13 @@ public class IAPManager : MonoBehaviour, IStoreListener
             amount = (float)args.purchasedProduct.metadata.localizedPrice;
             currency = args.purchasedProduct.metadata.isoCurrencyCode;
 
+            // A purchase that no click started (pending at start, or restored) is validated and
+            // delivered as its own SKU.
+            if (current_sku != id)
+            {
+                productID = id;
+                current_bundle = Content.Parser.skus[id].items;
+            }
             current_sku = id;
             Debug.Log("IAP: id: " + id);
             Debug.Log("IAP: receipt received");
@@ -251,11 +260,13 @@ public class IAPManager : MonoBehaviour, IStoreListener
     private void ValidateReceipt()
     {
         // The receipt is sent with the product id the player clicked, which for offers is the
-        // offer id rather than the store SKU.
+        // offer id rather than the store SKU (the SKU for a purchase that no click started).
         var m = Message.Create("ShopValidateReceipt", productID, receipt, amount.ToString(), currency);
         ClientSession.instance.Send(m);
 
-        // The handler is added on every send and removed only when a validation reply arrives.
+        // The handler is added once, however often the receipt is sent, and removed when a
+        // validation reply arrives.
+        ClientSession.instance.OnMessage -= OnValidateReceipt;
         ClientSession.instance.OnMessage += OnValidateReceipt;
     }
 
@@ -304,7 +315,8 @@ public class IAPManager : MonoBehaviour, IStoreListener
             Messenger<ShopDelivery.ShopState>.Broadcast(MessengerEventsEnum.SHOW_SHOP_DELIVERY, ShopDelivery.ShopState.FAIL);
         }
 
-        // current_bundle and productID are left set here and are overwritten by the next click.
+        // current_bundle and productID are left set here and are overwritten by the next click or
+        // by a purchase that no click started.
         receipt = string.Empty;
         current_sku = string.Empty;
         transactionID = string.Empty;

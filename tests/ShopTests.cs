@@ -75,12 +75,19 @@ public class ShopTests
 	{
 		using (var game = new Game())
 		{
+			// A click before the store is initialised (a new store manager) does nothing either.
+			UnityEngine.Object.Destroy(IAPManager.instance);
+			EngineHost.Frame();
+			Ui.Make<IAPManager>("Store").gameObject.SetActive(true);
+			ShopDelivery panel = DeliveryPanel();
+			IAPManager.instance.OnPurchaseClicked("gems_package_1");
+			Assert.False(panel.popup.activeSelf);
+			Assert.False(IAPManager.PurchaseInProgress);
 			StoreReady();
 			Product[] products = IAPManager.instance.productCollection.all;
 			Assert.Equal(Content.SKUs.Keys, products.Select(p => p.definition.id));
 			Assert.Equal(Content.SKUs.Values.Select(s => s.google_sku_id), products.Select(p => p.definition.storeSpecificId));
 
-			ShopDelivery panel = DeliveryPanel();
 			WithGlobal("IAP_GOOGLE_ON", "0", () => IAPManager.instance.OnPurchaseClicked("gems_package_1"));
 			Assert.False(panel.popup.activeSelf);
 			Assert.False(IAPManager.PurchaseInProgress);
@@ -135,6 +142,57 @@ public class ShopTests
 			Assert.True(EngineHost.RunUntil(() => panel.fail.activeSelf, 5f));
 			Assert.Equal(600, game.ServerProfile.gems);
 			Assert.Equal(new[] { "gems_package_1", "gems_package_2" }, StoreHost.Confirmed);
+
+			// A purchase that no click started (pending at start, or restored) is delivered as its own SKU.
+			game.Server.ReceiptsValid = true;
+			var pending = new PurchaseEventArgs();
+			typeof(PurchaseEventArgs).GetProperty("purchasedProduct").SetValue(pending, IAPManager.instance.productCollection.WithID("gems_package_1"));
+			IAPManager.instance.ProcessPurchase(pending);
+			Assert.True(EngineHost.RunUntil(() => game.Profile.gems == 700, 5f));
+		}
+	}
+
+	/// <summary>
+	/// A paid click whose receipt the server holds while then runs.
+	/// </summary>
+	static void PendingReceipt(Game game, Action then)
+	{
+		lock (game.Server)
+		{
+			Game.ConsoleLog(log => {
+				IAPManager.instance.OnPurchaseClicked("gems_package_1");
+				Game.Until(() => log.ToString().Contains("receipt received"));
+			});
+			then();
+		}
+	}
+
+	[Fact]
+	public void AReceiptSentAgainBeforeItsReplyIsDeliveredOnceAndARestartSendsItOnce()
+	{
+		using (var game = new Game())
+		{
+			StoreReady();
+			StoreHost.answer = StoreHost.Answer.Paid;
+			game.Server.ReceiptsValid = true;
+			int replies = 0;
+			ClientSession.instance.OnMessage += m => replies += m.Type == "ShopValidateReceipt" ? 1 : 0;
+			WithGlobal("USE_SHOP_DELIVERY_PANEL", "0", () => {
+				// Two session refreshes send the held receipt twice more: it is delivered once.
+				PendingReceipt(game, () => {
+					Messenger.Broadcast(MessengerEventsEnum.SESSION_REFRESH);
+					Messenger.Broadcast(MessengerEventsEnum.SESSION_REFRESH);
+				});
+				Game.Until(() => replies >= 3 && !IAPManager.PurchaseInProgress);
+				EngineHost.RunUntil(() => false, 0.5f);
+				Assert.Equal(600, game.Profile.gems);
+
+				// A restart then sends a held receipt once.
+				PendingReceipt(game, ClientSession.instance.RestartClient);
+				Game.Until(() => replies >= 4);
+				EngineHost.RunUntil(() => false, 0.5f);
+				Assert.Equal(4, replies);
+			});
 		}
 	}
 
