@@ -147,16 +147,16 @@ public class PowerBar : GenericBar
 								}
 
 								var repeatCooldown = Parameter.ParseFloat(currentPower.parameters, "repeat_cooldown", 1);
-								var calc1 = repeatCooldown * (powerComp.RepeatCount - 1);
-								var calc2 = repeatCooldown - powerComp.GetStateTimeLeft();
-								var calc3 = GetTotalDeployTime(powerComp);
-								var calc4 = GetPowerupTime(powerComp, powerComp.Depth, powerupChainLast, true, true);
+								var repeatsSpent = repeatCooldown * (powerComp.RepeatCount - 1);
+								var repeatProgress = repeatCooldown - powerComp.GetStateTimeLeft();
+								var totalDeployTime = GetTotalDeployTime(powerComp);
+								var restOfChain = GetPowerupTime(powerComp, powerComp.Depth, powerupChainLast, true, true);
 								// Remaining deploy time is the rest of the chain minus the repeats
 								// already spent and the progress into the current repeat cooldown,
 								// divided by the total deploy time.
-								var calc5 = calc4 - (calc1 + calc2);
+								var deployTimeLeft = restOfChain - (repeatsSpent + repeatProgress);
 
-								AdjustCurrentValue(calc5 / calc3);
+								AdjustCurrentValue(deployTimeLeft / totalDeployTime);
 							}
 							else
 							{
@@ -188,10 +188,10 @@ public class PowerBar : GenericBar
 							}
 							else
 							{
-								var calc1 = GetTotalDeployTime(powerComp);
-								var calc2 = powerComp.GetStateTimeLeft() + GetPowerupTime(powerComp, powerComp.Depth + 1, powerupChainLast, true, true);
+								var totalDeployTime = GetTotalDeployTime(powerComp);
+								var deployTimeLeft = powerComp.GetStateTimeLeft() + GetPowerupTime(powerComp, powerComp.Depth + 1, powerupChainLast, true, true);
 
-								AdjustCurrentValue(calc2 / calc1);
+								AdjustCurrentValue(deployTimeLeft / totalDeployTime);
 							}
 
 							break;
