@@ -363,8 +363,8 @@ namespace Common
             var p = stats.hitParams.Copy();
             // A fixed 0.04 of dps is dealt on each update, which presumes a fixed step; at 25
             // updates per second this adds up to dps per second.
-            p.damage = stats.dps*0.04f;
-            p.magic_damage = stats.magic_dps*0.04f;
+            p.damage = stats.dps*Simulation.FrameTime;
+            p.magic_damage = stats.magic_dps*Simulation.FrameTime;
             var ctx = new AttackContext(gameObject, enemy, simulation, p);
             GameUtils.AttackUnit(ctx, true);
         }

@@ -168,7 +168,7 @@ namespace Common {
 
 		private float CurrentTime(Simulation simulation) {
 			// Frames are taken as 0.04 s each; frame 250 is 10 seconds.
-			return simulation.GetFrame() * 0.04f;
+			return simulation.GetFrame() * Simulation.FrameTime;
 		}
 
 		private struct MoveScore {
@@ -334,8 +334,8 @@ namespace Common {
 			if (frame < nextDecisionFrame) return false;
 
 			frame = 0;
-			int nextMIN = (int)(MIN_DECISION_TIME / 0.04f);
-			int nextMAX = (int)(MAX_DECISION_TIME / 0.04f);
+			int nextMIN = (int)(MIN_DECISION_TIME / Simulation.FrameTime);
+			int nextMAX = (int)(MAX_DECISION_TIME / Simulation.FrameTime);
 			// Random.Next excludes the upper bound, so the base wait is 25 to 49 frames, i.e. 1.0
 			// to just under 2.0 seconds at 0.04 s per frame.
 			nextDecisionFrame = random.Next(nextMIN, nextMAX);
@@ -343,7 +343,7 @@ namespace Common {
 			float scale = (9 - skill) / 9.0f;
 			// At skill 9 the scale is 0 and no delay is added; at skill 0 it adds WORST_BOT_DELAY
 			// in frames, e.g. 30 s / 0.04 = 750 frames on top of the 25 to 49 frame base.
-			int reactionDelay = (int) (scale * (WORST_BOT_DELAY / 0.04f));
+			int reactionDelay = (int) (scale * (WORST_BOT_DELAY / Simulation.FrameTime));
 			nextDecisionFrame += reactionDelay;
 			return true;
 		}
