@@ -56,8 +56,7 @@ internal class ControlsHelper
             UnityEngine.GameObject gameObject = hit.collider.gameObject;
             if (gameObject.tag == "Unit")
             {
-                ModelConnection model = gameObject.GetComponent<ModelConnection>();
-                return model;
+                return gameObject.GetComponent<ModelConnection>();
             }
         }
 
