@@ -114,8 +114,7 @@ class ProjectileController : MonoBehaviour {
             Setup(chainData[0]);
             chainData.RemoveAt(0);
         } else if(!gameObject.GetComponent<Hook>()){
-            AutoDestroyOnProjectileImpact adopi = NGUITools.AddMissingComponent<AutoDestroyOnProjectileImpact>(gameObject);
-            adopi.OnImpact();
+            NGUITools.AddMissingComponent<AutoDestroyOnProjectileImpact>(gameObject).OnImpact();
         }
     }
 
