@@ -29,15 +29,15 @@ internal class TapScreenToDeployPowerup : MonoBehaviour
             return;
         }
 
-        Simulation presim = GameManager.Instance.GetSimulation();
-        if (presim == null)
+        Simulation simulation = GameManager.Instance.GetSimulation();
+        if (simulation == null)
         {
             return;
         }
 
         // Only the local team's units of the selected type are considered; with none there is
         // nothing to compare lanes against.
-        var units = presim.GetObjectsByType(GameObjectType.Unit, GameManager.Instance.GetPlayerTeam()).Where(o => o.unitType == Hud_HeroDeploy.UnitSelected);
+        var units = simulation.GetObjectsByType(GameObjectType.Unit, GameManager.Instance.GetPlayerTeam()).Where(o => o.unitType == Hud_HeroDeploy.UnitSelected);
         if (units.Count() == 0)
         {
             return;
