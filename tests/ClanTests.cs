@@ -7,7 +7,7 @@ using Xunit;
 using static Game;
 
 /// <summary>
-/// The clan screens (U1-U12): the game's player and other players (RemotePlayer) on one server
+/// The clan screens: the game's player and other players (RemotePlayer) on one server
 /// stand-in, the screens built as the menu scene holds them (ClanScreens) and driven through what
 /// NGUI calls.
 /// </summary>

@@ -8,7 +8,7 @@ using static ClanScreens;
 using static Game;
 
 /// <summary>
-/// The friends screen and gifts (F1-F5): the game's player and other players (RemotePlayer) on one
+/// The friends screen and gifts: the game's player and other players (RemotePlayer) on one
 /// server stand-in, the screen built as the scene holds it and driven through what NGUI calls.
 /// </summary>
 public class FriendsTests
