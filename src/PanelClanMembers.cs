@@ -52,13 +52,13 @@ public class PanelClanMembers : MonoBehaviour {
 	
 	int CompareChildren(Transform a, Transform b)
 	{
-		var m1 = a.GetComponent<SlotClanMember>();
-		var m2 = b.GetComponent<SlotClanMember>();
-		var p1 = (bool)m1;
-		var p2 = (bool)m2;
+		var slotA = a.GetComponent<SlotClanMember>();
+		var slotB = b.GetComponent<SlotClanMember>();
+		var isMemberA = (bool)slotA;
+		var isMemberB = (bool)slotB;
 
-		if (p1 || p2)
-			return (p1 && p2) ? compareMembers(m1.Profile, m2.Profile) : (p1? -1 : +1);
+		if (isMemberA || isMemberB)
+			return (isMemberA && isMemberB) ? compareMembers(slotA.Profile, slotB.Profile) : (isMemberA? -1 : +1);
 		return 0;
 	}
 	
@@ -68,10 +68,10 @@ public class PanelClanMembers : MonoBehaviour {
 		if (!awoken)
 			Awake();
 
-		var created = new List<PublicProfile>(clan.members);
+		var members = new List<PublicProfile>(clan.members);
 
 		var children = grid.transform.Children().Select(t => t.GetComponent<SlotClanMember>()).ToArray();
-		foreach (var member in created)
+		foreach (var member in members)
 		{
 			// Reuses the existing slot for this member; claimed slots are nulled so the cleanup
 			// below skips them.
