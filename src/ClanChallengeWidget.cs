@@ -109,7 +109,7 @@ public class ClanChallengeWidget : MonoBehaviour
                     // A negative boss health means no damage has been recorded, which shows a full
                     // bar.
                     float curHealth = bossQuest.bossHealth >= 0 ? bossQuest.bossHealth : baseHealth;
-                    hpBar.fillAmount = (float)curHealth / baseHealth;
+                    hpBar.fillAmount = curHealth / baseHealth;
                 }
             }
 
