@@ -355,12 +355,12 @@ public class ClanChallengeWidget : MonoBehaviour
             ClientSession.instance.OnMessage -= StartClanQuest;
 
             // The first int in the reply is the result code.
-            Model.Clans.QuestRequestResult success = (Model.Clans.QuestRequestResult)m.GetInt(0);
+            Model.Clans.QuestRequestResult result = (Model.Clans.QuestRequestResult)m.GetInt(0);
             if (ClanManager.Instance && ClanManager.Instance.clan != null &&
                 ClanManager.Instance.clan.clanQuest != null)
             {
                 ClanQuestProgress bossQuest = ClanManager.Instance.clan.clanQuest;
-                if (success == Model.Clans.QuestRequestResult.OK)
+                if (result == Model.Clans.QuestRequestResult.OK)
                 {
                     GameManager.NextGameMode = EGameMode.ClanBoss;
                     BattleConfig battleConfig = BattleConfigurator.CreateConfig(PlayerProfile.Instance.data.AsSingleElement(), Content.Parser);
@@ -377,7 +377,7 @@ public class ClanChallengeWidget : MonoBehaviour
                 }
                 else
                 {
-                    Debug.LogWarning("StartClanQuest: Server replied with error: " + success);
+                    Debug.LogWarning("StartClanQuest: Server replied with error: " + result);
                     // The updater that PayToRetry stopped runs again.
                     if (updateCoroutine == null && isActiveAndEnabled)
                         updateCoroutine = StartCoroutine(UpdateTime());
