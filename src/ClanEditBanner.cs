@@ -50,7 +50,7 @@ public class ClanEditBanner : MonoBehaviour
 	public void r_icon()
 	{
 		currentIcon++;
-        if (currentIcon > 15) currentIcon = 1;
+        if (currentIcon > Model.Clans.BANNER_MAX_ICONS) currentIcon = 1;
 		show();
 	}
 	
@@ -58,7 +58,7 @@ public class ClanEditBanner : MonoBehaviour
 	{
 		currentIcon--;
 		if(currentIcon <= 0)
-            currentIcon = 15;
+            currentIcon = Model.Clans.BANNER_MAX_ICONS;
 		show();
 	}
 	
@@ -67,7 +67,7 @@ public class ClanEditBanner : MonoBehaviour
 	public void r_frame()
 	{
 		currentFrame++;
-		if(currentFrame > 6)
+		if(currentFrame > Model.Clans.BANNER_MAX_FRAMES)
 			currentFrame = 1;
 		show();
 	}
@@ -76,7 +76,7 @@ public class ClanEditBanner : MonoBehaviour
 	{
 		currentFrame--;
 		if(currentFrame <= 0)
-			currentFrame = 6;
+			currentFrame = Model.Clans.BANNER_MAX_FRAMES;
 		show();
 
 	}
@@ -86,7 +86,7 @@ public class ClanEditBanner : MonoBehaviour
 	public void r_bg()
 	{
 		currentBg++;
-		if(currentBg > 17)
+		if(currentBg > Model.Clans.BANNER_MAX_BG)
 			currentBg = 1;
 		show();
 	}
@@ -95,7 +95,7 @@ public class ClanEditBanner : MonoBehaviour
 	{
 		currentBg--;
 		if(currentBg <= 0)
-			currentBg = 17;
+			currentBg = Model.Clans.BANNER_MAX_BG;
 		show();
 	}
 	

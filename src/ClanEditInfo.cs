@@ -79,9 +79,9 @@ public class ClanEditInfo : MonoBehaviour
 	/// </summary>
 	string getTemporalBanner(){
         System.Random r = new System.Random();
-        int frame = r.Next(1, 6);
-        int icon = r.Next(1, 15);
-        int bg = r.Next(1, 17);
+        int frame = r.Next(1, Model.Clans.BANNER_MAX_FRAMES);
+        int icon = r.Next(1, Model.Clans.BANNER_MAX_ICONS);
+        int bg = r.Next(1, Model.Clans.BANNER_MAX_BG);
         return bg + "-" + frame + "-" + icon;
 	}	
 	/// <summary>
