@@ -15,13 +15,13 @@ public class ClanBanner : MonoBehaviour
 	{
 		// The banner id is "bg-frame-icon", for example "3-2-7" gives bg_3, frame_2 and icon_7; an
 		// id with fewer than three parts falls back to sprite 0 for all three layers.
-		string[] frames = id.Split('-');
+		string[] parts = id.Split('-');
 
 		if(bg)
-			bg.spriteName = frames.Length>=3 ? _bg + frames[0] : _bg + "0";
+			bg.spriteName = parts.Length>=3 ? _bg + parts[0] : _bg + "0";
 		if(frame)
-			frame.spriteName = frames.Length>=3 ? _frame + frames[1] : _frame + "0";
+			frame.spriteName = parts.Length>=3 ? _frame + parts[1] : _frame + "0";
 		if(icon)
-			icon.spriteName = frames.Length>=3 ? _icon + frames[2] : _icon + "0";
+			icon.spriteName = parts.Length>=3 ? _icon + parts[2] : _icon + "0";
 	}
 }

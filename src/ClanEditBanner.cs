@@ -22,12 +22,12 @@ public class ClanEditBanner : MonoBehaviour
 	/// <summary>
 	/// Expects "bg-frame-icon" with three integers; fewer parts or non-numbers throw here.
 	/// </summary>
-	public void init(string temporalBanner) 
+	public void init(string banner) 
 	{
-		string[] frames = temporalBanner.Split('-');
-		currentBg = int.Parse(frames[0]);
-		currentFrame = int.Parse(frames[1]);
-		currentIcon = int.Parse(frames[2]);
+		string[] parts = banner.Split('-');
+		currentBg = int.Parse(parts[0]);
+		currentFrame = int.Parse(parts[1]);
+		currentIcon = int.Parse(parts[2]);
 
 		show();
 	}	
