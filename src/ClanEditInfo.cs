@@ -62,7 +62,7 @@ public class ClanEditInfo : MonoBehaviour
 	public void initCreateClan(string clanName){
 		clan = null;
 		clan_name.text = clanName;
-		current_banner = getTemporalBanner();
+		current_banner = getRandomBanner();
 		clan_banner.GetComponent<ClanBanner>().init(current_banner);
         current_flag = PlayerProfile.Instance.data.pub.flag;
 		clan_flag.GetComponent<CountryFlag>().init(current_flag, true, CountryFlag.textPos.Side);
@@ -77,7 +77,7 @@ public class ClanEditInfo : MonoBehaviour
 	/// The upper bound of Random.Next is exclusive, so this gives frame 1 to 5, icon 1 to 14 and bg
 	/// 1 to 16.
 	/// </summary>
-	string getTemporalBanner(){
+	string getRandomBanner(){
         System.Random r = new System.Random();
         int frame = r.Next(1, Model.Clans.BANNER_MAX_FRAMES);
         int icon = r.Next(1, Model.Clans.BANNER_MAX_ICONS);
