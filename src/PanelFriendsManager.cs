@@ -561,12 +561,12 @@ public class PanelFriendsManager : MonoBehaviour
 			{
 				// Friend actions carry no id in the answer; the id stored in FriendsController
 				// before sending picks which friend the answer belongs to.
-				var row = FriendsController.Instance.RequestFriendId;
+				var friendId = FriendsController.Instance.RequestFriendId;
 				FriendsController.Instance.RequestFriendId = string.Empty;
-				var friend = findFriend(row);
+				var friend = findFriend(friendId);
 				if (friend != null)
 				{
-					var slot = findFriendSlot(row);
+					var slot = findFriendSlot(friendId);
 
 					if (slot) slot.ShowProcessing(false);
 
@@ -611,10 +611,10 @@ public class PanelFriendsManager : MonoBehaviour
 			case "FriendsDeclineRequestAnswer":
 			case "FriendsUnfriendAnswer":
 			{
-				var row = FriendsController.Instance.RequestFriendId;
+				var friendId = FriendsController.Instance.RequestFriendId;
 				FriendsController.Instance.RequestFriendId = string.Empty;
 
-				var friend = findFriend(row);
+				var friend = findFriend(friendId);
 				if (friend != null)
 				{
 					if (m.Type == "FriendsDeclineRequestAnswer")
