@@ -121,8 +121,7 @@ public class PanelFriendsManager : MonoBehaviour
 		if (!isInitialized)
 		{
 			FriendsManager.Instance.OnlineChanged += OnlineChanged;
-			var session = Lanes.ClientSession.instance;
-			session.OnMessage += OnMessage;
+			Lanes.ClientSession.instance.OnMessage += OnMessage;
 			isInitialized = true;
 		}
 	}
@@ -132,8 +131,7 @@ public class PanelFriendsManager : MonoBehaviour
 		if (isInitialized)
 		{
 			FriendsManager.Instance.OnlineChanged -= OnlineChanged;
-			var session = Lanes.ClientSession.instance;
-			session.OnMessage -= OnMessage;
+			Lanes.ClientSession.instance.OnMessage -= OnMessage;
 		}
 	}
 
@@ -208,8 +206,7 @@ public class PanelFriendsManager : MonoBehaviour
 				var ids = new PublicIdList();
 				ids.ids = requestIds;
 				ids.Serialize(message);
-				var session = Lanes.ClientSession.instance;
-				session.Send(message);
+				Lanes.ClientSession.instance.Send(message);
 				panelFriends.SetActive(false);
 				panelLoading.SetActive(true);
 			}
@@ -312,8 +309,7 @@ public class PanelFriendsManager : MonoBehaviour
             // again; receivedGifts is cleared so they show only once.
             if (receivedGifts.gifts.Count > 0)
             {
-				var comp = panelGiftsCollect.GetComponent<PanelGiftsReceived>();
-                comp.GiftList = receivedGifts;
+				panelGiftsCollect.GetComponent<PanelGiftsReceived>().GiftList = receivedGifts;
                 panelGiftsCollect.SetActive(true);
                 Lanes.ClientSession.instance.Send("GiftsClaim");
 				Lanes.ClientSession.instance.Send("ProfileRequest");
