@@ -74,9 +74,9 @@ public class PanelInviteFriendsToClan : MonoBehaviour {
             var profiles = new PublicProfileList();
             profiles.ParseFromMessage(msg);
             foreach(PublicProfile profile in profiles.profiles){
-                Transform par = grid.transform.Find(profile.id);
-                if(par != null){
-                    par.GetComponent<SlotFriendInviteToClan>().init(profile);
+                Transform slot = grid.transform.Find(profile.id);
+                if(slot != null){
+                    slot.GetComponent<SlotFriendInviteToClan>().init(profile);
                 }
             }
             // Every FriendsListProfiles reply counts down one batch, whichever request it answers.
