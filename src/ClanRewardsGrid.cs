@@ -34,8 +34,7 @@ public class ClanRewardsGrid : MonoBehaviour
 		int quantity = GetQuantity(reward, type);
 
 		GameObject prize = NGUITools.AddChild(grid.gameObject, coins_prefab);
-		ShopItemInfo sii = prize.GetComponent<ShopItemInfo>();
-		sii.init(quantity.ToString(), type, string.Empty, "-X-");
+		prize.GetComponent<ShopItemInfo>().init(quantity.ToString(), type, string.Empty, "-X-");
 		// The slot is named after the coin type so AddBalance can pair it with the balance child
 		// of the same name.
 		prize.name = type;
