@@ -132,9 +132,9 @@ namespace Lanes
 			var d = TSV.Parse(tsv);
 			// Every table returned by TSV.Parse is read the same way; each value is expected to be
 			// a list of rows, each row a list of cells.
-			foreach(var english in d) {
-				var text= english.Value as List<object>;
-				foreach(List<object> eachRow in  text)
+			foreach(var table in d) {
+				var rows= table.Value as List<object>;
+				foreach(List<object> eachRow in  rows)
 				{
 					string tid = eachRow[0].ToString();
 					// Rows without a tid, such as blank lines, are skipped before any language is
