@@ -169,11 +169,11 @@ public class Rank
 		string rankNumber = string.Empty;
 
 		switch (GetRankInLeague (rank)) {
-		case 0x1: rankNumber = "I"; break;
-		case 0x2: rankNumber = "II"; break;
-		case 0x3: rankNumber = "III"; break;
-		case 0x4: rankNumber = "IV"; break;
-		case 0x5: rankNumber = "V"; break;
+		case 1: rankNumber = "I"; break;
+		case 2: rankNumber = "II"; break;
+		case 3: rankNumber = "III"; break;
+		case 4: rankNumber = "IV"; break;
+		case 5: rankNumber = "V"; break;
 		}
 
 		return rankNumber;
