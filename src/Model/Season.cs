@@ -37,8 +37,7 @@ namespace Model
             }
             else
             {
-                int season = (int)Math.Floor(float_season);
-                return season;
+                return (int)Math.Floor(float_season);
             }
         }
 
@@ -66,7 +65,7 @@ namespace Model
                 double fraction = float_season - Math.Truncate(float_season);
                 // Seconds left in the current season, e.g. at 2.5 seasons of 10 days that is
                 // 0.5*864000 = 432000.
-                return (int)(length.TotalSeconds * (1.0 - fraction)) + 0;
+                return (int)(length.TotalSeconds * (1.0 - fraction));
             }
         }
         /// <summary>
