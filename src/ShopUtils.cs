@@ -71,8 +71,7 @@ public class ShopUtils
 	/// <summary>
 	/// With a single slot each range is value ± radius, regardless of probability: tokens 10,
 	/// tokens_r 3 gives 7..13. With several slots, min adds only slots whose probability is exactly
-	/// 1 and max adds every slot. Two slots of 10 ± 2 with probabilities 1 and 0.5 give 8..24. The
-	/// int casts truncate toward zero.
+	/// 1 and max adds every slot. Two slots of 10 ± 2 with probabilities 1 and 0.5 give 8..24.
 	/// </summary>
 	public void GachaRewards(string box_id) 
 	{
@@ -87,28 +86,28 @@ public class ShopUtils
 
 		if(box.slots.Count == 1) {
 			Lanes.Box.Slot slot = box.slots.First();
-			min_tokens = (int)(slot.tokens - slot.tokens_r);
-			max_tokens = (int)(slot.tokens + slot.tokens_r);
-			min_materials = (int)(slot.materials - slot.materials_r);
-			max_materials = (int)(slot.materials + slot.materials_r);
-			min_gems = (int)(slot.gems - slot.gems_r);
-			max_gems = (int)(slot.gems + slot.gems_r);
+			min_tokens = slot.tokens - slot.tokens_r;
+			max_tokens = slot.tokens + slot.tokens_r;
+			min_materials = slot.materials - slot.materials_r;
+			max_materials = slot.materials + slot.materials_r;
+			min_gems = slot.gems - slot.gems_r;
+			max_gems = slot.gems + slot.gems_r;
 		} else {
 			foreach(Lanes.Box.Slot slot in box.slots) {
 				if(slot.tokens_p == 1.0f) {
-					min_tokens += (int)(slot.tokens - slot.tokens_r);
+					min_tokens += slot.tokens - slot.tokens_r;
 				}
-				max_tokens += (int)(slot.tokens + slot.tokens_r);
+				max_tokens += slot.tokens + slot.tokens_r;
 
 				if(slot.materials_p == 1.0f) {
-					min_materials += (int)(slot.materials - slot.materials_r);
+					min_materials += slot.materials - slot.materials_r;
 				}
-				max_materials += (int)(slot.materials + slot.materials_r);
+				max_materials += slot.materials + slot.materials_r;
 
 				if(slot.gems_p == 1.0f) {
-					min_gems += (int)(slot.gems - slot.gems_r);
+					min_gems += slot.gems - slot.gems_r;
 				}
-				max_gems += (int)(slot.gems + slot.gems_r);
+				max_gems += slot.gems + slot.gems_r;
 			}
 		}
 	}
