@@ -55,16 +55,14 @@ public class ShopUtils
 	public void AddAtLeast(int n, string icon, string tooltip = "") 
 	{
 		if(n > 0) {
-            UnityEngine.GameObject temp = NGUITools.AddChild(gridAtLeast.gameObject, item);
-            temp.GetComponent<ShopItemInfo>().init(InGame.Utils.LocUtils.Localize("TID_SHOP_LEAST", n.ToString()), icon, tooltip); 
+            NGUITools.AddChild(gridAtLeast.gameObject, item).GetComponent<ShopItemInfo>().init(InGame.Utils.LocUtils.Localize("TID_SHOP_LEAST", n.ToString()), icon, tooltip); 
 		}
 	}
 
 	public void AddUpTo(int n, string icon, string tooltip = "") 
 	{
 		if(n > 0) {
-			UnityEngine.GameObject temp = NGUITools.AddChild(gridUpTo.gameObject, item);
-            temp.GetComponent<ShopItemInfo>().init(InGame.Utils.LocUtils.Localize("TID_SHOP_UPTO", n.ToString()), icon, tooltip); 
+            NGUITools.AddChild(gridUpTo.gameObject, item).GetComponent<ShopItemInfo>().init(InGame.Utils.LocUtils.Localize("TID_SHOP_UPTO", n.ToString()), icon, tooltip); 
 		}
 	}
 
