@@ -41,9 +41,9 @@ public class ShopOffersManager : MonoBehaviour
             if (Model.ShopOffers.IsBought(PlayerProfile.Instance.data, offer.offer_id))
                 continue;
 
-            GameObject temp = NGUITools.AddChild(grid.gameObject, shop_offer_prefab);
-            offers.Add(temp);
-            temp.GetComponent<ShopOfferBundle>().Init(offer, confirmationPopup);
+            GameObject row = NGUITools.AddChild(grid.gameObject, shop_offer_prefab);
+            offers.Add(row);
+            row.GetComponent<ShopOfferBundle>().Init(offer, confirmationPopup);
         }
         // Tells the grid to lay out the rows added above.
         grid.repositionNow = true;
