@@ -39,10 +39,10 @@ namespace UnityEngine
 			map[src.transform] = dst.transform;
 			foreach (var c in src.components.Skip(1))
 			{
-				var k = (Component)Activator.CreateInstance(c.GetType(), true);
-				k.gameObject = dst;
-				dst.components.Add(k);
-				map[c] = k;
+				var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+				copy.gameObject = dst;
+				dst.components.Add(copy);
+				map[c] = copy;
 			}
 			foreach (var child in src.transform.children)
 			{
